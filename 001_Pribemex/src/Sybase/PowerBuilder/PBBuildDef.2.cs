@@ -1,0 +1,29 @@
+namespace Sybase.PowerBuilder
+{
+    /// <summary>
+    /// Build and version constants; VersionName and AssemblyVersionString are separate values, not
+    /// derived from the numeric fields.
+    /// </summary>
+    internal class PBBuildDef
+    {
+        public const string PBDllSuffix = "";
+
+        public static readonly string BuildInternalID = "6430";
+
+        public static readonly int MajorVersion = 25;
+
+        public static readonly int MinorRevision = 1;
+
+        public static readonly int FixesRevision = 0;
+
+        public static readonly string VersionName = "25.0.0";
+
+        public static readonly string AssemblyVersionString = "25.0.0.0";
+
+        public static readonly string PBPublicKeyToken = "ccdff9a8b4cf8bb6";
+
+        public static readonly string PublicKeyToken = "ccdff9a8b4cf8bb6";
+
+        public static readonly int LauncherMajorVersionID = 30;
+    }
+}

@@ -1,0 +1,318 @@
+using System;
+using System.Collections.Generic;
+using Pribemex.DB.Base;
+
+namespace Pribemex.DB.Odbc.ASE
+{
+    /// <summary>
+    /// ASE flavour of the catalog tables environment. Public members forward to the base. This
+    /// class supplies the default owner, the object_id expressions, the index DDL and how insert
+    /// scripts are joined.
+    /// </summary>
+    class PBEnvironment : PBEnvironmentBase, IPBEnvironment
+    {
+        /// <summary>
+        /// Passed to the base as the owner used when none is given.
+        /// </summary>
+        static readonly string _defaultOwner = "dbo";
+        /// <summary>
+        /// Placeholders in order: index name, qualified table name, comma-separated column list.
+        /// </summary>
+        string _createIndexFmt = "CREATE UNIQUE NONCLUSTERED INDEX {0} ON {1} ({2})";
+
+        public PBEnvironment(IDBDriver dBDriver)
+            : base(dBDriver, _defaultOwner)
+        {
+        }
+
+        public ISQLResult InitPBCatColTable()
+        {
+            return DoInitPBCatColTable();
+        }
+
+        public ISQLResult InitPBCatEdtTable()
+        {
+            return DoInitPBCatEdtTable();
+        }
+
+        public ISQLResult InitPBCatFmtTable()
+        {
+            return DoInitPBCatFmtTable();
+        }
+
+        public ISQLResult InitPBCatTblTable()
+        {
+            return DoInitPBCatTblTable();
+        }
+
+        public ISQLResult InitPBCatVldTable()
+        {
+            return DoInitPBCatVldTable();
+        }
+
+        public ISQLResult GetPBCatColTableData(out IDataReader dataReader)
+        {
+            return DoGetPBCatColData(out dataReader);
+        }
+
+        public ISQLResult GetPBCatColTableData(string strTnam, string strOwnr, out IDataReader dataReader)
+        {
+            return DoGetPBCatColData(strTnam, strOwnr, out dataReader);
+        }
+
+        public ISQLResult GetPBCatEdtTableData(out IDataReader dataReader)
+        {
+            return DoGetPBCatEdtData(out dataReader);
+        }
+
+        public ISQLResult GetPBCatFmtTableData(out IDataReader dataReader)
+        {
+            return DoGetPBCatFmtData(out dataReader);
+        }
+
+        public ISQLResult GetPBCatTblTableData(out IDataReader dataReader)
+        {
+            return DoGetPBCatTblData(out dataReader);
+        }
+
+        public ISQLResult GetPBCatTblTableData(string strTnam, string strOwnr, out IDataReader dataReader)
+        {
+            return DoGetPBCatTblData(strTnam, strOwnr, out dataReader);
+        }
+
+        public ISQLResult GetPBCatVldTableData(out IDataReader dataReader)
+        {
+            return DoGetPBCatVldData(out dataReader);
+        }
+
+        public ISQLResult DeletePBCatEdtTableDataByName(string strName)
+        {
+            return DoDeletePBCatEdtTableDataByName(strName);
+        }
+
+        public string GetDeletePBCatEdtTableDataByNameScript(string strName)
+        {
+            return DoGetDeletePBCatEdtTableDataByNameScript(strName);
+        }
+
+        public bool IsPbSystemTable(string strOwner, string strTable)
+        {
+            return DoIsPbSystemTable(strOwner, strTable);
+        }
+
+        public ISQLResult DeletePBCatFmtTableDataByName(string strName)
+        {
+            return DoDeletePBCatFmtTableDataByName(strName);
+        }
+
+        public string GetDeletePBCatFmtTableDataByNameScript(string strName)
+        {
+            return DoGetDeletePBCatFmtTableDataByNameScript(strName);
+        }
+
+        public ISQLResult DeletePBCatVldTableDataByName(string strName)
+        {
+            return DoDeletePBCatVldTableDataByName(strName);
+        }
+
+        public string GetDeletePBCatVldTableDataByNameScript(string strName)
+        {
+            return DoGetDeletePBCatVldTableDataByNameScript(strName);
+        }
+
+        public ISQLResult DeletePBCatTblTableData(string strOwnr, string strTnam)
+        {
+            return DoDeletePBCatTblData(strOwnr, strTnam);
+        }
+
+        public string GetDeletePBCatTblTableDataScript(string strOwnr, string strTnam)
+        {
+            return DoGetDeletePBCatTblDataScript(strOwnr, strTnam);
+        }
+
+        public ISQLResult DeletePBCatColTableData(string strOwnr, string strTnam)
+        {
+            return DoDeletePBCatColData(strOwnr, strTnam);
+        }
+
+        public string GetDeletePBCatColTableDataScript(string strOwnr, string strTnam)
+        {
+            return DoGetDeletePBCatColDataScript(strOwnr, strTnam);
+        }
+
+        public ISQLResult DeletePBCatColTableData(string strOwnr, string strTnam, string strCnam)
+        {
+            return DoDeletePBCatColData(strOwnr, strTnam, strCnam);
+        }
+
+        public string GetDeletePBCatColTableDataScript(string strOwnr, string strTnam, string strCnam)
+        {
+            return DoGetDeletePBCatColDataScript(strOwnr, strTnam, strCnam);
+        }
+
+        public ISQLResult UpdatePBCatEdtTableData(string strName, string strEdt, int iType, int iCntr, int iSeqn, int iFlag, string strWork)
+        {
+            return DoUpdatePBCatEdtTableData(strName, strEdt, iType, iCntr, iSeqn, iFlag, strWork);
+        }
+
+        public string GetUpdatePBCatEdtTableDataScript(string strName, string strEdt, int iType, int iCntr, int iSeqn, int iFlag, string strWork)
+        {
+            return DoGetUpdatePBCatEdtTableDataScript(strName, strEdt, iType, iCntr, iSeqn, iFlag, strWork);
+        }
+
+        public ISQLResult UpdatePBCatFmtTableData(string strName, string strFrmt, int iType, int iCntr)
+        {
+            return DoUpdatePBCatFmtTableData(strName, strFrmt, iType, iCntr);
+        }
+
+        public string GetUpdatePBCatFmtTableDataScript(string strName, string strFrmt, int iType, int iCntr)
+        {
+            return DoGetUpdatePBCatFmtTableDataScript(strName, strFrmt, iType, iCntr);
+        }
+
+        public ISQLResult UpdatePBCatVldTableData(string strName, string strVald, int iType, int iCntr, string strMsg)
+        {
+            return DoUpdatePBCatVldTableData(strName, strVald, iType, iCntr, strMsg);
+        }
+
+        public string GetUpdatePBCatVldTableDataScript(string strName, string strVald, int iType, int iCntr, string strMsg)
+        {
+            return DoGetUpdatePBCatVldTableDataScript(strName, strVald, iType, iCntr, strMsg);
+        }
+
+        public ISQLResult UpdatePBCatColTableData(string strTname, string strOwnr, string strCnam, int iCid, string strLabl, int iLpos, string strHdr, int iHpos, int iJtfy, string strMask, int iCase, int iHght, int iWdth, string strPtm, string strBmap, string strInit, string strCmnt, string strEdit, string strTag)
+        {
+            // The object id is handed over as SQL text, not as a number, so the server resolves it
+            // when the statement runs. With owner "dbo" and table "o'x" this yields
+            // object_id('dbo.o''x'). The table must exist at that point, or the id the server
+            // computes will not match it. Both names are escaped because they sit inside a quoted
+            // literal.
+            return DoUpdatePBCatColTableData(strTname, strOwnr, $"object_id('{EscapeLiteral(strOwnr)}.{EscapeLiteral(strTname)}')", strCnam, iCid, strLabl, iLpos, strHdr, iHpos, iJtfy, strMask, iCase, iHght, iWdth, strPtm, strBmap, strInit, strCmnt, strEdit, strTag);
+        }
+
+        public string GetUpdatePBCatColTableDataScript(string strTname, string strOwnr, string strCnam, int iCid, string strLabl, int iLpos, string strHdr, int iHpos, int iJtfy, string strMask, int iCase, int iHght, int iWdth, string strPtm, string strBmap, string strInit, string strCmnt, string strEdit, string strTag)
+        {
+            return DoGetUpdatePBCatColTableDataScript(strTname, strOwnr, $"object_id('{EscapeLiteral(strOwnr)}.{EscapeLiteral(strTname)}')", strCnam, iCid, strLabl, iLpos, strHdr, iHpos, iJtfy, strMask, iCase, iHght, iWdth, strPtm, strBmap, strInit, strCmnt, strEdit, strTag);
+        }
+
+        public ISQLResult UpdatePBCatTblTableData(string strTname, string strOwnr, int iDFhgt, int iDFwgy, string strDFitl, string strDFunl, int iDFchr, int iDFptc, string strDFfce, int iHFhgt, int iHFwgt, string strHFitl, string strHFunl, int iHFchr, int iHFptc, string strHFfce, int iLfhgt, int iLFwgt, string strLFitl, string strLFunl, int iLFchr, int iLFptc, string strLFfce, string strTCmnt)
+        {
+            return DoUpdatePBCatTblTableData(strTname, strOwnr, $"object_id('{EscapeLiteral(strOwnr)}.{EscapeLiteral(strTname)}')", iDFhgt, iDFwgy, strDFitl, strDFunl, iDFchr, iDFptc, strDFfce, iHFhgt, iHFwgt, strHFitl, strHFunl, iHFchr, iHFptc, strHFfce, iLfhgt, iLFwgt, strLFitl, strLFunl, iLFchr, iLFptc, strLFfce, strTCmnt);
+        }
+
+        public string GetUpdatePBCatTblTableDataScript(string strTname, string strOwnr, int iDFhgt, int iDFwgy, string strDFitl, string strDFunl, int iDFchr, int iDFptc, string strDFfce, int iHFhgt, int iHFwgt, string strHFitl, string strHFunl, int iHFchr, int iHFptc, string strHFfce, int iLfhgt, int iLFwgt, string strLFitl, string strLFunl, int iLFchr, int iLFptc, string strLFfce, string strTCmnt)
+        {
+            return DoGetUpdatePBCatTblTableDataScript(strTname, strOwnr, $"object_id('{EscapeLiteral(strOwnr)}.{EscapeLiteral(strTname)}')", iDFhgt, iDFwgy, strDFitl, strDFunl, iDFchr, iDFptc, strDFfce, iHFhgt, iHFwgt, strHFitl, strHFunl, iHFchr, iHFptc, strHFfce, iLfhgt, iLFwgt, strLFitl, strLFunl, iLFchr, iLFptc, strLFfce, strTCmnt);
+        }
+
+        public ISQLResult InsertPBCatEdtTableData(string strName, string strEdt, int iType, int iCntr, int iSeqn, int iFlag, string strWork)
+        {
+            return DoInsertPBCatEdtTableData(strName, strEdt, iType, iCntr, iSeqn, iFlag, strWork);
+        }
+
+        public string GetInsertPBCatEdtTableDataScript(string strName, string strEdt, int iType, int iCntr, int iSeqn, int iFlag, string strWork)
+        {
+            return DoGetInsertPBCatEdtTableDataScript(strName, strEdt, iType, iCntr, iSeqn, iFlag, strWork);
+        }
+
+        public ISQLResult InsertPBCatFmtTableData(string strName, string strFrmt, int iType, int iCntr)
+        {
+            return DoInsertPBCatFmtTableData(strName, strFrmt, iType, iCntr);
+        }
+
+        public string GetInsertPBCatFmtTableDataScript(string strName, string strFrmt, int iType, int iCntr)
+        {
+            return DoGetInsertPBCatFmtTableDataScript(strName, strFrmt, iType, iCntr);
+        }
+
+        public ISQLResult InsertPBCatVldTableData(string strName, string strVald, int iType, int iCntr, string strMsg)
+        {
+            return DoInsertPBCatVldTableData(strName, strVald, iType, iCntr, strMsg);
+        }
+
+        public string GetInsertPBCatVldTableDataScript(string strName, string strVald, int iType, int iCntr, string strMsg)
+        {
+            return DoGetInsertPBCatVldTableDataScript(strName, strVald, iType, iCntr, strMsg);
+        }
+
+        public ISQLResult InsertPBCatTblTableData(string strTname, string strOwnr, int iDFhgt, int iDFwgy, string strDFitl, string strDFunl, int iDFchr, int iDFptc, string strDFfce, int iHFhgt, int iHFwgt, string strHFitl, string strHFunl, int iHFchr, int iHFptc, string strHFfce, int iLfhgt, int iLFwgt, string strLFitl, string strLFunl, int iLFchr, int iLFptc, string strLFfce, string strTCmnt)
+        {
+            return DoInsertPBCatTblTableData(strTname, strOwnr, $"object_id('{EscapeLiteral(strOwnr)}.{EscapeLiteral(strTname)}')", iDFhgt, iDFwgy, strDFitl, strDFunl, iDFchr, iDFptc, strDFfce, iHFhgt, iHFwgt, strHFitl, strHFunl, iHFchr, iHFptc, strHFfce, iLfhgt, iLFwgt, strLFitl, strLFunl, iLFchr, iLFptc, strLFfce, strTCmnt);
+        }
+
+        public string GetInsertPBCatTblTableDataScript(string strTname, string strOwnr, int iDFhgt, int iDFwgy, string strDFitl, string strDFunl, int iDFchr, int iDFptc, string strDFfce, int iHFhgt, int iHFwgt, string strHFitl, string strHFunl, int iHFchr, int iHFptc, string strHFfce, int iLfhgt, int iLFwgt, string strLFitl, string strLFunl, int iLFchr, int iLFptc, string strLFfce, string strTCmnt)
+        {
+            return DoGetInsertPBCatTblTableDataScript(strTname, strOwnr, $"object_id('{EscapeLiteral(strOwnr)}.{EscapeLiteral(strTname)}')", iDFhgt, iDFwgy, strDFitl, strDFunl, iDFchr, iDFptc, strDFfce, iHFhgt, iHFwgt, strHFitl, strHFunl, iHFchr, iHFptc, strHFfce, iLfhgt, iLFwgt, strLFitl, strLFunl, iLFchr, iLFptc, strLFfce, strTCmnt);
+        }
+
+        public ISQLResult InsertPBCatColTableData(string strTname, string strOwnr, string strCnam, int iCid, string strLabl, int iLpos, string strHdr, int iHpos, int iJtfy, string strMask, int iCase, int iHght, int iWdth, string strPtm, string strBmap, string strInit, string strCmnt, string strEdit, string strTag)
+        {
+            // Unlike the update path, the object_id expression comes before the owner here. The
+            // base insert method expects that argument order, so it must not be aligned with the
+            // update call.
+            return DoInsertPBCatColTableData(strTname, $"object_id('{EscapeLiteral(strOwnr)}.{EscapeLiteral(strTname)}')", strOwnr, strCnam, iCid, strLabl, iLpos, strHdr, iHpos, iJtfy, strMask, iCase, iHght, iWdth, strPtm, strBmap, strInit, strCmnt, strEdit, strTag);
+        }
+
+        public string GetInsertPBCatColTableDataScript(string strTname, string strOwnr, string strCnam, int iCid, string strLabl, int iLpos, string strHdr, int iHpos, int iJtfy, string strMask, int iCase, int iHght, int iWdth, string strPtm, string strBmap, string strInit, string strCmnt, string strEdit, string strTag)
+        {
+            // Same argument order as InsertPBCatColTableData. The object_id expression comes
+            // second and the owner third.
+            return DoGetInsertPBCatColTableDataScript(strTname, $"object_id('{EscapeLiteral(strOwnr)}.{EscapeLiteral(strTname)}')", strOwnr, strCnam, iCid, strLabl, iLpos, strHdr, iHpos, iJtfy, strMask, iCase, iHght, iWdth, strPtm, strBmap, strInit, strCmnt, strEdit, strTag);
+        }
+
+        public ISQLResult ExistPBCatTblTableData(string strOwnr, string strTnam, out bool exist)
+        {
+            return DoExistPBCatTblTableData(strOwnr, strTnam, out exist);
+        }
+
+        public ISQLResult ExistPBCatColTableData(string strOwnr, string strTnam, string strCnam, out bool exist)
+        {
+            return DoExistPBCatColTableData(strOwnr, strTnam, strCnam, out exist);
+        }
+
+        public string GetPBCatTblInsertScript(string strOwner, string strTable)
+        {
+            // The owner and table are escaped for the object_id literal only. They are passed on
+            // raw, and the base decides how to use them.
+            return DoGetPBCatTblInsertScript(strOwner, strTable, $"object_id('{EscapeLiteral(strOwner)}.{EscapeLiteral(strTable)}')");
+        }
+
+        public string GetPBCatColInsertScript(string strOwner, string strTable)
+        {
+            return DoGetPBCatColInsertScript(strOwner, strTable, $"object_id('{EscapeLiteral(strOwner)}.{EscapeLiteral(strTable)}')");
+        }
+
+        protected override string GetSmallIntTypeName()
+        {
+            return "smallint";
+        }
+
+        /// <summary>
+        /// The table name is qualified through the base before formatting. Column names are joined
+        /// with a comma only and are not quoted. A unique nonclustered index means duplicate key
+        /// rows make creation fail.
+        /// </summary>
+        protected override string GetCreateIndexSql(string strTable, string indexName, IList<string> columns)
+        {
+            string tableName = GetTableFullName(strTable);
+            return string.Format(_createIndexFmt, indexName, tableName, string.Join(',', columns));
+        }
+
+        protected override string FormatInsertScript(IList<string> inserts)
+        {
+            // Statements are joined with ";" and nothing follows the last one. Two inserts give
+            // "a;b" and an empty list gives "".
+            return string.Join(';', inserts);
+        }
+
+        /// <summary>
+        /// Doubles single quotes so the value can sit inside a '...' literal, for example "o'x"
+        /// becomes "o''x". A null stays null, and interpolating it gives an empty name inside
+        /// object_id(''). Only quotes are handled, so the value must not be placed outside quotes.
+        /// </summary>
+        static string EscapeLiteral(string value)
+        {
+            return value?.Replace("'", "''");
+        }
+    }
+}

@@ -1,0 +1,21 @@
+namespace Sybase.PowerBuilder
+{
+    /// <summary>
+    /// Build constants. The public key token appears twice and both copies hold the same value.
+    /// </summary>
+    class PBBuildDef
+    {
+        public static readonly string BuildInternalID = "6464";
+        public static readonly int MajorVersion = 25;
+        public static readonly int MinorRevision = 1;
+        public static readonly int FixesRevision = 0;
+        public static readonly string VersionName = "25.0.0";
+        public static readonly string AssemblyVersionString = "25.0.0.0";
+        public static readonly string PBPublicKeyToken = "ccdff9a8b4cf8bb6";
+        public static readonly string PublicKeyToken = "ccdff9a8b4cf8bb6";
+
+        public static readonly int LauncherMajorVersionID = 30;
+
+        public const string PBDllSuffix = "";
+    }
+}
