@@ -9,6 +9,7 @@ namespace Pribemex.DB.Base {
 		Procedure = 2,
 		Function = 3,
 		Synonyms = 4,
-		Macro = 5
+		Macro = 5,
+		ProcedureParameters = Procedure
 	}
 }

@@ -10,11 +10,11 @@ namespace Pribemex.DB.Base {
     /// </summary>
     public abstract class DataReaderBase : IDisposable {
         private bool _disposed = false;
-        protected readonly IDataReader _reader;
+        protected readonly System.Data.IDataReader _reader;
         private readonly IDbCommand _command;
         protected readonly ISQLHelper _sqlHelper;
         private readonly List<IColumnSchema> _columns;
-        protected abstract IList<IColumnSchema> GetColumnSchema(IDataReader reader);
+        protected abstract IList<IColumnSchema> GetColumnSchema(System.Data.IDataReader reader);
         private string _errMessage = string.Empty;
         /// <summary>
         /// Code returned by DoGetFieldType for byte[] columns. Type.GetTypeCode gives Object for
@@ -22,7 +22,7 @@ namespace Pribemex.DB.Base {
         /// columns.
         /// </summary>
         protected readonly int  _bytesType = 99;
-        public DataReaderBase(IDbCommand command, IDataReader reader, ISQLHelper sqlHelper) { 
+        public DataReaderBase(IDbCommand command, System.Data.IDataReader reader, ISQLHelper sqlHelper) { 
             _reader = reader;
             _command = command;
             _sqlHelper = sqlHelper;

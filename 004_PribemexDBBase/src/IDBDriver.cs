@@ -14,6 +14,7 @@ namespace Pribemex.DB.Base {
 		int DisConnect();
 		ISQLResult ExecuteCommand(string strSql, int commandBehavior, out IDBArgumentList dbOutArgumentList, out IDBValue objReturn, out IDataReader dataReader);
 		ISQLResult ExecuteNonQuery(string strSql, IDBArgumentList dbInArgumentList);
+		ISQLResult ExecuteNonQuery(string strSql) => ExecuteNonQuery(strSql, null);
 		/// <summary>
 		/// ViewSchemaBase passes null for the argument list. It reads dataReader only when
 		/// GetDBCode equals DBDriverConstants.SUCCESS, and closes it afterwards.

@@ -305,8 +305,8 @@ namespace Pribemex.DB.Base
                     IList<IParameterSchema> parameters = GetProcedureParameters(strOwner, strName);
                     // The return value is split out by direction: for a function with a return
                     // value and two inputs, Parameters has 2 entries and ReturnValue is set.
-                    List<IParameterSchema> parameterArray = parameters.Where(m => m.GetDirection() != (int)ParameterDirection.ReturnPs).ToList();
-                    IParameterSchema returnValue = parameters.FirstOrDefault(m => m.GetDirection() == (int)ParameterDirection.ReturnPs);
+                    List<IParameterSchema> parameterArray = parameters.Where(m => m.GetDirection() != (int)System.Data.ParameterDirection.ReturnValue).ToList();
+                    IParameterSchema returnValue = parameters.FirstOrDefault(m => m.GetDirection() == (int)System.Data.ParameterDirection.ReturnValue);
 
                     _parameterInfo = new ParameterInfo(returnValue, parameterArray);
                 }

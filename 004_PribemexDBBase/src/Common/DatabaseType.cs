@@ -17,6 +17,12 @@ namespace Pribemex.DB.Base.Common
 		Informix = 7,
 		Access = 8,
 		PostgreSql= 9,
-		Unknow = 10
+		Unknow = 10,
+		Standard = 11,
+		SQLServer = SqlServer,
+		ORA = Oracle,
+		SQLAnywhere = SqlAnywhere,
+		ODB2 = DB2,
+		OdbcAse = Ase
 	}
 }

@@ -1,0 +1,5 @@
+namespace Pribemex.DB.Tests;
+
+public class BaseRulesTests
+{
+}
