@@ -235,6 +235,16 @@ namespace Pribemex.DB.Proxy
             return string.Format(CDBDriverProvider.ASSEMBLYNAME_FORMAT, assemblyName);
         }
 
+        private static Assembly LoadDriverAssembly(string driverName)
+        {
+            string path = Path.Combine(CDBDriverProvider._workDir, CDBDriverProvider.GetAssemblyName(driverName));
+            if (File.Exists(path))
+            {
+                return Assembly.LoadFrom(path);
+            }
+            return null;
+        }
+
         private static DriverInfo GetPostgreSqlDriverInfo()
         {
             string driverName = CDBDriverProvider.POSTGRESQL_DRIVERNAME;
