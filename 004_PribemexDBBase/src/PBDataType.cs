@@ -60,6 +60,8 @@ namespace Pribemex.DB.Base
         , UNICHAR = 42 //unichar(n)
         , UNIVARCHAR = 43 //univarchar(n)
         , BOOL = 44
+        // Oracle driver (009) names for existing members.
+        , STRING = VCHAR, DOUBLE = FLOAT, REAL = FLOAT4, BOOLEAN = BOOL
         ,ARRAY = 999
     }
 }

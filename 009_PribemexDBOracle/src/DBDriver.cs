@@ -2,7 +2,7 @@ namespace Pribemex.DB.Oracle
 {
     using Pribemex.DB.Base;
     using Pribemex.DB.Base.Common;
-    using Oracle.ManagedDataAccess.Client;
+    using global::Oracle.ManagedDataAccess.Client;
     using System;
     using System.Collections.Generic;
     using System.Data;
@@ -13,6 +13,8 @@ namespace Pribemex.DB.Oracle
     using System.Security;
     using System.Text.RegularExpressions;
     using IDataReader = Pribemex.DB.Base.IDataReader;
+    using DBConfig = Pribemex.DB.Odbc.Oracle.DBConfig;
+    using DataReader = Pribemex.DB.Odbc.Standard.DataReader;
 
     /// <summary>
     /// Oracle driver implementation providing database connectivity and operations.
@@ -819,7 +821,7 @@ namespace Pribemex.DB.Oracle
             // InputOutput and Input parameters must already appear in the static segment.
             foreach (var parm in parameters)
             {
-                if (parm.GetDirection() == ParameterDirection.Output)
+                if (parm.GetDirection() == (int)ParameterDirection.Output)
                 {
                     // The name match ignores case, so a caller's "P_OUT" suppresses the schema's
                     // "p_out" and no duplicate binding is added.

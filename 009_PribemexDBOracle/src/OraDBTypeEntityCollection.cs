@@ -1,5 +1,4 @@
 using Pribemex.DB.Base;
-using Pribemex.DB.Base.Annotatioins;
 using Oracle.ManagedDataAccess.Client;
 using System.Diagnostics.CodeAnalysis;
 

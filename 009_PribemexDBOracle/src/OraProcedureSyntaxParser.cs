@@ -1,6 +1,5 @@
 using Pribemex.DB.Base;
 using System.Diagnostics.CodeAnalysis;
-using Pribemex.DB.Base.Annotatioins;
 
 namespace Pribemex.DB.Oracle;
 

@@ -231,7 +231,7 @@ SELECT OBJECT_ID,
             }
             return new List<ProcedureInfo>()
             {
-                new ProcedureInfo(strName, DBObjectType.PROCEDURE, new List<IParameterSchema>(paramaters))
+                new ProcedureInfo(strName, DBObjectType.Procedure, new List<IParameterSchema>(paramaters))
             };
         }
 

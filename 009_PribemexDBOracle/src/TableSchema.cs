@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using ColumnSchema = Pribemex.DB.Odbc.Standard.ColumnSchema;
 
 namespace Pribemex.DB.Oracle
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Pribemex.DB.Base;
+using ColumnSchema = Pribemex.DB.Odbc.Standard.ColumnSchema;
 
 namespace Pribemex.DB.Oracle;
 
