@@ -55,13 +55,13 @@ namespace Pribemex.DB.Base
         , DBTIMESTAMP = 36
         , INTERVAL_DS = 37
         , INTERVAL_YM = 38
+        // Oracle driver (009) names for existing members.
+        , STRING = VCHAR, DOUBLE = FLOAT, REAL = FLOAT4, BOOLEAN = BOOL
         , CLOB = 40
         , NCLOB = 41
         , UNICHAR = 42 //unichar(n)
         , UNIVARCHAR = 43 //univarchar(n)
         , BOOL = 44
-        // Oracle driver (009) names for existing members.
-        , STRING = VCHAR, DOUBLE = FLOAT, REAL = FLOAT4, BOOLEAN = BOOL
         ,ARRAY = 999
     }
 }
