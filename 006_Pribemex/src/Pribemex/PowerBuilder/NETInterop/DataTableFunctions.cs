@@ -370,7 +370,7 @@ namespace Pribemex.PowerBuilder.NETInterop
 
         //Performs the actual set on the data row with the supplied value.  
         //Returns true if the set succeeds or false otherwise.
-        private bool SetDataTableValue(DataRow row, int columnNumber, 
+        internal bool SetDataTableValue(DataRow row, int columnNumber, 
                                        Object givenValue, Object originalValue, 
                                        bool compareOriginalValue)
         {
@@ -861,7 +861,7 @@ namespace Pribemex.PowerBuilder.NETInterop
         }
 
         //Insert the DataRow in the given DataWindow row, and values in it.
-        protected void AddDWRow(DataRow given_Row, bool resetStatus)
+        protected internal void AddDWRow(DataRow given_Row, bool resetStatus)
         {
             //Add a new row to the DataWindow.
             int dwRow = this.SF.InsertRow(this.m_pDW, 0, (short)DataBuffer.Primary);
