@@ -61,7 +61,7 @@ namespace Pribemex.PowerBuilder.NETInterop
             object theValue = m_TableHandler.GetItemValue(m_pDW, row, column, DataBuffer.Primary, false);
             oDataRow.BeginEdit();
             if (!m_TableHandler.SetDataTableValue(oDataRow, column - 1, theValue, null, false))
-                throw new NotSupportedException("Column " + column + " of the DataTable cannot take a value from the DataWindow.");
+                throw new NotSupportedException("Column " + column + " of the DataTable cannot take a value from the grid.");
         }
     }
 }
