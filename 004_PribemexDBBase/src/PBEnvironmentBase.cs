@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using Pribemex.DB.Base.Common;
 
 namespace Pribemex.DB.Base
 {
@@ -119,175 +120,113 @@ namespace Pribemex.DB.Base
         /// The table qualified by the default owner, or the bare name when there is no owner.
         /// </summary>
         protected string GetTableFullName(string table)
-        {
-            return string.IsNullOrEmpty(_defaultOwner) ? table : $"{_defaultOwner}.{table}";
-        }
+            => string.IsNullOrEmpty(_defaultOwner) ? table : $"{_defaultOwner}.{table}";
 
         #endregion
 
         #region Init
 
         protected ISQLResult DoInitPBCatColTable()
-        {
-            return InitTable(_colTable);
-        }
+            => InitTable(_colTable);
 
         protected ISQLResult DoInitPBCatEdtTable()
-        {
-            return InitTable(_edtTable);
-        }
+            => InitTable(_edtTable);
 
         protected ISQLResult DoInitPBCatFmtTable()
-        {
-            return InitTable(_fmtTable);
-        }
+            => InitTable(_fmtTable);
 
         protected ISQLResult DoInitPBCatTblTable()
-        {
-            return InitTable(_tblTable);
-        }
+            => InitTable(_tblTable);
 
         protected ISQLResult DoInitPBCatVldTable()
-        {
-            return InitTable(_vldTable);
-        }
+            => InitTable(_vldTable);
 
         #endregion
 
         #region Get data
 
         protected ISQLResult DoGetPBCatColData(out IDataReader dataReader)
-        {
-            return Select(_colTable, null, null, out dataReader);
-        }
+            => Select(_colTable, null, null, out dataReader);
 
         protected ISQLResult DoGetPBCatColData(string strTnam, string strOwnr, out IDataReader dataReader)
-        {
-            return Select(_colTable, new[] { "pbc_tnam", "pbc_ownr" }, new object[] { strTnam, strOwnr }, out dataReader);
-        }
+            => Select(_colTable, new[] { "pbc_tnam", "pbc_ownr" }, new object[] { strTnam, strOwnr }, out dataReader);
 
         protected ISQLResult DoGetPBCatEdtData(out IDataReader dataReader)
-        {
-            return Select(_edtTable, null, null, out dataReader);
-        }
+            => Select(_edtTable, null, null, out dataReader);
 
         protected ISQLResult DoGetPBCatFmtData(out IDataReader dataReader)
-        {
-            return Select(_fmtTable, null, null, out dataReader);
-        }
+            => Select(_fmtTable, null, null, out dataReader);
 
         protected ISQLResult DoGetPBCatTblData(out IDataReader dataReader)
-        {
-            return Select(_tblTable, null, null, out dataReader);
-        }
+            => Select(_tblTable, null, null, out dataReader);
 
         protected ISQLResult DoGetPBCatTblData(string strTnam, string strOwnr, out IDataReader dataReader)
-        {
-            return Select(_tblTable, new[] { "pbt_tnam", "pbt_ownr" }, new object[] { strTnam, strOwnr }, out dataReader);
-        }
+            => Select(_tblTable, new[] { "pbt_tnam", "pbt_ownr" }, new object[] { strTnam, strOwnr }, out dataReader);
 
         protected ISQLResult DoGetPBCatVldData(out IDataReader dataReader)
-        {
-            return Select(_vldTable, null, null, out dataReader);
-        }
+            => Select(_vldTable, null, null, out dataReader);
 
         #endregion
 
         #region Delete
 
         protected ISQLResult DoDeletePBCatEdtTableDataByName(string strName)
-        {
-            return Execute(DeleteFormat(_edtTable, _edtTable.Keys), new object[] { strName });
-        }
+            => Execute(DeleteFormat(_edtTable, _edtTable.Keys), new object[] { strName });
 
         protected string DoGetDeletePBCatEdtTableDataByNameScript(string strName)
-        {
-            return BuildSql(DeleteFormat(_edtTable, _edtTable.Keys), new object[] { strName }, null);
-        }
+            => BuildSql(DeleteFormat(_edtTable, _edtTable.Keys), new object[] { strName }, null);
 
         protected ISQLResult DoDeletePBCatFmtTableDataByName(string strName)
-        {
-            return Execute(DeleteFormat(_fmtTable, _fmtTable.Keys), new object[] { strName });
-        }
+            => Execute(DeleteFormat(_fmtTable, _fmtTable.Keys), new object[] { strName });
 
         protected string DoGetDeletePBCatFmtTableDataByNameScript(string strName)
-        {
-            return BuildSql(DeleteFormat(_fmtTable, _fmtTable.Keys), new object[] { strName }, null);
-        }
+            => BuildSql(DeleteFormat(_fmtTable, _fmtTable.Keys), new object[] { strName }, null);
 
         protected ISQLResult DoDeletePBCatVldTableDataByName(string strName)
-        {
-            return Execute(DeleteFormat(_vldTable, _vldTable.Keys), new object[] { strName });
-        }
+            => Execute(DeleteFormat(_vldTable, _vldTable.Keys), new object[] { strName });
 
         protected string DoGetDeletePBCatVldTableDataByNameScript(string strName)
-        {
-            return BuildSql(DeleteFormat(_vldTable, _vldTable.Keys), new object[] { strName }, null);
-        }
+            => BuildSql(DeleteFormat(_vldTable, _vldTable.Keys), new object[] { strName }, null);
 
         protected ISQLResult DoDeletePBCatTblData(string strOwnr, string strTnam)
-        {
-            return Execute(DeleteFormat(_tblTable, _tblTable.Keys), new object[] { strTnam, strOwnr });
-        }
+            => Execute(DeleteFormat(_tblTable, _tblTable.Keys), new object[] { strTnam, strOwnr });
 
         protected string DoGetDeletePBCatTblDataScript(string strOwnr, string strTnam)
-        {
-            return BuildSql(DeleteFormat(_tblTable, _tblTable.Keys), new object[] { strTnam, strOwnr }, null);
-        }
+            => BuildSql(DeleteFormat(_tblTable, _tblTable.Keys), new object[] { strTnam, strOwnr }, null);
 
         protected ISQLResult DoDeletePBCatColData(string strOwnr, string strTnam)
-        {
-            return Execute(DeleteFormat(_colTable, new[] { "pbc_tnam", "pbc_ownr" }), new object[] { strTnam, strOwnr });
-        }
+            => Execute(DeleteFormat(_colTable, new[] { "pbc_tnam", "pbc_ownr" }), new object[] { strTnam, strOwnr });
 
         protected string DoGetDeletePBCatColDataScript(string strOwnr, string strTnam)
-        {
-            return BuildSql(DeleteFormat(_colTable, new[] { "pbc_tnam", "pbc_ownr" }), new object[] { strTnam, strOwnr }, null);
-        }
+            => BuildSql(DeleteFormat(_colTable, new[] { "pbc_tnam", "pbc_ownr" }), new object[] { strTnam, strOwnr }, null);
 
         protected ISQLResult DoDeletePBCatColData(string strOwnr, string strTnam, string strCnam)
-        {
-            return Execute(DeleteFormat(_colTable, _colTable.Keys), new object[] { strTnam, strOwnr, strCnam });
-        }
+            => Execute(DeleteFormat(_colTable, _colTable.Keys), new object[] { strTnam, strOwnr, strCnam });
 
         protected string DoGetDeletePBCatColDataScript(string strOwnr, string strTnam, string strCnam)
-        {
-            return BuildSql(DeleteFormat(_colTable, _colTable.Keys), new object[] { strTnam, strOwnr, strCnam }, null);
-        }
+            => BuildSql(DeleteFormat(_colTable, _colTable.Keys), new object[] { strTnam, strOwnr, strCnam }, null);
 
         #endregion
 
         #region Update
 
         protected ISQLResult DoUpdatePBCatEdtTableData(string strName, string strEdt, int iType, int iCntr, int iSeqn, int iFlag, string strWork)
-        {
-            return Update(_edtTable, new object[] { strName, strEdt, iType, iCntr, iSeqn, iFlag, strWork });
-        }
+            => Update(_edtTable, new object[] { strName, strEdt, iType, iCntr, iSeqn, iFlag, strWork });
 
         protected string DoGetUpdatePBCatEdtTableDataScript(string strName, string strEdt, int iType, int iCntr, int iSeqn, int iFlag, string strWork)
-        {
-            return UpdateScript(_edtTable, new object[] { strName, strEdt, iType, iCntr, iSeqn, iFlag, strWork });
-        }
+            => UpdateScript(_edtTable, new object[] { strName, strEdt, iType, iCntr, iSeqn, iFlag, strWork });
 
         protected ISQLResult DoUpdatePBCatFmtTableData(string strName, string strFrmt, int iType, int iCntr)
-        {
-            return Update(_fmtTable, new object[] { strName, strFrmt, iType, iCntr });
-        }
+            => Update(_fmtTable, new object[] { strName, strFrmt, iType, iCntr });
 
         protected string DoGetUpdatePBCatFmtTableDataScript(string strName, string strFrmt, int iType, int iCntr)
-        {
-            return UpdateScript(_fmtTable, new object[] { strName, strFrmt, iType, iCntr });
-        }
+            => UpdateScript(_fmtTable, new object[] { strName, strFrmt, iType, iCntr });
 
         protected ISQLResult DoUpdatePBCatVldTableData(string strName, string strVald, int iType, int iCntr, string strMsg)
-        {
-            return Update(_vldTable, new object[] { strName, strVald, iType, iCntr, strMsg });
-        }
+            => Update(_vldTable, new object[] { strName, strVald, iType, iCntr, strMsg });
 
         protected string DoGetUpdatePBCatVldTableDataScript(string strName, string strVald, int iType, int iCntr, string strMsg)
-        {
-            return UpdateScript(_vldTable, new object[] { strName, strVald, iType, iCntr, strMsg });
-        }
+            => UpdateScript(_vldTable, new object[] { strName, strVald, iType, iCntr, strMsg });
 
         /// <summary>
         /// Table name, owner, then the table id text: the order the subclasses pass for an update,
@@ -338,34 +277,22 @@ namespace Pribemex.DB.Base
         #region Insert
 
         protected ISQLResult DoInsertPBCatEdtTableData(string strName, string strEdt, int iType, int iCntr, int iSeqn, int iFlag, string strWork)
-        {
-            return Execute(InsertFormat(_edtTable), new object[] { strName, strEdt, iType, iCntr, iSeqn, iFlag, strWork });
-        }
+            => Execute(InsertFormat(_edtTable), new object[] { strName, strEdt, iType, iCntr, iSeqn, iFlag, strWork });
 
         protected string DoGetInsertPBCatEdtTableDataScript(string strName, string strEdt, int iType, int iCntr, int iSeqn, int iFlag, string strWork)
-        {
-            return BuildSql(InsertFormat(_edtTable), new object[] { strName, strEdt, iType, iCntr, iSeqn, iFlag, strWork }, null);
-        }
+            => BuildSql(InsertFormat(_edtTable), new object[] { strName, strEdt, iType, iCntr, iSeqn, iFlag, strWork }, null);
 
         protected ISQLResult DoInsertPBCatFmtTableData(string strName, string strFrmt, int iType, int iCntr)
-        {
-            return Execute(InsertFormat(_fmtTable), new object[] { strName, strFrmt, iType, iCntr });
-        }
+            => Execute(InsertFormat(_fmtTable), new object[] { strName, strFrmt, iType, iCntr });
 
         protected string DoGetInsertPBCatFmtTableDataScript(string strName, string strFrmt, int iType, int iCntr)
-        {
-            return BuildSql(InsertFormat(_fmtTable), new object[] { strName, strFrmt, iType, iCntr }, null);
-        }
+            => BuildSql(InsertFormat(_fmtTable), new object[] { strName, strFrmt, iType, iCntr }, null);
 
         protected ISQLResult DoInsertPBCatVldTableData(string strName, string strVald, int iType, int iCntr, string strMsg)
-        {
-            return Execute(InsertFormat(_vldTable), new object[] { strName, strVald, iType, iCntr, strMsg });
-        }
+            => Execute(InsertFormat(_vldTable), new object[] { strName, strVald, iType, iCntr, strMsg });
 
         protected string DoGetInsertPBCatVldTableDataScript(string strName, string strVald, int iType, int iCntr, string strMsg)
-        {
-            return BuildSql(InsertFormat(_vldTable), new object[] { strName, strVald, iType, iCntr, strMsg }, null);
-        }
+            => BuildSql(InsertFormat(_vldTable), new object[] { strName, strVald, iType, iCntr, strMsg }, null);
 
         protected ISQLResult DoInsertPBCatTblTableData(string strTname, string strOwnr, string strTid, int iDFhgt, int iDFwgy,
             string strDFitl, string strDFunl, int iDFchr, int iDFptc, string strDFfce, int iHFhgt,
@@ -415,32 +342,24 @@ namespace Pribemex.DB.Base
         /// with the table id replaced by strTid. Empty when the table has no row.
         /// </summary>
         protected string DoGetPBCatTblInsertScript(string strOwnr, string strTnam, string strTid)
-        {
-            return CopyScript(_tblTable, "pbt_tid", new[] { "pbt_tnam", "pbt_ownr" }, new object[] { strTnam, strOwnr }, strTid);
-        }
+            => CopyScript(_tblTable, "pbt_tid", new[] { "pbt_tnam", "pbt_ownr" }, new object[] { strTnam, strOwnr }, strTid);
 
         /// <summary>
         /// The inserts that rebuild the pb_cat_col rows of one table, one per column, joined by
         /// FormatInsertScript. Empty when the table has no rows.
         /// </summary>
         protected string DoGetPBCatColInsertScript(string strOwnr, string strTnam, string strTid)
-        {
-            return CopyScript(_colTable, "pbc_tid", new[] { "pbc_tnam", "pbc_ownr" }, new object[] { strTnam, strOwnr }, strTid);
-        }
+            => CopyScript(_colTable, "pbc_tid", new[] { "pbc_tnam", "pbc_ownr" }, new object[] { strTnam, strOwnr }, strTid);
 
         #endregion
 
         #region Exist
 
         protected ISQLResult DoExistPBCatTblTableData(string strOwnr, string strTnam, out bool exist)
-        {
-            return Exist(_tblTable, new object[] { strTnam, strOwnr }, out exist);
-        }
+            => Exist(_tblTable, new object[] { strTnam, strOwnr }, out exist);
 
         protected ISQLResult DoExistPBCatColTableData(string strOwnr, string strTnam, string strCnam, out bool exist)
-        {
-            return Exist(_colTable, new object[] { strTnam, strOwnr, strCnam }, out exist);
-        }
+            => Exist(_colTable, new object[] { strTnam, strOwnr, strCnam }, out exist);
 
         /// <summary>
         /// True for the five catalog table names, in any case, under the default owner (or any
@@ -644,13 +563,20 @@ namespace Pribemex.DB.Base
         /// <summary>
         /// Adds the value as the next argument and returns its marker: "?" where the driver's SQL
         /// helper asks for positional question marks, else its parameter identifier and a name.
-        /// A null is bound as DBNull typed as a string.
+        /// The Standard (any ADO.NET provider) driver also reports question marks, but its type
+        /// entries name every parameter "@name" and providers such as SQLite bind only by name,
+        /// so it gets named markers. A null is bound as DBNull typed as a string.
         /// </summary>
         private string AddArgument(DBArgumentList arguments, object value)
         {
             var name = $"p{arguments.GetCount()}";
             var identifier = _sqlHelper.GetParameterIdentifier();
             var placeHolderType = _sqlHelper.GetParameterPlaceHolderType();
+            _dbDriver.GetDatabaseType(out int databaseType);
+            if (databaseType == (int)DatabaseType.Standard)
+            {
+                placeHolderType = (int)ParameterPlaceHolderType.Named;
+            }
             var dbValue = new DBValue();
             dbValue.InitName(placeHolderType == (int)ParameterPlaceHolderType.Named ? $"{identifier}{name}" : name);
             dbValue.SetValue(value ?? DBNull.Value);
