@@ -185,5 +185,23 @@ namespace Pribemex.DB.Base
         , CHARVARYING = 233
         , BITVARYING = 234
         , ARRAY = 9999
+        // Names the PostgreSQL driver's type map uses: each stands for the member it names, and
+        // ADArray is a flag bit above every other value, OR'd with the element type.
+        , ADSmallint = SMALLINT, ADSmallintIdentity = SMALLINTIDENTITY, ADInt2 = INT2, ADInteger = INT1, ADInt = INT
+        , ADIntegerIdentity = INTIDENTITY, ADInt4 = INT, ADBigint = BIGINT, ADBigintIdentity = BIGINTIDENTITY, ADInt8 = INT8
+        , ADSingle = REAL, ADFloat4 = REAL, ADDouble = DOUBLE, ADFloat8 = DOUBLE, ADNumeric = NUMERIC, ADDecimal = DECIMAL
+        , ADCurrency = MONEY, ADLongVarChar = LONGVARCHAR, ADJSONB = JSONB, ADJson = JSON, ADXml = XML, ADCitext = CITEXT
+        , ADCharacter = CHAR1, ADChar = CHARVARYING, ADCharacterVaryingN = CHARVARYING, ADVarChar = VARCHAR, ADBpChar = CHAR2
+        , ADInternalChar = CHAR3, ADName = SYSNAME, ADTimestamp = TIMESTAMP, ADTimestampTZ = TIMESTAMPTZ, ADInterval = INTERVAL
+        , ADDate = DATE, ADTime = TIME, ADTimeTZ = TIMETZ, ADMacAddr = MACADDR, ADMacAddr8 = MACADDR8, ADInet = INET, ADCidr = CIDR
+        , ADPoint = POINT, ADBox = BOX, ADLine = LINE, ADLseg = LSEG, ADPath = PATH, ADPolygon = POLYGON, ADCircle = CIRCLE
+        , ADXid = XID, ADXid8 = XID8, ADOid = OID, ADCid = CID, ADRegType = REGTYPE, ADTid = TID, ADOidVector = OIDVECTOR
+        , ADInt4Range = INT4RANGE, ADInt4MultiRange = INT4MULTIRANGE, ADInt8Range = INT8RANGE, ADInt8MultiRange = INT8MULTIRANGE
+        , ADNumRange = NUMRANGE, ADNumMultiRange = NUMMULTIRANGE, ADTsRange = TSRANGE, ADTsMultiRange = TSMULTIRANGE
+        , ADTsTzRange = TSTZRANGE, ADTsTzMultiRange = TSTZMULTIRANGE, ADDateRange = DATERANGE, ADDateMultiRange = DATEMULTIRANGE
+        , ADInt2Vector = INT2VECTOR, ADTsQuery = TSQUERY, ADTsVector = TSVECTOR, ADRegConfig = RECONFIG, ADLTree = LTREE
+        , ADLQuery = LQUERY, ADLTxtQuery = LTXTQUERY, ADUUID = GUID, ADBoolean = BOOL, ADBool = BOOL, ADBinary = BINARY
+        , ADBit = BIT2, ADBitVarying = BITVARYING, ADBitVaryingN = BITVARYING, ADVarBit = VARBIT, ADHstore = HSTORE
+        , ADGtsVector = GTSVECTORY, ADRegDictionary = REGDICTIONARY, ADRefCursor = REFCURSOR, ADArray = 0x10000
 	}
 }

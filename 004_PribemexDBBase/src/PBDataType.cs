@@ -61,5 +61,9 @@ namespace Pribemex.DB.Base
         , UNIVARCHAR = 43 //univarchar(n)
         , BOOL = 44
         ,ARRAY = 999
+        // Names the PostgreSQL driver's type map uses; DArray is a flag bit OR'd with the element type.
+        , DSmallint = SINT, DInt = INT, DBigint = INT64, DLongLong = INT64, DReal = FLOAT4, DDouble = FLOAT, DDecimal = DECIMAL
+        , DDatetime = DATETIME, DString = VCHAR, DDate = DATE, DTime = TIME, DUInt = UINT, DULongLong = UINT64
+        , DTimestamp = TIMESTAMP, DBlob = BLOB, DBit = BIT, DArray = 0x10000
     }
 }

@@ -8,6 +8,7 @@ using System.Text;
 using Pribemex.DB.Base;
 using Pribemex.DB.Base.Common;
 using Npgsql;
+using IDataReader = Pribemex.DB.Base.IDataReader;
 
 namespace Pribemex.DB.PostgreSql
 {
@@ -73,7 +74,7 @@ namespace Pribemex.DB.PostgreSql
             dbOutArgumentList = null;
             try
             {
-                var syntaxInfo = new PGSqlProcedureSyntaxParser(_sqlHelper, GetDBTypeEntityCollection()).Parse(strSql);
+                var syntaxInfo = new PGSqlProcedureSyntaxParser(_sqlHelper, GetDBTypeEntityCollection()).Parse(strSql, null);
                 return ExecuteCommand(syntaxInfo, commandBehavior, out dbOutArgumentList, out objReturn, out dataReader);
             }
             catch (Exception ex)
@@ -113,7 +114,7 @@ namespace Pribemex.DB.PostgreSql
         {
             objReturn = null;
             dbOutArgumentList = null;
-            IDataReader dataReader = null;
+            System.Data.IDataReader dataReader = null;
             try
             {
                 var command = (IDbCommand)CreateCommand(strName, CommandType.StoredProcedure, dbInArgumentList);
@@ -324,7 +325,7 @@ namespace Pribemex.DB.PostgreSql
         #region Protect Section
 
 
-        protected override IDataReader CreateDataReader(IDbCommand command, IDataReader dataReader)
+        protected override IDataReader CreateDataReader(IDbCommand command, System.Data.IDataReader dataReader)
         {
             return new DataReader(command, dataReader, _sqlHelper);
         }
@@ -658,7 +659,7 @@ namespace Pribemex.DB.PostgreSql
             return (false, sqlText);
         }
 
-        private IDBValue CreateReturnValue(IDataReader reader, IDataParameterCollection parameters)
+        private IDBValue CreateReturnValue(System.Data.IDataReader reader, IDataParameterCollection parameters)
         {
             var returnValue = CreateReturnValue(parameters);
             if(returnValue == null && reader.FieldCount > 0 && reader.Read())

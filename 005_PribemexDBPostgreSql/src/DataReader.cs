@@ -9,7 +9,7 @@ namespace Pribemex.DB.PostgreSql
     /// rows and schemas are served from DataTables afterwards and the connection is free for other
     /// commands.
     /// </summary>
-    internal class DataReader : DataReaderBase, IDataReader
+    internal class DataReader : DataReaderBase, Pribemex.DB.Base.IDataReader
     {
         private readonly IEnumerator<DataTable> _tableEnumerator;
         private readonly IEnumerator<IList<IColumnSchema>> _columnSchemaEnumerator;

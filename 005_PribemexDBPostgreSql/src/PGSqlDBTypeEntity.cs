@@ -45,7 +45,7 @@ internal class PGSqlDBTypeEntity : DBTypeEntity
         {
             nativeParameter.Value = DBNull.Value;
         }
-        else if (dbValue != null && dbValue.GetPBType() == EnumPBValueType.DATE)
+        else if (dbValue != null && dbValue.GetPBType() == EnumPBValueType.eDATE_TYPE)
         {
             // A DATE value is bound as DbType.Date so it is not sent with a time part.
             nativeParameter.DbType = System.Data.DbType.Date;

@@ -218,7 +218,7 @@ internal class PGSqlDBTypeEntityCollection : DBTypeEntityCollection
     public override DBTypeEntity Find(IDBValue dbValue)
     {
         // DateType values map to the date column type here and never reach the base lookup.
-        if (dbValue.GetPBType() == EnumPBValueType.DateType)
+        if (dbValue.GetPBType() == EnumPBValueType.eDATE_TYPE)
             return _date; // 特殊处理 DateOnly 类型
         return base.Find(dbValue);
     }

@@ -342,7 +342,7 @@ SELECT rtn.specific_name as proc_name,
                 {
                     if (!procedureInfos.TryGetValue(procName, out KeyValuePair<DBObjectType, List<IParameterSchema>> procedureInfo))
                     {
-                        var objectType = "FUNCTION".Equals(routineType, StringComparison.OrdinalIgnoreCase) ? DBObjectType.FUNCTION : DBObjectType.PROCEDURE;
+                        var objectType = "FUNCTION".Equals(routineType, StringComparison.OrdinalIgnoreCase) ? DBObjectType.Function : DBObjectType.Procedure;
                         procedureInfo = new KeyValuePair<DBObjectType, List<IParameterSchema>>(objectType, new List<IParameterSchema>());
                         procedureInfos.Add(procName, procedureInfo);
                     }
@@ -353,7 +353,7 @@ SELECT rtn.specific_name as proc_name,
                         // Leaves out OUT columns of set-returning functions, such as RETURNS
                         // TABLE, because those describe result columns rather than arguments.
                         // Output parameters of other routines are kept.
-                        if (!(procedureInfo.Key == DBObjectType.FUNCTION && returnSet) || parameterDirection != ParameterDirection.Output)
+                        if (!(procedureInfo.Key == DBObjectType.Function && returnSet) || parameterDirection != ParameterDirection.Output)
                         {  // returns table 类型的function返回类型中存在 direction=out 的情况，此情况PB service格式与其他数据库格式不一致,故忽略 out类型参数的解析[PB无函数输出参数]
                             var isNotNull = !string.IsNullOrWhiteSpace(pname);
                             // Unnamed parameters get a name from their place in the list so far,
