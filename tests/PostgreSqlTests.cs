@@ -318,4 +318,66 @@ public class PostgreSqlTests
         Assert.Equal(FAIL, other.GetMappingTypeName("pg_no_such_type", out mapped));
         Assert.Equal("", mapped);
     }
+
+    [Fact]
+    public void CatalogTables_CreateInsertReadUpdateDeleteAndScripts()
+    {
+        var driver = WithTable();
+        Assert.Equal(OK, driver.GetPBEnvironment(out var env));
+        foreach (var init in new Func<ISQLResult>[] { env.InitPBCatTblTable, env.InitPBCatColTable, env.InitPBCatEdtTable, env.InitPBCatFmtTable, env.InitPBCatVldTable })
+        {
+            var result = init();
+            Assert.True(result.GetDBCode() == OK, result.GetErrorText());
+            Assert.Equal(OK, init().GetDBCode()); // a second call finds the table and leaves it
+        }
+        env.DeletePBCatTblTableData("public", "pg_t1");
+        env.DeletePBCatColTableData("public", "pg_t1");
+        foreach (var name in new[] { "pg_e1", "pg_e2" }) { env.DeletePBCatEdtTableDataByName(name); env.DeletePBCatFmtTableDataByName(name); env.DeletePBCatVldTableDataByName(name); }
+
+        Assert.Equal(OK, env.InsertPBCatEdtTableData("pg_e1", "Yes", 85, 1, 1, 0, null).GetDBCode());
+        Assert.Equal(OK, env.InsertPBCatEdtTableData("pg_e2", "No", 85, 1, 1, 0, "w").GetDBCode());
+        Assert.Equal(OK, env.UpdatePBCatEdtTableData("pg_e1", "Y", 86, 2, 1, 0, null).GetDBCode());
+        Assert.Equal(OK, env.InsertPBCatFmtTableData("pg_e1", "#,##0.00", 81, 0).GetDBCode());
+        Assert.Equal(OK, env.UpdatePBCatFmtTableData("pg_e1", "0.0", 81, 1).GetDBCode());
+        Assert.Equal(OK, env.InsertPBCatVldTableData("pg_e1", "gettext() <> ''", 80, 0, "it's empty").GetDBCode());
+        Assert.Equal(OK, env.UpdatePBCatVldTableData("pg_e1", "len(gettext()) > 1", 80, 1, "too short").GetDBCode());
+        Assert.NotEqual(OK, env.InsertPBCatFmtTableData("pg_e1", "dup", 81, 0).GetDBCode()); // the unique index holds
+
+        env.GetPBCatEdtTableData(out var reader);
+        Assert.Contains("pg_e1|Y|86|2|1|0|", Rows(reader));
+        env.GetPBCatFmtTableData(out reader);
+        Assert.Contains("pg_e1|0.0|81|1", Rows(reader));
+        env.GetPBCatVldTableData(out reader);
+        Assert.Contains("pg_e1|len(gettext()) > 1|80|1|too short", Rows(reader));
+        Assert.Equal(OK, env.DeletePBCatEdtTableDataByName("pg_e2").GetDBCode());
+        env.GetPBCatEdtTableData(out reader);
+        Assert.DoesNotContain(Rows(reader), row => row.StartsWith("pg_e2|"));
+        Assert.Equal("DELETE FROM public.pb_cat_fmt WHERE pbf_name = 'pg_e''1'", env.GetDeletePBCatFmtTableDataByNameScript("pg_e'1"));
+
+        var tblResult = env.InsertPBCatTblTableData("pg_t1", "public", -10, 400, "N", "N", 0, 34, "Arial", -10, 400, "N", "N", 0, 34, "Arial", -10, 400, "N", "N", 0, 34, "Arial", "two rows");
+        Assert.True(tblResult.GetDBCode() == OK, tblResult.GetErrorText());
+        Assert.Equal(OK, env.InsertPBCatColTableData("pg_t1", "public", "name", 2, "Name:", 23, "Name", 25, 0, null, 0, 0, 0, "N", null, null, "col", null, null).GetDBCode());
+        Assert.Equal(OK, env.UpdatePBCatColTableData("pg_t1", "public", "name", 2, "Label:", 23, "Name", 25, 0, null, 0, 0, 0, "N", null, null, "col", null, null).GetDBCode());
+        Assert.Equal(OK, env.ExistPBCatTblTableData("public", "pg_t1", out var exist).GetDBCode());
+        Assert.True(exist);
+        env.ExistPBCatColTableData("public", "pg_t1", "id", out exist);
+        Assert.False(exist);
+        env.GetPBCatTblTableData("pg_t1", "public", out reader);
+        var tblRow = Assert.Single(Rows(reader));
+        Assert.StartsWith($"pg_t1|{tables(driver).GetObjectId("public", "pg_t1")}|public|-10|400|N|N|", tblRow);
+        env.GetPBCatColTableData("pg_t1", "public", out reader);
+        Assert.Contains("|name|2|Label:|", Assert.Single(Rows(reader)));
+        var script = env.GetPBCatColInsertScript("public", "pg_t1");
+        Assert.Contains("'public.pg_t1'::regclass::oid::int", script);
+        Assert.Contains("'Label:'", script);
+        Assert.True(env.IsPbSystemTable("public", "pb_cat_col"));
+        Assert.False(env.IsPbSystemTable("public", "pg_t1"));
+
+        Assert.Equal(OK, env.DeletePBCatColTableData("public", "pg_t1", "name").GetDBCode());
+        Assert.Equal(OK, env.DeletePBCatTblTableData("public", "pg_t1").GetDBCode());
+        env.ExistPBCatTblTableData("public", "pg_t1", out exist);
+        Assert.False(exist);
+
+        static ITableSchema tables(IDBDriver d) { d.GetTableSchema(out var t); return t; }
+    }
 }
