@@ -188,6 +188,7 @@ public class PostgreSqlTests
         Assert.Equal(OK, driver.Rollback());
         Assert.Equal(OK, driver.BeginTransaction());
         Exec(driver, "insert into pg_t1(id, name) values (4, 'kept')");
+        Assert.Equal(FAIL, driver.BeginTransaction()); // no nested transaction; the open one goes on
 
         var second = CDBDriverProvider.CreateDriver(4);
         Assert.Equal(OK, driver.GetConnectionProxy(out var proxy));
