@@ -130,6 +130,12 @@ public class PostgreSqlTests
         var bad = driver.ExecuteQuery("select * from pg_nosuch", DBDriverCommandBehavior.DEFAULT, null, out _);
         Assert.NotEqual(OK, bad.GetDBCode());
         Assert.Contains("42P01", bad.GetErrorText());
+
+        // A host date value is bound as a date, a host datetime as a timestamp.
+        var day = Args(("day", null), ("moment", new DateTime(2024, 1, 2)));
+        day.GetArgument(0).InitWithDate(new DateTime(2024, 1, 2), false);
+        Assert.Equal(OK, driver.ExecuteQuery("select @day::text, @moment::text", 0, day, out reader).GetDBCode());
+        Assert.Equal(new[] { "2024-01-02|2024-01-02 00:00:00" }, Rows(reader));
     }
 
     [Fact]
