@@ -22,13 +22,16 @@ namespace Pribemex.DB.Base
         NVARCHAR = 4,
         BOOL = 5,//BOOLEAN
         LONGVARCHAR = 6,
+        AdLongVarChar = LONGVARCHAR,
         LONGNVARCHAR = 7,
+        AdLongVarWChar = LONGNVARCHAR,
         DECIMAL = 8,//NUMBER
         MONEY = 9,
         NUMERIC = 10,
         VARNUMERIC = 11,
         REAL = 12,
         DOUBLE = 13,//FLOAT
+        AdDouble = DOUBLE,
         INT = 14,//INTEGER
         UNSIGNEDINT = 15,
         SMALLINT = 16,
@@ -40,9 +43,12 @@ namespace Pribemex.DB.Base
         DATE = 22,
         TIME = 24,
         TIMESTAMP = 25,
+        AdDbTimeStamp = TIMESTAMP,
         BINARY = 26,
         VARBINARY = 27,
+        AdVarBinary = VARBINARY,
         LONGVARBINARY = 28,
+        AdLongVarBinary = LONGVARBINARY,
         GUID = 29,
         VARIANT = 30,
         XML = 31,
@@ -184,6 +190,7 @@ namespace Pribemex.DB.Base
         , CHAR3 = 232
         , CHARVARYING = 233
         , BITVARYING = 234
+        , AdUdt = 235// SQL Server user-defined CLR types (geometry, geography)
         , ARRAY = 9999
 	}
 }

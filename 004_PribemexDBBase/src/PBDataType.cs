@@ -17,6 +17,7 @@ namespace Pribemex.DB.Base
         , VCHAR = 2
         //2019-02-21 通用
         , FLOAT = 3
+        , DtDouble = FLOAT
         , DECIMAL = 4
         //2019-02-21 通用
         , INT = 5 //(4ByteS)(Long,ULong,Integer,INT64)INT，UINT，LONG，ULONG,INT64; SQLAnywhere INTEGER
@@ -24,14 +25,17 @@ namespace Pribemex.DB.Base
         , DATE = 7
         , TIME = 8
         , DATETIME = 9 //DateTime,SmallDateTime,TIMESTAMP,TIMESTAMP WITH LOCAL TIME ZONE
+        , DtDateTime = DATETIME
         //2019-02-21 通用
         , TINYINT = 11 //(SMALLINT,BIT,SBYTE) TINYINT; Byte? ; BIT?
         , STRINGLONG = 14
         , BLOB = 15
+        , DtBlob = BLOB
         , BIT = 16
         //2019-02-21 通用
         , MONEY = 17
         , TIMESTAMP = 18
+        , DtTimeStamp = TIMESTAMP
         //2019-02-21新增 Int(UInt32)
         , UINT = 19
         //2019-02-21新增 Bigint/Long(UInt64)

@@ -78,7 +78,7 @@ namespace Pribemex.DB.SQLServer
         /// Tries to run the text as a stored-procedure call; if parsing, procedure lookup or
         /// execution throws, the same text is run as a plain query instead.
         /// </summary>
-        public ISQLResult ExecuteCommand(string strSql, int commandBehavior, out IDBArgumentList dbOutArgumentList, out IDBValue objReturn, out IDataReader dataReader)
+        public ISQLResult ExecuteCommand(string strSql, int commandBehavior, out IDBArgumentList dbOutArgumentList, out IDBValue objReturn, out Pribemex.DB.Base.IDataReader dataReader)
         {
             dataReader = null;
             objReturn = null;
@@ -87,7 +87,7 @@ namespace Pribemex.DB.SQLServer
             {
                 // The parser uses the SQL helper and entity collection so parameter types are
                 // resolved against this driver's type map.
-                var syntaxInfo = new MSProcedureSyntaxParser(_sqlHelper, base.GetDBTypeEntityCollection()).Parse(strSql);
+                var syntaxInfo = new MSProcedureSyntaxParser(_sqlHelper, base.GetDBTypeEntityCollection()).Parse(strSql, null);
                 return ExecuteCommand(syntaxInfo, commandBehavior, out dbOutArgumentList, out objReturn, out dataReader);
             }
             catch
@@ -103,13 +103,13 @@ namespace Pribemex.DB.SQLServer
             return base.DoExecuteNonQuery(strSql, dbInArgumentList);
         }
 
-        public ISQLResult ExecuteQuery(string strSql, int commandBehavior, IDBArgumentList dbInArgumentList, out IDataReader dataReader)
+        public ISQLResult ExecuteQuery(string strSql, int commandBehavior, IDBArgumentList dbInArgumentList, out Pribemex.DB.Base.IDataReader dataReader)
         {
             // Only text that starts with "execute " (case-insensitive, after trimming) is
             // rewritten; "exec " and other statements pass through unchanged.
             if (IsExecuteCommand(strSql).Item1)
             {
-                var syntaxInfo = new MSProcedureSyntaxParser(_sqlHelper, base.GetDBTypeEntityCollection()).Parse(strSql);
+                var syntaxInfo = new MSProcedureSyntaxParser(_sqlHelper, base.GetDBTypeEntityCollection()).Parse(strSql, null);
                 // When a return-value target is present, the text is reduced to the procedure name
                 // and its static arguments, so the assignment part is not sent.
                 if (!string.IsNullOrWhiteSpace(syntaxInfo.ReturnValueSegment))
@@ -121,7 +121,7 @@ namespace Pribemex.DB.SQLServer
             return base.DoExecuteQuery(strSql, GetCommandBehavior(commandBehavior), dbInArgumentList, out dataReader);
         }
 
-        public ISQLResult ExecuteProcedure(string strProName, int commandBehavior, IDBArgumentList dbInArgumentList, out IDBArgumentList dbOutArgumentList, out IDBValue objReturn, out IDataReader dataReader)
+        public ISQLResult ExecuteProcedure(string strProName, int commandBehavior, IDBArgumentList dbInArgumentList, out IDBArgumentList dbOutArgumentList, out IDBValue objReturn, out Pribemex.DB.Base.IDataReader dataReader)
         {
             return base.DoExecuteProcedure(strProName, GetCommandBehavior(commandBehavior), dbInArgumentList, out dbOutArgumentList, out objReturn, out dataReader);
         }
@@ -361,7 +361,7 @@ namespace Pribemex.DB.SQLServer
             return base.DoPrepareCommand(strCommand);
         }
 
-        protected override IDataReader CreateDataReader(IDbCommand command, System.Data.IDataReader dataReader)
+        protected override Pribemex.DB.Base.IDataReader CreateDataReader(IDbCommand command, System.Data.IDataReader dataReader)
         {
             return new DataReader(command, dataReader, _sqlHelper);
         }
@@ -459,7 +459,7 @@ namespace Pribemex.DB.SQLServer
         protected override string GetVersion()
         {
             string version = string.Empty;
-            if (base.DoExecuteQuery(_versionSql, CommandBehavior.Default, null, out IDataReader dataReader).GetDBCode() == DBDriverConstants.SUCCESS)
+            if (base.DoExecuteQuery(_versionSql, CommandBehavior.Default, null, out Pribemex.DB.Base.IDataReader dataReader).GetDBCode() == DBDriverConstants.SUCCESS)
             {
                 try
                 {
@@ -483,7 +483,7 @@ namespace Pribemex.DB.SQLServer
         {
             string currentUser = string.Empty;
 
-            if (base.DoExecuteQuery(_currentUserSql, CommandBehavior.Default, null, out IDataReader dataReader).GetDBCode() == DBDriverConstants.SUCCESS)
+            if (base.DoExecuteQuery(_currentUserSql, CommandBehavior.Default, null, out Pribemex.DB.Base.IDataReader dataReader).GetDBCode() == DBDriverConstants.SUCCESS)
             {
                 try
                 {
@@ -525,10 +525,10 @@ namespace Pribemex.DB.SQLServer
         /// Finds the procedure overload that matches the parsed arguments and merges the caller's
         /// values into its full parameter list before execution.
         /// </summary>
-        private ISQLResult ExecuteCommand(ProcedureSyntaxInfo syntaxInfo, int commandBehavior, out IDBArgumentList dbOutArgumentList, out IDBValue objReturn, out IDataReader dataReader)
+        private ISQLResult ExecuteCommand(ProcedureSyntaxInfo syntaxInfo, int commandBehavior, out IDBArgumentList dbOutArgumentList, out IDBValue objReturn, out Pribemex.DB.Base.IDataReader dataReader)
         {
             var procedures = base.GetProcedureInfo(syntaxInfo.SqlText, syntaxInfo.NameSegment);
-            var procedure = base.GetMatchProcedureWithArgument(procedures);
+            var procedure = base.GetMatchProcedureWithArgument(procedures, syntaxInfo.DBArgumentList);
             var inArugumentParameters = base.RebuildExecuteCommandParameter(syntaxInfo.Parameters, procedure.Parameters);
             var command = CreateExecuteCommand(syntaxInfo.NameSegment, inArugumentParameters);
             var reader = command.ExecuteReader(GetCommandBehavior(commandBehavior));
@@ -538,7 +538,7 @@ namespace Pribemex.DB.SQLServer
             objReturn = base.CreateReturnValue(command.Parameters);
             dbOutArgumentList = base.CreateOutputParameter(command.Parameters);
             // Rows affected is always reported as 0 because the reader has not been consumed yet.
-            return base.Succeed(iRowsNum: 0, strSqlText: command.CommandText);
+            return base.Succeed(iEffectedCount: 0, sqlText: command.CommandText);
         }
 
         private IDbCommand CreateExecuteCommand(string strSqlText, IReadOnlyList<IParameterSchema> parameters)

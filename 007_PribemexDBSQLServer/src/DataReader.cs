@@ -368,11 +368,7 @@ namespace Pribemex.DB.SQLServer
         // <remarks>NOT THREAD SAFE</summary>
         public int GetGuid(int iIndex, out Guid guidValue)
         {
-            // The base call takes the value by ref, so the out parameter has to be assigned before
-            // it can be passed; Guid.Empty is what the caller sees if the base leaves it
-            // unchanged.
-            guidValue = Guid.Empty;
-            return base.DoGetGuid(iIndex, ref guidValue);
+            return base.DoGetGuid(iIndex, out guidValue);
         }
 
         // <summary>
