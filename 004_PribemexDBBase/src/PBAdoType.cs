@@ -12,6 +12,29 @@ namespace Pribemex.DB.Base
         /// aliases.
         /// </summary>
         UNSUPPORTED = 0,
+        // Aliases under the names the provider-neutral driver (008) uses; PBADO_UNKNOWN is 0.
+        PBADO_UNKNOWN = UNSUPPORTED,
+        PBADO_COLTYPE_CHAR = CHAR,
+        PBADO_COLTYPE_VARCHAR = VARCHAR,
+        PBADO_COLTYPE_LONGVARCHAR = LONGVARCHAR,
+        PBADO_COLTYPE_LONGNVARCHAR = LONGNVARCHAR,
+        PBADO_COLTYPE_DBDATE = DATE,
+        PBADO_COLTYPE_TIME = TIME,
+        PBADO_COLTYPE_DATETIME = DATETIME,
+        PBADO_COLTYPE_BIT = BIT,
+        PBADO_COLTYPE_TINYINT = TINYINT,
+        PBADO_COLTYPE_UNSIGNEDTINYINT = UNSIGNEDTINYINT,
+        PBADO_COLTYPE_SMALLINT = SMALLINT,
+        PBADO_COLTYPE_UNSIGNEDSMALLINT = UNSIGNEDSMALLINT,
+        PBADO_COLTYPE_INTEGER = INT,
+        PBADO_COLTYPE_UNSIGNEDINTEGER = UNSIGNEDINT,
+        PBADO_COLTYPE_BIGINT = BIGINT,
+        PBADO_COLTYPE_UNSIGNEDBIGINT = UNSIGNEDBIGINT,
+        PBADO_COLTYPE_REAL = REAL,
+        PBADO_COLTYPE_DOUBLE = DOUBLE,
+        PBADO_COLTYPE_DECIMAL = DECIMAL,
+        PBADO_COLTYPE_GUID = GUID,
+        PBADO_COLTYPE_BINARY = BINARY,
         /// <summary>
         /// Several names come in numbered variants; each keeps its own value, so mapping code must
         /// list every variant it handles.

@@ -12,6 +12,23 @@ namespace Pribemex.DB.Base
         /// new member must take a free number, and code must not assume the values run in sequence.
         /// </summary>
         UNSUPPORTED = 0
+        // Aliases under the names the provider-neutral driver (008) uses.
+        , PBTYPE_UNKNOWN_TYPE = UNSUPPORTED
+        , PBTYPE_CHAR_TYPE = CHAR
+        , PBTYPE_VARCHAR_TYPE = VCHAR
+        , PBTYPE_BOOL_TYPE = BOOL
+        , PBTYPE_INT_TYPE = INT
+        , PBTYPE_UINT_TYPE = UINT
+        , PBTYPE_LONG_TYPE = LONG
+        , PBTYPE_ULONG_TYPE = ULONG
+        , PBTYPE_LONGLONG_TYPE = INT64
+        , PBTYPE_REAL_TYPE = FLOAT4
+        , PBTYPE_DOUBLE_TYPE = FLOAT
+        , PBTYPE_DECIMAL_TYPE = DECIMAL
+        , PBTYPE_DATE_TYPE = DATE
+        , PBTYPE_TIME_TYPE = TIME
+        , PBTYPE_DATETIME_TYPE = DATETIME
+        , PBTYPE_BLOB_TYPE = BLOB
         //2019-02-21 通用
         , CHAR = 1
         , VCHAR = 2

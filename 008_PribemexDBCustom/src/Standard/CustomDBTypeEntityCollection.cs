@@ -161,7 +161,7 @@ internal class CustomDBTypeEntityCollection : DBTypeEntityCollection
                 }
 
                 typeEntites.Add(new CustomDBTypeEntity(dataType.Key,
-                    dataType.Value, precision, scale, 0));
+                    dataType.Value, precision, scale, 0, 0, null));
             }
         }        
     }

@@ -5,6 +5,7 @@ using Pribemex.DB.Base.Common;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
+using IDataReader = Pribemex.DB.Base.IDataReader;
 // ReSharper disable ConvertIfStatementToReturnStatement
 
 namespace Pribemex.DB.Custom.Standard
@@ -315,7 +316,7 @@ namespace Pribemex.DB.Custom.Standard
             return DoPrepareCommand(strCommand);
         }
 
-        protected override IDataReader CreateDataReader(IDbCommand command, IDataReader dataReader)
+        protected override IDataReader CreateDataReader(IDbCommand command, System.Data.IDataReader dataReader)
         {
             return new DataReader(command, dataReader, _sqlHelper);
         }
