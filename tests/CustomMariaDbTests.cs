@@ -100,4 +100,7 @@ public class CustomMariaDbTests : IDisposable
         Assert.Equal(DBDriverConstants.SUCCESS, _driver.GetSQLHelper(out var helper));
         Assert.Equal((int)ParameterPlaceHolderType.QuestionMark, helper.GetParameterPlaceHolderType());
     }
+
+    [Fact]
+    public void Catalog_TablesRoundTripOnMariaDb() => CustomDrivers.CatalogRoundTrip(_driver, Env("MY_DATABASE", "pbtest"));
 }

@@ -34,6 +34,43 @@ internal static class CustomDrivers
         return list;
     }
 
+    /// <summary>The five catalog tables through GetPBEnvironment: create, insert, exist, update, read, scripts, delete.</summary>
+    public static void CatalogRoundTrip(IDBDriver driver, string owner)
+    {
+        foreach (var table in new[] { "pb_cat_col", "pb_cat_edt", "pb_cat_fmt", "pb_cat_tbl", "pb_cat_vld" })
+        {
+            driver.ExecuteNonQuery("drop table if exists " + table);
+        }
+        Assert.Equal(DBDriverConstants.SUCCESS, driver.GetPBEnvironment(out var env));
+        var inits = new Func<ISQLResult>[] { env.InitPBCatColTable, env.InitPBCatEdtTable, env.InitPBCatFmtTable, env.InitPBCatTblTable, env.InitPBCatVldTable };
+        foreach (var init in inits.Concat(inits))
+        {
+            var result = init();
+            Assert.True(result.GetDBCode() == DBDriverConstants.SUCCESS, result.GetErrorText());
+        }
+        Assert.Equal(1, env.InsertPBCatEdtTableData("cu_edt", "x", 85, 1, 1, 0, null).GetAffectedRow());
+        Assert.Equal(1, env.InsertPBCatFmtTableData("cu_fmt", "#,##0", 81, 0).GetAffectedRow());
+        Assert.Equal(1, env.InsertPBCatVldTableData("cu_vld", "len(@col) > 0", 81, 0, "It's empty").GetAffectedRow());
+        Assert.Equal(1, env.InsertPBCatTblTableData("cu_t9", owner, -12, 400, "N", "N", 0, 34, "Arial", -10, 400, "N", "N", 0, 34, "Arial", -10, 400, "N", "N", 0, 34, "Arial", "table").GetAffectedRow());
+        Assert.Equal(1, env.InsertPBCatColTableData("cu_t9", owner, "id", 1, "Id:", 23, "Id", 25, 0, null, 0, 0, 0, null, "N", null, "the key", null, null).GetAffectedRow());
+        Assert.Equal(DBDriverConstants.SUCCESS, env.ExistPBCatTblTableData(owner, "cu_t9", out var exist).GetDBCode());
+        Assert.True(exist);
+        env.ExistPBCatColTableData(owner, "cu_t9", "other", out exist);
+        Assert.False(exist);
+        Assert.Equal(1, env.UpdatePBCatVldTableData("cu_vld", "len(@col) > 1", 81, 0, "Too short").GetAffectedRow());
+        env.GetPBCatVldTableData(out var reader);
+        Assert.Equal("Too short", ReadAll(reader).Single()[4]);
+        env.GetPBCatColTableData("cu_t9", owner, out reader);
+        Assert.Equal("the key", ReadAll(reader).Single()[17]);
+        Assert.Contains("'It''s empty'", env.GetInsertPBCatVldTableDataScript("cu_vld", "x", 81, 0, "It's empty"));
+        Assert.Contains("'cu_t9'", env.GetDeletePBCatTblTableDataScript(owner, "cu_t9"));
+        Assert.Equal(1, env.DeletePBCatColTableData(owner, "cu_t9").GetAffectedRow());
+        Assert.Equal(1, env.DeletePBCatTblTableData(owner, "cu_t9").GetAffectedRow());
+        Assert.Equal(1, env.DeletePBCatEdtTableDataByName("cu_edt").GetAffectedRow());
+        env.GetPBCatEdtTableData(out reader);
+        Assert.Empty(ReadAll(reader));
+    }
+
     public static List<object[]> ReadAll(IDataReader reader)
     {
         var rows = new List<object[]>();
@@ -183,4 +220,7 @@ public class CustomSqliteTests : IDisposable
         Assert.Equal(DBDriverConstants.SUCCESS, CDBDriverProvider.CreateDriver(DBDriverConstants.STANDARD_TYPE).GetDBParam(out var fresh));
         Assert.Equal(0, fresh.GetCount());
     }
+
+    [Fact]
+    public void Catalog_TablesRoundTripOnSqlite() => CustomDrivers.CatalogRoundTrip(_driver, "main");
 }

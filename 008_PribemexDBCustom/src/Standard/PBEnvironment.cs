@@ -842,6 +842,13 @@ namespace Pribemex.DB.Custom.Standard
                 // through to the failure result with an empty message.
                 if (_dbConnection.State == System.Data.ConnectionState.Open)
                 {
+                    // Microsoft.Data.Sqlite defines no Columns collection, so there the driver's
+                    // table schema reads the table's columns instead.
+                    if (DBDriverHelper.IsMsSqliteDriver(_dbConnection))
+                    {
+                        tableExist = _tableSchema.GetColumnCount(null, strTableName) > 0;
+                        return new SQLResultBase(DBDriverConstants.SUCCESS, 0, string.Empty, string.Empty);
+                    }
                     // Restrictions for the Columns schema collection follow the provider's order.
                     // Here the table name is in the third slot, and a null slot places no
                     // restriction on that position.
