@@ -1,4 +1,5 @@
 using Pribemex.DB.Base;
+using Pribemex.DB.Proxy;
 
 namespace Pribemex.DB.Tests;
 
@@ -30,6 +31,16 @@ public class CustomMariaDbTests : IDisposable
         Connect("wrong", out var code, out var message);
         Assert.Equal(DBDriverConstants.FAILURE, code);
         Assert.Contains("Access denied", message);
+        // The host's secured connect string gives the login (the PBSHR stand-in reads it plain).
+        var secured = CDBDriverProvider.CreateDriver(DBDriverConstants.STANDARD_TYPE);
+        secured.GetDBParam(out var dbParam);
+        dbParam.SetValue("DriverFile", CustomDrivers.ProviderFile("MySql.Data"));
+        // A secured connect wipes the strings of its connection string in place: hand it a copy.
+        dbParam.SetValue("providerstring", new string(ProviderString));
+        code = secured.Connect($"LogId={Env("MY_USER", "pbtest")};LogPass={Env("MY_PASSWORD", "pbtest")}", dbParam, out message, out _);
+        Assert.True(code == DBDriverConstants.SUCCESS, message);
+        Assert.Equal(DBDriverConstants.SUCCESS, secured.ExecuteNonQuery("do 1").GetDBCode());
+        secured.DisConnect();
     }
 
     [Fact]
