@@ -12,6 +12,29 @@ namespace Pribemex.DB.Base
         /// aliases.
         /// </summary>
         UNSUPPORTED = 0,
+        // Aliases under the names the provider-neutral driver (008) uses; PBADO_UNKNOWN is 0.
+        PBADO_UNKNOWN = UNSUPPORTED,
+        PBADO_COLTYPE_CHAR = CHAR,
+        PBADO_COLTYPE_VARCHAR = VARCHAR,
+        PBADO_COLTYPE_LONGVARCHAR = LONGVARCHAR,
+        PBADO_COLTYPE_LONGNVARCHAR = LONGNVARCHAR,
+        PBADO_COLTYPE_DBDATE = DATE,
+        PBADO_COLTYPE_TIME = TIME,
+        PBADO_COLTYPE_DATETIME = DATETIME,
+        PBADO_COLTYPE_BIT = BIT,
+        PBADO_COLTYPE_TINYINT = TINYINT,
+        PBADO_COLTYPE_UNSIGNEDTINYINT = UNSIGNEDTINYINT,
+        PBADO_COLTYPE_SMALLINT = SMALLINT,
+        PBADO_COLTYPE_UNSIGNEDSMALLINT = UNSIGNEDSMALLINT,
+        PBADO_COLTYPE_INTEGER = INT,
+        PBADO_COLTYPE_UNSIGNEDINTEGER = UNSIGNEDINT,
+        PBADO_COLTYPE_BIGINT = BIGINT,
+        PBADO_COLTYPE_UNSIGNEDBIGINT = UNSIGNEDBIGINT,
+        PBADO_COLTYPE_REAL = REAL,
+        PBADO_COLTYPE_DOUBLE = DOUBLE,
+        PBADO_COLTYPE_DECIMAL = DECIMAL,
+        PBADO_COLTYPE_GUID = GUID,
+        PBADO_COLTYPE_BINARY = BINARY,
         /// <summary>
         /// Several names come in numbered variants; each keeps its own value, so mapping code must
         /// list every variant it handles.
@@ -22,13 +45,16 @@ namespace Pribemex.DB.Base
         NVARCHAR = 4,
         BOOL = 5,//BOOLEAN
         LONGVARCHAR = 6,
+        AdLongVarChar = LONGVARCHAR,
         LONGNVARCHAR = 7,
+        AdLongVarWChar = LONGNVARCHAR,
         DECIMAL = 8,//NUMBER
         MONEY = 9,
         NUMERIC = 10,
         VARNUMERIC = 11,
         REAL = 12,
         DOUBLE = 13,//FLOAT
+        AdDouble = DOUBLE,
         INT = 14,//INTEGER
         UNSIGNEDINT = 15,
         SMALLINT = 16,
@@ -40,9 +66,12 @@ namespace Pribemex.DB.Base
         DATE = 22,
         TIME = 24,
         TIMESTAMP = 25,
+        AdDbTimeStamp = TIMESTAMP,
         BINARY = 26,
         VARBINARY = 27,
+        AdVarBinary = VARBINARY,
         LONGVARBINARY = 28,
+        AdLongVarBinary = LONGVARBINARY,
         GUID = 29,
         VARIANT = 30,
         XML = 31,
@@ -195,6 +224,7 @@ namespace Pribemex.DB.Base
         , CHAR3 = 232
         , CHARVARYING = 233
         , BITVARYING = 234
+        , AdUdt = 235// SQL Server user-defined CLR types (geometry, geography)
         , ARRAY = 9999
         // Names the PostgreSQL driver's type map uses: each stands for the member it names, and
         // ADArray is a flag bit above every other value, OR'd with the element type.
