@@ -60,6 +60,7 @@ namespace Pribemex.DB.Base
         , UNICHAR = 42 //unichar(n)
         , UNIVARCHAR = 43 //univarchar(n)
         , BOOL = 44
+        , ANY = 45 //a column with no host type of its own
         ,ARRAY = 999
     }
 }

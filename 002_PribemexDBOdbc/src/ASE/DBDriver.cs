@@ -9,7 +9,6 @@ namespace Pribemex.DB.Odbc.ASE
     using System.Data.Common;
     using System.Data.Odbc;
     using System.Linq;
-    using DataReader = Pribemex.DB.Odbc.Standard.DataReader;
     using IDataReader = Pribemex.DB.Base.IDataReader;
 
     /// <summary>
@@ -458,7 +457,7 @@ namespace Pribemex.DB.Odbc.ASE
 
         protected override IDataReader CreateDataReader(IDbCommand command, System.Data.IDataReader dataReader)
         {
-            return new Base.DataReader(new DataReader(command, dataReader, _sqlHelper));
+            return new DataReader(new Standard.DataReader(command, dataReader, _sqlHelper));
         }
 
         /// <summary>
@@ -577,7 +576,7 @@ namespace Pribemex.DB.Odbc.ASE
                 var dbTypeEntity = GetDBTypeEntityCollection().Find(parameterSchemas[i].GetTypeName());
 
                 IDbDataParameter parameter = null;
-                if (parameterSchemas[i].GetDirection() == DBParameterDirection.ReturnValue)
+                if (parameterSchemas[i].GetDirection() == (int)ParameterDirection.ReturnValue)
                 {
                     parameter = dbTypeEntity.CreateProcedureParameter(command, null, parameterSchemas[i]);
                     // Removing this entry shifts later parameters down by one, so the index i
@@ -667,8 +666,8 @@ namespace Pribemex.DB.Odbc.ASE
             IReadOnlyList<IParameterSchema> parameters)
         {
             // Values here come from each schema's default value, not from caller arguments.
-            // Direction is cast straight from DBParameterDirection, which relies on its numeric
-            // values matching ParameterDirection.
+            // Direction is cast straight from GetDirection, which returns a ParameterDirection
+            // value as an int.
             foreach (var parameter in parameters)
             {
                 IDbDataParameter sqlParameter = GetDBTypeEntityCollection().Find(parameter.GetTypeName()).CreateProcedureParameter(command, null, parameter);

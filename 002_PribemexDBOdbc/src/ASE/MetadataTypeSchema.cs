@@ -132,30 +132,30 @@ namespace Pribemex.DB.Odbc.ASE
         protected override IDictionary<string, KeyValuePair<PBAdoType, PBDataType>> CreatePBTypeMap()
         {
             var map = base.CreatePBTypeMap();
-            map["image"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.BLOB, PBDataType.BLOBDY);
+            map["image"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.BLOB, PBDataType.BLOB);
             // An ASE timestamp is a row-version binary value, not a date. It is therefore bound as
             // VARBINARY, even though its host data type is TIMESTAMP.
             map["timestamp"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.VARBINARY, PBDataType.TIMESTAMP);
-            map["text"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.LONGVARCHAR, PBDataType.TEXT);
+            map["text"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.LONGVARCHAR, PBDataType.STRINGLONG);
             // float is bound as NUMERIC on the ADO side but exposed as DOUBLE to the host.
             // Changing either half alters how values of this type are bound and read.
-            map["float"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.NUMERIC, PBDataType.DOUBLE);
-            map["datetime"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.DBTIMESTAMP, PBDataType.DATETIME);
+            map["float"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.NUMERIC, PBDataType.FLOAT);
+            map["datetime"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.TIMESTAMP, PBDataType.DATETIME);
             // The unicode character types bind as their N-variants, but the host sees plain CHAR
             // and VARCHAR. Width handling therefore follows the host type, not the bind type.
             map["unichar"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.NCHAR, PBDataType.CHAR);
-            map["univarchar"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.NVARCHAR, PBDataType.VARCHAR);
-            map["unitext"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.UNITEXT, PBDataType.TEXT);
+            map["univarchar"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.NVARCHAR, PBDataType.VCHAR);
+            map["unitext"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.LONGNVARCHAR, PBDataType.STRINGLONG);
             // The unsigned types bind as the signed type of the same size and keep the unsigned
             // host type. The unsigned range survives only on the host side.
-            map["uint"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.INTEGER, PBDataType.UINT);
+            map["uint"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.INT, PBDataType.UINT);
             map["ubigint"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.BIGINT, PBDataType.UINT64);
-            map["usmallint"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.SMALLINT, PBDataType.USHORT);
+            map["usmallint"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.SMALLINT, PBDataType.UINT);
             map["bigdatetime"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.BIGDATETIME, PBDataType.DATETIME);
-            map["bigtime"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.DBTIME, PBDataType.TIME);
-            map["double precision"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.DOUBLE, PBDataType.DOUBLE);
+            map["bigtime"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.TIME, PBDataType.TIME);
+            map["double precision"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.DOUBLE, PBDataType.FLOAT);
             // Java object columns surface to the host as TEXT.
-            map["java.lang.Object"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.JAVA_OBJECT, PBDataType.TEXT);
+            map["java.lang.Object"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.JAVALANGOBJECT, PBDataType.STRINGLONG);
             return map;
         }
     }

@@ -14,7 +14,7 @@ namespace Pribemex.DB.Odbc.ASE
         public int GetParameterPlaceHolderType()
         {
             // Parameters are positional placeholders.
-            return (int)ParameterPlaceHolder.POS_PDB;
+            return (int)ParameterPlaceHolderType.QuestionMark;
         }
 
         public string GetAddGroupSegment()

@@ -6,9 +6,10 @@ using System.Data.Odbc;
 using System.Linq;
 using Pribemex.DB.Base;
 using Pribemex.DB.Base.Common;
-using Pribemex.DB.Base.Utils;
 using Pribemex.DB.Odbc.Standard;
 using IDataReader = Pribemex.DB.Base.IDataReader;
+using PBEnvironment = Pribemex.DB.Custom.Standard.PBEnvironment;
+using ProcedureSchema = Pribemex.DB.Custom.Standard.ProcedureSchema;
 
 namespace Pribemex.DB.Odbc.Access
 {
@@ -30,7 +31,7 @@ namespace Pribemex.DB.Odbc.Access
             _sqlHelper = new SQLHelper(_metadataTypeSchema, _dBParam);
             _dbConfig = new DBConfig(_sqlHelper);
             _pbEnvironment = new PBEnvironment(dbConnection, this);
-            _procedureSchema = new Standard.ProcedureSchema(dbConnection, this);
+            _procedureSchema = new ProcedureSchema(dbConnection, this);
         }
 
         protected override DatabaseType DatabaseType => DatabaseType.Odbc;
@@ -237,7 +238,7 @@ namespace Pribemex.DB.Odbc.Access
 
         public int GetProcedureSchema(out IProcedureSchema procedureSchema)
         {
-            procedureSchema = new Standard.ProcedureSchema(DbConnection, this);
+            procedureSchema = new ProcedureSchema(DbConnection, this);
 
             if (procedureSchema is null)
                 return DBDriverConstants.FAILURE;

@@ -9,6 +9,8 @@ using System.Data.Odbc;
 using System.Linq;
 using System.Text.RegularExpressions;
 using IDataReader = Pribemex.DB.Base.IDataReader;
+using PBEnvironment = Pribemex.DB.Custom.Standard.PBEnvironment;
+using ProcedureSchema = Pribemex.DB.Custom.Standard.ProcedureSchema;
 
 namespace Pribemex.DB.Odbc.DB2
 {

@@ -10,6 +10,8 @@ using Pribemex.DB.Odbc;
 using Pribemex.DB.Odbc.Standard;
 using System.Text.RegularExpressions;
 using IDataReader = Pribemex.DB.Base.IDataReader;
+using PBEnvironment = Pribemex.DB.Custom.Standard.PBEnvironment;
+using ProcedureSchema = Pribemex.DB.Custom.Standard.ProcedureSchema;
 
 namespace Pribemex.DB.Odbc.Informix
 {
@@ -31,7 +33,7 @@ namespace Pribemex.DB.Odbc.Informix
 			_metadataTypeSchema = new MetadataTypeSchema(this, GetDBTypeEntityCollection());
 			_sqlHelper = new SQLHelper(_metadataTypeSchema, _dBParam);
 			_dbConfig = new DBConfig(_sqlHelper);
-			_pbEnvironment = new Standard.PBEnvironment(dbConnection, this);
+			_pbEnvironment = new PBEnvironment(dbConnection, this);
 			_procedureSchema = new ProcedureSchema(dbConnection, this);
 		}
 
@@ -444,7 +446,7 @@ namespace Pribemex.DB.Odbc.Informix
 				var entity = GetDBTypeEntityCollection().Find(parameters[i].GetTypeName());
 				IDbDataParameter dbDataParameter = null;
 
-				if (parameters[i].GetDirection() == DBParameterDirection.ReturnValue)
+				if (parameters[i].GetDirection() == (int)ParameterDirection.ReturnValue)
 				{
 					// A return-value parameter takes no input. It is dropped from the local list
 					// and the index stepped back, so the entry that moves into slot i is visited
@@ -524,8 +526,8 @@ namespace Pribemex.DB.Odbc.Informix
 		private void CreateExecuteCommandParameter(IDbCommand command, IReadOnlyList<IParameterSchema> parameters)
 		{
 			// Values and names come from the schema entries built by
-			// RebuildExecuteCommandParameter. The direction cast relies on DBParameterDirection
-			// matching ParameterDirection value for value.
+			// RebuildExecuteCommandParameter. The direction cast takes the ParameterDirection value
+			// that GetDirection returns as an int.
 			foreach (var parameter in parameters)
 			{
 				var entity = GetDBTypeEntityCollection().Find(parameter.GetTypeName());

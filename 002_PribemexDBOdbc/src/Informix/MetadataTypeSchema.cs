@@ -177,18 +177,18 @@ namespace Pribemex.DB.Odbc.Informix
 
 			// The numeric ADO type codes are cast directly because the enum has no named members
 			// used for them here.
-			pbtypeMap["serial"] = new KeyValuePair<PBAdoType, PBDataType>((PBAdoType)63, PBDataType.Integer);
-			pbtypeMap["int8"] = new KeyValuePair<PBAdoType, PBDataType>((PBAdoType)64, PBDataType.Long);
-			pbtypeMap["smallfloat"] = new KeyValuePair<PBAdoType, PBDataType>((PBAdoType)61, PBDataType.Real);
+			pbtypeMap["serial"] = new KeyValuePair<PBAdoType, PBDataType>((PBAdoType)63, PBDataType.INT);
+			pbtypeMap["int8"] = new KeyValuePair<PBAdoType, PBDataType>((PBAdoType)64, PBDataType.LONG);
+			pbtypeMap["smallfloat"] = new KeyValuePair<PBAdoType, PBDataType>((PBAdoType)61, PBDataType.FLOAT4);
 
 			// This key is upper case while the keys above are lower case; lookups only hit it when
 			// the caller's spelling matches, unless the base map compares keys case-insensitively.
-			pbtypeMap["LVARCHAR"] = new KeyValuePair<PBAdoType, PBDataType>((PBAdoType)66, PBDataType.String);
+			pbtypeMap["LVARCHAR"] = new KeyValuePair<PBAdoType, PBDataType>((PBAdoType)66, PBDataType.VCHAR);
 
 			// These keys include the full qualifier text, so only a type name written exactly this
 			// way maps here; other DATETIME ranges fall back to whatever the base map gives.
-			pbtypeMap["DATETIME HOUR TO FRACTION(5)"] = new KeyValuePair<PBAdoType, PBDataType>((PBAdoType)52, PBDataType.DateTime);
-			pbtypeMap["DATETIME YEAR TO FRACTION(5)"] = new KeyValuePair<PBAdoType, PBDataType>((PBAdoType)67, PBDataType.DateTime);
+			pbtypeMap["DATETIME HOUR TO FRACTION(5)"] = new KeyValuePair<PBAdoType, PBDataType>((PBAdoType)52, PBDataType.DATETIME);
+			pbtypeMap["DATETIME YEAR TO FRACTION(5)"] = new KeyValuePair<PBAdoType, PBDataType>((PBAdoType)67, PBDataType.DATETIME);
 
 			return pbtypeMap;
 		}

@@ -4,6 +4,8 @@ using Pribemex.DB.Base;
 using Pribemex.DB.Base.Common;
 using Pribemex.DB.Odbc.Standard;
 using IDataReader = Pribemex.DB.Base.IDataReader;
+using PBEnvironment = Pribemex.DB.Custom.Standard.PBEnvironment;
+using ProcedureSchema = Pribemex.DB.Custom.Standard.ProcedureSchema;
 
 namespace Pribemex.DB.Odbc.Oracle;
 
@@ -76,7 +78,7 @@ class DBDriver : DBDriverBase, IDBDriver
         dbOutArgumentList = null;
         try
         {
-            var syntaxInfo = new OdbcProcedureSyntaxParser(_sqlHelper, base.GetDBTypeEntityCollection()).Parse(strSql);
+            var syntaxInfo = new OdbcProcedureSyntaxParser(_sqlHelper, base.GetDBTypeEntityCollection()).Parse(strSql, null);
             
             return ExecuteCommand(syntaxInfo, commandBehavior, out dbOutArgumentList, out objReturn, out dataReader);
 
@@ -361,7 +363,7 @@ class DBDriver : DBDriverBase, IDBDriver
             IDbDataParameter dbParameter = null;
 
             //Process the return value
-            if (parameters[number].GetDirection() == DataDirection.Return)
+            if (parameters[number].GetDirection() == (int)ParameterDirection.ReturnValue)
             {
                 dbParameter = entity.CreateProcedureParameter(command, null, parameters[number]);
 
@@ -405,7 +407,7 @@ class DBDriver : DBDriverBase, IDBDriver
             var procedures = GetProcedureInfo(syntaxInfo.SqlText, syntaxInfo.NameSegment);
             // Unlike ExecuteProcedure, the match is chosen without the argument list. The
             // arguments come only from the parsed call text.
-            var matched = GetMatchProcedureWithArgument(procedures);
+            var matched = GetMatchProcedureWithArgument(procedures, null);
 
             var parameters = RebuildExecuteCommandParameter(syntaxInfo.Parameters, matched.Parameters);
 

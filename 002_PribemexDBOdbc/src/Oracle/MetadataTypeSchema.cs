@@ -139,25 +139,25 @@ namespace Pribemex.DB.Odbc.Oracle
             var map = base.CreatePBTypeMap();
 
             // populate additional Oracle-specific types
-            map["NVARCHAR2"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.adANVarChar, PBDataType.ANY);
+            map["NVARCHAR2"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.NVARCHAR, PBDataType.ANY);
             // Binary Oracle types (LONG RAW, RAW, BLOB, BFILE) all surface as BLOB in the runtime,
             // and character LOBs (LONG, CLOB, NCLOB) as STRING.
-            map["LONG RAW"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.adOLongRaw, PBDataType.BLOB);
-            map["RAW"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.adORaw, PBDataType.BLOB);
-            map["BLOB"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.adOBlob, PBDataType.BLOB);
+            map["LONG RAW"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.ORA_LONGRAW, PBDataType.BLOB);
+            map["RAW"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.RAW, PBDataType.BLOB);
+            map["BLOB"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.BLOB, PBDataType.BLOB);
             // ROWID and the two INTERVAL types have no runtime type of their own and map to ANY.
-            map["ROWID"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.adORowId, PBDataType.ANY);
-            map["LONG"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.adOLong, PBDataType.STRING);
-            map["CLOB"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.adOClob, PBDataType.STRING);
-            map["NCLOB"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.adONClob, PBDataType.STRING);
-            map["BFILE"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.adOBFile, PBDataType.BLOB);
-            map["INTERVAL YEAR TO MONTH"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.adOIntervalYearToMonth, PBDataType.ANY);
-            map["INTERVAL DAY TO SECOND"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.adOIntervalDayToSecond, PBDataType.ANY);
-            map["BINARY_DOUBLE"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.adOBinaryDouble, PBDataType.DOUBLE);
-            map["BINARY_FLOAT"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.adOBinaryFloat, PBDataType.REAL);
+            map["ROWID"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.ORA_ROWID, PBDataType.ANY);
+            map["LONG"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.ORA_LONG, PBDataType.VCHAR);
+            map["CLOB"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.CLOB, PBDataType.VCHAR);
+            map["NCLOB"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.NCLOB, PBDataType.VCHAR);
+            map["BFILE"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.ORA_BFILE, PBDataType.BLOB);
+            map["INTERVAL YEAR TO MONTH"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.INTERVAL_YM, PBDataType.ANY);
+            map["INTERVAL DAY TO SECOND"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.INTERVAL_DS, PBDataType.ANY);
+            map["BINARY_DOUBLE"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.BINARYDOUBLE, PBDataType.FLOAT);
+            map["BINARY_FLOAT"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.BINARYFLOAT, PBDataType.FLOAT4);
             // Unlike the other keys, this one is mixed case, so a lookup succeeds only if the base
             // map's key comparison matches the name as spelled here.
-            map["XMLType"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.adAXml, PBDataType.STRING);
+            map["XMLType"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.XML, PBDataType.VCHAR);
 
             return map;
         }

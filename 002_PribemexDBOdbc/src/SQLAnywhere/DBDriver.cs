@@ -407,7 +407,7 @@ namespace Pribemex.DB.Odbc.SQLAnywhere
 			// fix PB2617
 			var hasName = dbValues.Any(m => string.IsNullOrWhiteSpace(m.GetName()));
 
-			if (parameterResult == null && parameter.GetDirection() == DBDirection.Input && !hasName)
+			if (parameterResult == null && parameter.GetDirection() == (int)ParameterDirection.Input && !hasName)
 			{
 				parameterResult = dBType.CreateProcedureParameter(dbCommand, null, parameter);
 
@@ -481,7 +481,7 @@ namespace Pribemex.DB.Odbc.SQLAnywhere
 				var entity = GetDBTypeEntityCollection().Find(parameters[i].GetTypeName());
 				IDbDataParameter dbDataParameter = null;
 
-				if (parameters[i].GetDirection() == DBDirection.ReturnValue)
+				if (parameters[i].GetDirection() == (int)ParameterDirection.ReturnValue)
 				{
 					dbDataParameter = entity.CreateProcedureParameter(command, null, parameters[i]);
 					// After the removal, i-- keeps the next parameter from being skipped. Because

@@ -118,10 +118,10 @@ namespace Pribemex.DB.Odbc.SQLAnywhere
         protected override IDictionary<string, KeyValuePair<PBAdoType, PBDataType>> CreatePBTypeMap()
         {
             var pbTypeMap = base.CreatePBTypeMap();
-            pbTypeMap["varbit"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.adCmdText, PBDataType.dtString);
-            pbTypeMap["long varbit"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.adCmdTable, PBDataType.dtString);
-            pbTypeMap["timestamp with time zone"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.adDBTimeStamp, PBDataType.dtString);
-            pbTypeMap["st_geometry"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.adEmpty, PBDataType.dtString);
+            pbTypeMap["varbit"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.VARBIT, PBDataType.VCHAR);
+            pbTypeMap["long varbit"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.LONGVARBIT, PBDataType.VCHAR);
+            pbTypeMap["timestamp with time zone"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.TIMESTAMPTZ, PBDataType.VCHAR);
+            pbTypeMap["st_geometry"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.STGEOMETRY, PBDataType.VCHAR);
 
             return pbTypeMap;
         }

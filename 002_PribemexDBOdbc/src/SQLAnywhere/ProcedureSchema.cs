@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using Pribemex.DB.Base;
+using IDataReader = Pribemex.DB.Base.IDataReader;
 
 namespace Pribemex.DB.Odbc.SQLAnywhere
 {

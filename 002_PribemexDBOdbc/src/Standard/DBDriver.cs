@@ -1,9 +1,11 @@
 using Pribemex.DB.Base;
 using Pribemex.DB.Base.Common;
-using Pribemex.DB.Sharing.ProcedureParser;
 using System.Data;
 using System.Data.Common;
 using IDataReader = Pribemex.DB.Base.IDataReader;
+using PBEnvironment = Pribemex.DB.Custom.Standard.PBEnvironment;
+using ProcedureSchema = Pribemex.DB.Custom.Standard.ProcedureSchema;
+using SQLHelper = Pribemex.DB.Custom.Standard.SQLHelper;
 
 namespace Pribemex.DB.Odbc.Standard;
 

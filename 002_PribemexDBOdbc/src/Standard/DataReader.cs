@@ -3,6 +3,7 @@ using System.Data;
 using System.Collections.Generic;
 using System.Data.Common;
 using Pribemex.DB.Base;
+using IDataReader = Pribemex.DB.Base.IDataReader;
 
 namespace Pribemex.DB.Odbc.Standard
 {
@@ -155,13 +156,10 @@ namespace Pribemex.DB.Odbc.Standard
             return DoGetBytes(iIndex, out byts);
         }
 
-        /// <summary>
-        /// DoGetGuid takes a ref, so the value is initialised first to satisfy the out contract.
-        /// </summary>
         public int GetGuid(int iIndex, out Guid guidValue)
         {
             guidValue = default;
-            return DoGetGuid(iIndex, ref guidValue);
+            return DoGetGuid(iIndex, out guidValue);
         }
 
         public int IsClosed(out bool isClosed)
