@@ -62,5 +62,9 @@ namespace Pribemex.DB.Base
         , BOOL = 44
         , ANY = 45 //a column with no host type of its own
         ,ARRAY = 999
+        // Names the PostgreSQL driver's type map uses; DArray is a flag bit OR'd with the element type.
+        , DSmallint = SINT, DInt = INT, DBigint = INT64, DLongLong = INT64, DReal = FLOAT4, DDouble = FLOAT, DDecimal = DECIMAL
+        , DDatetime = DATETIME, DString = VCHAR, DDate = DATE, DTime = TIME, DUInt = UINT, DULongLong = UINT64
+        , DTimestamp = TIMESTAMP, DBlob = BLOB, DBit = BIT, DArray = 0x10000
     }
 }
