@@ -165,7 +165,7 @@ public class OdbcTests
 	[Theory]
 	[InlineData("pbtest_pg", "DROP FUNCTION IF EXISTS odbc_f1", "CREATE FUNCTION odbc_f1(a int, OUT b int) AS $$ SELECT a * 2 $$ LANGUAGE sql", "odbc_f1", "odbc_f1 21")]
 	[InlineData("pbtest_my", "DROP PROCEDURE IF EXISTS odbc_f1", "CREATE PROCEDURE odbc_f1() SELECT 42 AS b", "odbc_f1", "odbc_f1")]
-	public void ExecuteProcedureAndExecuteCommand_ReturnTheOutValue(string dsn, string drop, string create, string name, string command)
+	public void ExecuteProcedureCommandAndRpc_ReturnTheOutValue(string dsn, string drop, string create, string name, string command)
 	{
 		var driver = Open(dsn);
 		Run(driver, drop);
@@ -178,6 +178,9 @@ public class OdbcTests
 		result = driver.ExecuteCommand(command, 0, out _, out _, out reader);
 		Assert.True(result.GetDBCode() == DBDriverConstants.SUCCESS, result.GetErrorText());
 		Assert.Equal(42, Convert.ToInt32(Assert.Single(Rows(reader))[0]));
+
+		result = driver.ExecuteRPC(name, name == command ? null : Args(21), out var outs, out _);
+		Assert.True(result.GetDBCode() == DBDriverConstants.SUCCESS && outs.GetCount() == 0, result.GetErrorText());
 
 		result = driver.ExecuteProcedure("odbc_missing", 0, null, out _, out _, out _);
 		Assert.Contains("odbc_missing", result.GetErrorText());
