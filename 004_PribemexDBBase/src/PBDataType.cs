@@ -83,6 +83,7 @@ namespace Pribemex.DB.Base
         , UNICHAR = 42 //unichar(n)
         , UNIVARCHAR = 43 //univarchar(n)
         , BOOL = 44
+        , ANY = 45 //a column with no host type of its own
         ,ARRAY = 999
         // Names the PostgreSQL driver's type map uses; DArray is a flag bit OR'd with the element type.
         , DSmallint = SINT, DInt = INT, DBigint = INT64, DLongLong = INT64, DReal = FLOAT4, DDouble = FLOAT, DDecimal = DECIMAL
