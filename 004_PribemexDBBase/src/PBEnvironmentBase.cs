@@ -21,6 +21,8 @@ namespace Pribemex.DB.Base
         protected readonly ITableSchema _tableSchema;
         private readonly IMetadataTypeSchema _metadataTypeSchema;
         private readonly string _defaultOwner;
+        private readonly int _placeHolderType;
+        private readonly char _parameterIdentifier;
 
         /// <summary>
         /// One catalog table: its name, its unique index and key columns, and its columns in the
@@ -96,6 +98,13 @@ namespace Pribemex.DB.Base
             _dbDriver.GetSQLHelper(out _sqlHelper);
             _dbDriver.GetTableSchema(out _tableSchema);
             _dbDriver.GetMetadataTypeSchema(out _metadataTypeSchema);
+            // The Standard (any ADO.NET provider) driver's helper reports question marks, but its
+            // type entries name every parameter "@name" and providers such as SQLite bind only by
+            // name, so it gets named markers.
+            _dbDriver.GetDatabaseType(out int databaseType);
+            _placeHolderType = databaseType == (int)DatabaseType.Standard
+                ? (int)ParameterPlaceHolderType.Named : _sqlHelper.GetParameterPlaceHolderType();
+            _parameterIdentifier = _sqlHelper.GetParameterIdentifier();
         }
 
         #region Members the subclass supplies
@@ -561,28 +570,19 @@ namespace Pribemex.DB.Base
         }
 
         /// <summary>
-        /// Adds the value as the next argument and returns its marker: "?" where the driver's SQL
-        /// helper asks for positional question marks, else its parameter identifier and a name.
-        /// The Standard (any ADO.NET provider) driver also reports question marks, but its type
-        /// entries name every parameter "@name" and providers such as SQLite bind only by name,
-        /// so it gets named markers. A null is bound as DBNull typed as a string.
+        /// Adds the value as the next argument and returns its marker: "?" where the driver asks
+        /// for positional question marks, else its parameter identifier and a name. A null is
+        /// bound as DBNull typed as a string.
         /// </summary>
         private string AddArgument(DBArgumentList arguments, object value)
         {
             var name = $"p{arguments.GetCount()}";
-            var identifier = _sqlHelper.GetParameterIdentifier();
-            var placeHolderType = _sqlHelper.GetParameterPlaceHolderType();
-            _dbDriver.GetDatabaseType(out int databaseType);
-            if (databaseType == (int)DatabaseType.Standard)
-            {
-                placeHolderType = (int)ParameterPlaceHolderType.Named;
-            }
             var dbValue = new DBValue();
-            dbValue.InitName(placeHolderType == (int)ParameterPlaceHolderType.Named ? $"{identifier}{name}" : name);
+            dbValue.InitName(_placeHolderType == (int)ParameterPlaceHolderType.Named ? $"{_parameterIdentifier}{name}" : name);
             dbValue.SetValue(value ?? DBNull.Value);
             dbValue.SetCSType(value?.GetType() ?? typeof(string));
             arguments.AddArgument(dbValue);
-            return placeHolderType == (int)ParameterPlaceHolderType.QuestionMark ? "?" : $"{identifier}{name}";
+            return _placeHolderType == (int)ParameterPlaceHolderType.QuestionMark ? "?" : $"{_parameterIdentifier}{name}";
         }
 
         /// <summary>
