@@ -48,16 +48,16 @@ public class CustomMariaDbTests : IDisposable
     {
         _driver.ExecuteNonQuery("drop procedure if exists cu_p1");
         _driver.ExecuteNonQuery("create procedure cu_p1(in a int, out b int) begin set b = a * 2; select a + 1 as x union all select a + 2; end");
-        var result = _driver.ExecuteProcedure("cu_p1", 0, CustomDrivers.Arguments(("a", 20)), out var outArguments, out _, out var reader);
+        var result = _driver.ExecuteProcedure("cu_p1", 0, DriverValues.Arguments(("a", 20)), out var outArguments, out _, out var reader);
         Assert.True(result.GetDBCode() == DBDriverConstants.SUCCESS, result.GetErrorText());
-        Assert.Equal(new object[] { 21L, 22L }, CustomDrivers.ReadAll(reader).Select(r => r[0]));
+        Assert.Equal(new object[] { 21L, 22L }, DriverValues.ReadAll(reader).Select(r => r[0]));
         // The provider fills the out value once the reader is closed; the argument reads it then.
         Assert.Equal(40, Convert.ToInt32(outArguments.GetArgument(0).GetValue()));
         _driver.ExecuteNonQuery("drop procedure if exists cu_p2");
         _driver.ExecuteNonQuery("create procedure cu_p2(in a int) select a + 1 as x union all select a + 2");
         result = _driver.ExecuteCommand("execute cu_p2 5", 0, out _, out _, out reader);
         Assert.True(result.GetDBCode() == DBDriverConstants.SUCCESS, result.GetErrorText());
-        Assert.Equal(new object[] { 6L, 7L }, CustomDrivers.ReadAll(reader).Select(r => r[0]));
+        Assert.Equal(new object[] { 6L, 7L }, DriverValues.ReadAll(reader).Select(r => r[0]));
         Assert.NotEqual(DBDriverConstants.SUCCESS, _driver.ExecuteCommand("execute cu_nowhere 5", 0, out _, out _, out _).GetDBCode());
     }
 

@@ -21,19 +21,6 @@ internal static class CustomDrivers
         return driver;
     }
 
-    public static IDBArgumentList Arguments(params (string Name, object Value)[] values)
-    {
-        var list = new DBArgumentList();
-        foreach (var (name, value) in values)
-        {
-            var dbValue = new DBValue();
-            dbValue.InitName(name);
-            dbValue.SetValue(value);
-            list.AddArgument(dbValue);
-        }
-        return list;
-    }
-
     /// <summary>The five catalog tables through GetPBEnvironment: create, insert, exist, update, read, scripts, delete.</summary>
     public static void CatalogRoundTrip(IDBDriver driver, string owner)
     {
@@ -59,33 +46,16 @@ internal static class CustomDrivers
         Assert.False(exist);
         Assert.Equal(1, env.UpdatePBCatVldTableData("cu_vld", "len(@col) > 1", 81, 0, "Too short").GetAffectedRow());
         env.GetPBCatVldTableData(out var reader);
-        Assert.Equal("Too short", ReadAll(reader).Single()[4]);
+        Assert.Equal("Too short", DriverValues.ReadAll(reader).Single()[4]);
         env.GetPBCatColTableData("cu_t9", owner, out reader);
-        Assert.Equal("the key", ReadAll(reader).Single()[17]);
+        Assert.Equal("the key", DriverValues.ReadAll(reader).Single()[17]);
         Assert.Contains("'It''s empty'", env.GetInsertPBCatVldTableDataScript("cu_vld", "x", 81, 0, "It's empty"));
         Assert.Contains("'cu_t9'", env.GetDeletePBCatTblTableDataScript(owner, "cu_t9"));
         Assert.Equal(1, env.DeletePBCatColTableData(owner, "cu_t9").GetAffectedRow());
         Assert.Equal(1, env.DeletePBCatTblTableData(owner, "cu_t9").GetAffectedRow());
         Assert.Equal(1, env.DeletePBCatEdtTableDataByName("cu_edt").GetAffectedRow());
         env.GetPBCatEdtTableData(out reader);
-        Assert.Empty(ReadAll(reader));
-    }
-
-    public static List<object[]> ReadAll(IDataReader reader)
-    {
-        var rows = new List<object[]>();
-        reader.GetColumnCount(out var count);
-        while (reader.Read(out var canRead) == DBDriverConstants.SUCCESS && canRead)
-        {
-            var row = new object[count];
-            for (var i = 0; i < count; i++)
-            {
-                reader.GetValue(i, out row[i]);
-            }
-            rows.Add(row);
-        }
-        reader.Close();
-        return rows;
+        Assert.Empty(DriverValues.ReadAll(reader));
     }
 }
 
@@ -126,9 +96,9 @@ public class CustomSqliteTests : IDisposable
     {
         Assert.Equal(0, _driver.ExecuteNonQuery("create table cs_t1 (id integer primary key, name text, amount real)").GetDBCode());
         var insert = "insert into cs_t1 (id, name, amount) values (@id, @name, @amount)";
-        Assert.Equal(1, _driver.ExecuteNonQuery(insert, CustomDrivers.Arguments(("id", 1), ("name", "one"), ("amount", 1.5))).GetAffectedRow());
-        Assert.Equal(1, _driver.ExecuteNonQuery(insert, CustomDrivers.Arguments(("id", 2), ("name", "two"), ("amount", 2.5))).GetAffectedRow());
-        var result = _driver.ExecuteQuery("select id, name, amount from cs_t1 where id >= @id order by id", 0, CustomDrivers.Arguments(("id", 1)), out var reader);
+        Assert.Equal(1, _driver.ExecuteNonQuery(insert, DriverValues.Arguments(("id", 1), ("name", "one"), ("amount", 1.5))).GetAffectedRow());
+        Assert.Equal(1, _driver.ExecuteNonQuery(insert, DriverValues.Arguments(("id", 2), ("name", "two"), ("amount", 2.5))).GetAffectedRow());
+        var result = _driver.ExecuteQuery("select id, name, amount from cs_t1 where id >= @id order by id", 0, DriverValues.Arguments(("id", 1)), out var reader);
         Assert.Equal(DBDriverConstants.SUCCESS, result.GetDBCode());
         reader.GetName(1, out var column);
         Assert.Equal("name", column);
@@ -137,7 +107,7 @@ public class CustomSqliteTests : IDisposable
         reader.GetString(1, out var name);
         reader.GetDouble(2, out var amount);
         Assert.Equal((1, "one", 1.5), (id, name, amount));
-        var rest = CustomDrivers.ReadAll(reader);
+        var rest = DriverValues.ReadAll(reader);
         Assert.Single(rest);
         Assert.Equal("two", rest[0][1]);
         var bad = _driver.ExecuteNonQuery("insert into cs_nowhere values (1)");
@@ -160,7 +130,7 @@ public class CustomSqliteTests : IDisposable
         Assert.Equal(DBDriverConstants.SUCCESS, second.ExecuteNonQuery("insert into cs_t2 values (2)").GetDBCode());
         Assert.Equal(DBDriverConstants.SUCCESS, _driver.Commit());
         _driver.ExecuteQuery("select id from cs_t2", 0, null, out var reader);
-        Assert.Equal(new object[] { 2L }, CustomDrivers.ReadAll(reader).Select(r => r[0]));
+        Assert.Equal(new object[] { 2L }, DriverValues.ReadAll(reader).Select(r => r[0]));
     }
 
     [Fact]

@@ -44,28 +44,11 @@ public class OdbcTests
 		return result.GetAffectedRow();
 	}
 
-	private static List<object[]> Rows(IDataReader reader)
-	{
-		var rows = new List<object[]>();
-		reader.GetColumnCount(out int count);
-		while (reader.Read(out bool canRead) == DBDriverConstants.SUCCESS && canRead)
-		{
-			var row = new object[count];
-			for (int i = 0; i < count; i++)
-			{
-				reader.GetValue(i, out row[i]);
-			}
-			rows.Add(row);
-		}
-		reader.Close();
-		return rows;
-	}
-
 	private static List<object[]> Query(IDBDriver driver, string sql, params object[] values)
 	{
 		var result = driver.ExecuteQuery(sql, DBDriverCommandBehavior.DEFAULT, Args(values), out var reader);
 		Assert.True(result.GetDBCode() == DBDriverConstants.SUCCESS, result.GetErrorText());
-		return Rows(reader);
+		return DriverValues.ReadAll(reader);
 	}
 
 	private static object Inner(IDBDriver driver)
@@ -150,7 +133,7 @@ public class OdbcTests
 		reader.Read(out canRead);
 		reader.IsDBNull(1, out bool isNull);
 		Assert.True(canRead && isNull);
-		Assert.Empty(Rows(reader));
+		Assert.Empty(DriverValues.ReadAll(reader));
 
 		Assert.NotEqual(DBDriverConstants.SUCCESS, driver.ExecuteNonQuery("INSERT INTO odbc_missing VALUES (1)", null).GetDBCode());
 		driver.DisConnect();
@@ -173,11 +156,11 @@ public class OdbcTests
 		var result = driver.ExecuteProcedure(name, 0, name == command ? null : Args(21), out _, out _, out var reader);
 		Assert.True(result.GetDBCode() == DBDriverConstants.SUCCESS, result.GetErrorText());
 		Assert.StartsWith("{CALL odbc_f1", result.GetSqlText());
-		Assert.Equal(42, Convert.ToInt32(Assert.Single(Rows(reader))[0]));
+		Assert.Equal(42, Convert.ToInt32(Assert.Single(DriverValues.ReadAll(reader))[0]));
 
 		result = driver.ExecuteCommand(command, 0, out _, out _, out reader);
 		Assert.True(result.GetDBCode() == DBDriverConstants.SUCCESS, result.GetErrorText());
-		Assert.Equal(42, Convert.ToInt32(Assert.Single(Rows(reader))[0]));
+		Assert.Equal(42, Convert.ToInt32(Assert.Single(DriverValues.ReadAll(reader))[0]));
 
 		result = driver.ExecuteRPC(name, name == command ? null : Args(21), out var outs, out _);
 		Assert.True(result.GetDBCode() == DBDriverConstants.SUCCESS && outs.GetCount() == 0, result.GetErrorText());
@@ -339,7 +322,7 @@ public class OdbcTests
 		Assert.Equal(DBDriverConstants.SUCCESS, env.InsertPBCatFmtTableData("odbc_fmt", "#,##0", 81, 0).GetDBCode());
 		Assert.Equal(DBDriverConstants.SUCCESS, env.UpdatePBCatFmtTableData("odbc_fmt", "0.00", 81, 1).GetDBCode());
 		env.GetPBCatFmtTableData(out var reader);
-		Assert.Equal(new object[] { "odbc_fmt", "0.00" }, Assert.Single(Rows(reader)).Take(2));
+		Assert.Equal(new object[] { "odbc_fmt", "0.00" }, Assert.Single(DriverValues.ReadAll(reader)).Take(2));
 		Assert.Equal(DBDriverConstants.SUCCESS, env.InsertPBCatTblTableData("odbc_t1", "public", 1, 2, "N", "N", 0, 0, "Arial", 1, 2, "N", "N", 0, 0, "Arial", 1, 2, "N", "N", 0, 0, "Arial", "it's").GetDBCode());
 		env.ExistPBCatTblTableData("public", "odbc_t1", out bool exist);
 		Assert.True(exist);

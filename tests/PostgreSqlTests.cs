@@ -30,19 +30,6 @@ public class PostgreSqlTests
         Assert.True(result.GetDBCode() == OK, result.GetErrorText());
     }
 
-    static DBArgumentList Args(params (string Name, object Value)[] values)
-    {
-        var list = new DBArgumentList();
-        foreach (var (name, value) in values)
-        {
-            var dbValue = new DBValue();
-            dbValue.SetValue(value);
-            dbValue.InitName(name);
-            list.AddArgument(dbValue);
-        }
-        return list;
-    }
-
     static List<string> Rows(IDataReader reader)
     {
         var rows = new List<string>();
@@ -70,7 +57,7 @@ public class PostgreSqlTests
         Exec(driver, "drop view if exists pg_v1; drop table if exists pg_t2, pg_t1");
         Exec(driver, "create table pg_t1(id int primary key, name varchar(20) not null, amount numeric(10,2), at timestamp, flag boolean)");
         Exec(driver, "insert into pg_t1 values (@id1, @n1, @a1, @at1, @f1), (@id2, @n2, @a2, @at2, @f2)",
-            Args(("id1", 1), ("n1", "one"), ("a1", 1.5m), ("at1", new DateTime(2024, 1, 2, 3, 4, 5)), ("f1", true),
+            DriverValues.Arguments(("id1", 1), ("n1", "one"), ("a1", 1.5m), ("at1", new DateTime(2024, 1, 2, 3, 4, 5)), ("f1", true),
                  ("id2", 2), ("n2", "two"), ("a2", null), ("at2", new DateTime(2024, 6, 7)), ("f2", false)));
         return driver;
     }
@@ -96,12 +83,12 @@ public class PostgreSqlTests
     public void NonQueryWithArguments_QueryReadThroughTypedGettersAndColumnSchema()
     {
         var driver = WithTable();
-        var update = driver.ExecuteNonQuery("update pg_t1 set amount = amount + @d where id >= @id", Args(("d", 1m), ("id", 1)));
+        var update = driver.ExecuteNonQuery("update pg_t1 set amount = amount + @d where id >= @id", DriverValues.Arguments(("d", 1m), ("id", 1)));
         Assert.Equal(OK, update.GetDBCode());
         Assert.Equal(2, update.GetAffectedRow());
 
         Assert.Equal(OK, driver.ExecuteQuery("select id, name, amount, at, flag from pg_t1 where id > @id order by id",
-            DBDriverCommandBehavior.DEFAULT, Args(("id", 0)), out var reader).GetDBCode());
+            DBDriverCommandBehavior.DEFAULT, DriverValues.Arguments(("id", 0)), out var reader).GetDBCode());
         reader.GetColumnCount(out var count);
         Assert.Equal(5, count);
         Assert.Equal(OK, reader.GetColumnSchema(1, out var name));
@@ -132,7 +119,7 @@ public class PostgreSqlTests
         Assert.Contains("42P01", bad.GetErrorText());
 
         // A host date value is bound as a date, a host datetime as a timestamp.
-        var day = Args(("day", null), ("moment", new DateTime(2024, 1, 2)));
+        var day = DriverValues.Arguments(("day", null), ("moment", new DateTime(2024, 1, 2)));
         day.GetArgument(0).InitWithDate(new DateTime(2024, 1, 2), false);
         Assert.Equal(OK, driver.ExecuteQuery("select @day::text, @moment::text", 0, day, out reader).GetDBCode());
         Assert.Equal(new[] { "2024-01-02|2024-01-02 00:00:00" }, Rows(reader));
@@ -161,16 +148,16 @@ public class PostgreSqlTests
         Exec(driver, "drop procedure if exists pg_p1; create procedure pg_p1(a int, inout b int) as $$ begin b := a * 10 + b; end $$ language plpgsql");
         Exec(driver, "drop function if exists pg_f2; create function pg_f2(a int, b int) returns int as $$ select a * b $$ language sql");
 
-        var result = driver.ExecuteProcedure("pg_p1", 0, Args((null, 4), (null, 5)), out var outs, out _, out var reader);
+        var result = driver.ExecuteProcedure("pg_p1", 0, DriverValues.Arguments((null, 4), (null, 5)), out var outs, out _, out var reader);
         Assert.True(result.GetDBCode() == OK, result.GetErrorText());
         Assert.Equal(45, outs.GetArgument(0).GetValue());
         reader.Close();
 
-        Assert.Equal(OK, driver.ExecuteRPC("pg_f2", Args((null, 6), (null, 7)), out _, out var ret).GetDBCode());
+        Assert.Equal(OK, driver.ExecuteRPC("pg_f2", DriverValues.Arguments((null, 6), (null, 7)), out _, out var ret).GetDBCode());
         Assert.Equal(42, ret.GetValue());
-        Assert.Equal(OK, driver.ExecuteRPC("pg_p1", Args((null, 1), (null, 2)), out outs, out _).GetDBCode());
+        Assert.Equal(OK, driver.ExecuteRPC("pg_p1", DriverValues.Arguments((null, 1), (null, 2)), out outs, out _).GetDBCode());
         Assert.Equal(12, outs.GetArgument(0).GetValue());
-        Assert.NotEqual(OK, driver.ExecuteRPC("pg_nosuch_routine", Args((null, 1)), out _, out _).GetDBCode());
+        Assert.NotEqual(OK, driver.ExecuteRPC("pg_nosuch_routine", DriverValues.Arguments((null, 1)), out _, out _).GetDBCode());
     }
 
     [Fact]
