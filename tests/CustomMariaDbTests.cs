@@ -1,13 +1,12 @@
 using Pribemex.DB.Base;
 using Pribemex.DB.Proxy;
+using static Pribemex.DB.Tests.DriverValues;
 
 namespace Pribemex.DB.Tests;
 
 /// <summary>The provider-neutral driver on MariaDB through the MySql.Data provider file.</summary>
 public class CustomMariaDbTests : IDisposable
 {
-    private static string Env(string name, string fallback) => Environment.GetEnvironmentVariable(name) is { Length: > 0 } value ? value : fallback;
-
     private static readonly string ProviderString = $"Server={Env("MY_HOST", "127.0.0.1")};Port={Env("MY_PORT", "3306")};Database={Env("MY_DATABASE", "pbtest")}";
 
     private readonly IDBDriver _driver;

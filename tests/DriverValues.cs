@@ -5,6 +5,9 @@ namespace Pribemex.DB.Tests;
 /// <summary>Arguments handed to a driver and rows read back through its IDataReader, as the host does.</summary>
 internal static class DriverValues
 {
+    /// <summary>A server setting from the environment, or its loopback default.</summary>
+    public static string Env(string name, string fallback) => Environment.GetEnvironmentVariable(name) is { Length: > 0 } value ? value : fallback;
+
     public static DBArgumentList Arguments(params (string Name, object Value)[] values)
     {
         var list = new DBArgumentList();

@@ -1,6 +1,7 @@
 using Npgsql;
 using Pribemex.DB.Base;
 using Pribemex.DB.Proxy;
+using static Pribemex.DB.Tests.DriverValues;
 
 namespace Pribemex.DB.Tests;
 
@@ -8,8 +9,6 @@ namespace Pribemex.DB.Tests;
 public class PostgreSqlTests
 {
     static readonly int OK = DBDriverConstants.SUCCESS, FAIL = DBDriverConstants.FAILURE;
-
-    static string Env(string name, string fallback) => Environment.GetEnvironmentVariable(name) is { Length: > 0 } v ? v : fallback;
 
     static IDBDriver Open(string password, out string message, out int code, params string[] dbParm)
     {
@@ -30,19 +29,7 @@ public class PostgreSqlTests
         Assert.True(result.GetDBCode() == OK, result.GetErrorText());
     }
 
-    static List<string> Rows(IDataReader reader)
-    {
-        var rows = new List<string>();
-        reader.GetColumnCount(out var count);
-        while (reader.Read(out var canRead) == OK && canRead)
-        {
-            var cells = new List<string>();
-            for (int i = 0; i < count; i++) { reader.GetValue(i, out var value); cells.Add(Convert.ToString(value)); }
-            rows.Add(string.Join("|", cells));
-        }
-        reader.Close();
-        return rows;
-    }
+    static List<string> Rows(IDataReader reader) => ReadAll(reader).ConvertAll(row => string.Join("|", row.Select(Convert.ToString)));
 
     static List<string> Query(IDBDriver driver, string sql)
     {

@@ -1,5 +1,6 @@
 using Pribemex.DB.Base;
 using Pribemex.DB.Proxy;
+using static Pribemex.DB.Tests.DriverValues;
 
 namespace Pribemex.DB.Tests;
 
@@ -8,8 +9,6 @@ namespace Pribemex.DB.Tests;
 public class SecurityConnectTests
 {
     static readonly int OK = DBDriverConstants.SUCCESS;
-
-    static string Env(string name, string fallback) => Environment.GetEnvironmentVariable(name) is { Length: > 0 } v ? v : fallback;
 
     static string FirstCell(IDBDriver driver, string sql)
     {
