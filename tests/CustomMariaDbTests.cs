@@ -34,11 +34,12 @@ public class CustomMariaDbTests : IDisposable
         var secured = CDBDriverProvider.CreateDriver(DBDriverConstants.STANDARD_TYPE);
         secured.GetDBParam(out var dbParam);
         dbParam.SetValue("DriverFile", CustomDrivers.ProviderFile("MySql.Data"));
-        // A secured connect wipes the strings of its connection string in place: hand it a copy.
+        // A copy of the provider string, so a wipe would show here and not in the other tests.
         dbParam.SetValue("providerstring", new string(ProviderString));
         code = secured.Connect($"LogId={Env("MY_USER", "pbtest")};LogPass={Env("MY_PASSWORD", "pbtest")}", dbParam, out message, out _);
         Assert.True(code == DBDriverConstants.SUCCESS, message);
         Assert.Equal(DBDriverConstants.SUCCESS, secured.ExecuteNonQuery("do 1").GetDBCode());
+        Assert.True(dbParam.TryGetValue("providerstring", out string providerString) && providerString == ProviderString);
         secured.DisConnect();
     }
 

@@ -109,10 +109,8 @@ namespace Pribemex.DB.Custom
         {
             if (TryGetDBDriver(out var dbDriver))
             {
-                dbDriver.DisConnect();
+                return dbDriver.DisConnect();
             }
-            // Returns failure even after a successful disconnect, and also when no connection
-            // exists.
             return DBDriverConstants.FAILURE;
         }
 
@@ -548,12 +546,17 @@ namespace Pribemex.DB.Custom
                 connections.Add(providerstring!);
             }
 
-            var connectionString = string.Join(';', connections);
+            // A copy: string.Join hands a sole part back as it is, and the connection string is wiped after use.
+            var connectionString = new string(string.Join(';', connections));
             if (EnableSecurityConnection(dbParam))
             {
+                // Only the login parts built here are wiped, not the caller's provider string.
                 foreach (var connection in connections)
                 {
-                    PointerTypeHelper.ClearData(connection);
+                    if (!ReferenceEquals(connection, providerstring))
+                    {
+                        PointerTypeHelper.ClearData(connection);
+                    }
                 }
                 connections.Clear();
             }
