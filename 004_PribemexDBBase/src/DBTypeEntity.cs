@@ -38,7 +38,7 @@ namespace Pribemex.DB.Base
         public virtual IDbDataParameter CreateParameter(IDbCommand command, IDBValue dbValue)
         {
             IDbDataParameter parameter = command.CreateParameter();
-            parameter.Value = dbValue.GetValue();
+            parameter.Value = dbValue.GetValue() ?? DBNull.Value;
             parameter.ParameterName = dbValue.GetName();
             return parameter;
         }

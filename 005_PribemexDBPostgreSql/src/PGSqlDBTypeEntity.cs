@@ -41,7 +41,7 @@ internal class PGSqlDBTypeEntity : DBTypeEntity
         // be sent without a typed binding.
         ConfigParameter(nativeParameter, false);
 
-        if (nativeParameter.Value == null)
+        if (nativeParameter.Value is null or DBNull)
         {
             nativeParameter.Value = DBNull.Value;
         }
@@ -171,7 +171,7 @@ internal class PGSqlDBTypeEntity : DBTypeEntity
             {
                 // Routine parameters are always typed, even when null, because a procedure call's
                 // signature depends on its argument types.
-                if (isRoutine || parameter.Value != null)
+                if (isRoutine || parameter.Value is not (null or DBNull))
                 {
                     npgsqlParameter.NpgsqlDbType = DbType.Value;
                 }
