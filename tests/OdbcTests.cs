@@ -104,7 +104,7 @@ public class OdbcTests
         Run(driver, "CREATE TABLE odbc_t1 (id int, name varchar(20), amount decimal(10,2), born date)");
         Assert.Equal(1, Run(driver, "INSERT INTO odbc_t1 VALUES (?, ?, ?, ?)", 1, "one", 1.5m, new DateTime(2020, 2, 29)));
         Assert.Equal(1, Run(driver, "INSERT INTO odbc_t1 (id, amount) VALUES (?, ?)", 2, 20m));
-        Assert.Equal(2, Run(driver, "UPDATE odbc_t1 SET amount = amount * ? WHERE id > ?", 2, 0));
+        Assert.Equal(2, Run(driver, "UPDATE odbc_t1 SET amount = amount * ? WHERE id > ?", 2, 0L)); // a long binds as Int64
 
         var result = driver.ExecuteQuery("SELECT id, name, amount, born FROM odbc_t1 WHERE id >= ? ORDER BY id", DBDriverCommandBehavior.DEFAULT, DriverValues.Arguments((null, 1)), out var reader);
         Assert.Equal(DBDriverConstants.SUCCESS, result.GetDBCode());

@@ -44,7 +44,7 @@ namespace Pribemex.DB.Odbc.Standard
 
         private readonly IDictionary<string, DBTypeEntity> _dbTypeMappings;
 
-        private readonly OdbcDBTypeEntity _bigInt = new OdbcDBTypeEntity("bigint", typeof(long), -1, -1, 0, 80, DbType.Binary);
+        private readonly OdbcDBTypeEntity _bigInt = new OdbcDBTypeEntity("bigint", typeof(long), -1, -1, 0, 80, DbType.Int64);
         private readonly OdbcDBTypeEntity _decimal = new OdbcDBTypeEntity("decimal", typeof(decimal), 18, 127, 5, 80, DbType.Decimal);
         private readonly OdbcDBTypeEntity _double = new OdbcDBTypeEntity("double", typeof(double), -1, -1, 0, 80, DbType.Double);
         private readonly OdbcDBTypeEntity _float = new OdbcDBTypeEntity("float", typeof(float), -1, -1, 0, 80, DbType.Double);
