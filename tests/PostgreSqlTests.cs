@@ -212,6 +212,10 @@ public class PostgreSqlTests
         Assert.Equal(2, procedures.GetParameterCount("public", specific));
         var b = procedures.GetParameter("public", specific, 1);
         Assert.Equal(("b", (int)System.Data.ParameterDirection.Input), (b.GetName(), b.GetDirection()));
+        var index = Enumerable.Range(0, procedures.GetCount()).Single(i => procedures.GetName(i) == "pg_f2"); // by index, through the specific name
+        Assert.Equal((2, "a"), (procedures.GetParameterCount(index), procedures.GetParameter(index, 0).GetName()));
+        Assert.NotNull(procedures.GetReturnValue(index));
+        Assert.Contains("select a", procedures.GetDefinition(index));
 
         Assert.Equal(OK, driver.GetUserSchema(out var users));
         var owners = Enumerable.Range(0, users.GetCount()).Select(users.GetName).ToList(); // users are the schemas

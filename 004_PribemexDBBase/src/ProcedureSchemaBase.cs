@@ -289,7 +289,7 @@ namespace Pribemex.DB.Base
         private ParameterInfo InternalGetParameterInfo(int iIndex, bool reacquireParameters)
         {
             string strOwner = DoGetOwner(iIndex);
-            string strName = DoGetName(iIndex);
+            string strName = DoGetSpecificName(iIndex);
 
             return InternalGetParameterInfo(strOwner, strName, reacquireParameters);
         }

@@ -119,7 +119,7 @@ SELECT rtn.specific_name as proc_name,
 
         public string GetDefinition(int index)
         {
-            string name = GetName(index);
+            string name = GetSpecificName(index);
             string owner = GetOwner(index);
 
             return GetProcedureDefinition(name, owner);
@@ -260,7 +260,7 @@ SELECT rtn.specific_name as proc_name,
         public IParameterSchema GetReturnValue(int iIndex)
         {
             string strOwner = base.DoGetOwner(iIndex);
-            string strName = base.DoGetName(iIndex);
+            string strName = base.DoGetSpecificName(iIndex);
 
             return InternalGetReturnValue(strOwner, strName);
         }
