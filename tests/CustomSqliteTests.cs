@@ -36,6 +36,8 @@ internal static class CustomDrivers
             Assert.True(result.GetDBCode() == DBDriverConstants.SUCCESS, result.GetErrorText());
         }
         Assert.Equal(1, env.InsertPBCatEdtTableData("cu_edt", "x", 85, 1, 1, 0, null).GetAffectedRow());
+        Assert.Equal(1, env.InsertPBCatEdtTableData("cu_edt", "y", 85, 1, 2, 0, null).GetAffectedRow()); // one row per sequence
+        Assert.Equal(1, env.UpdatePBCatEdtTableData("cu_edt", "z", 85, 1, 2, 0, null).GetAffectedRow());
         Assert.Equal(1, env.InsertPBCatFmtTableData("cu_fmt", "#,##0", 81, 0).GetAffectedRow());
         Assert.Equal(1, env.InsertPBCatVldTableData("cu_vld", "len(@col) > 0", 81, 0, "It's empty").GetAffectedRow());
         Assert.Equal(1, env.InsertPBCatTblTableData("cu_t9", owner, -12, 400, "N", "N", 0, 34, "Arial", -10, 400, "N", "N", 0, 34, "Arial", -10, 400, "N", "N", 0, 34, "Arial", "table").GetAffectedRow());
@@ -53,7 +55,7 @@ internal static class CustomDrivers
         Assert.Contains("'cu_t9'", env.GetDeletePBCatTblTableDataScript(owner, "cu_t9"));
         Assert.Equal(1, env.DeletePBCatColTableData(owner, "cu_t9").GetAffectedRow());
         Assert.Equal(1, env.DeletePBCatTblTableData(owner, "cu_t9").GetAffectedRow());
-        Assert.Equal(1, env.DeletePBCatEdtTableDataByName("cu_edt").GetAffectedRow());
+        Assert.Equal(2, env.DeletePBCatEdtTableDataByName("cu_edt").GetAffectedRow());
         env.GetPBCatEdtTableData(out reader);
         Assert.Empty(DriverValues.ReadAll(reader));
     }
@@ -87,7 +89,7 @@ public class CustomSqliteTests : IDisposable
         Assert.Equal((DBDriverConstants.FAILURE, $"The specified DriverFile '{file}' are not exists.."), (code, message));
         // Without a connection every call reports the no-connection text.
         Assert.Equal("Failed to connect to the database,need to reconnect  to the database.", missing.ExecuteNonQuery("select 1").GetErrorText());
-        _driver.DisConnect();
+        Assert.Equal(DBDriverConstants.SUCCESS, _driver.DisConnect());
         Assert.NotEqual(DBDriverConstants.SUCCESS, _driver.ExecuteNonQuery("select 1").GetDBCode());
     }
 
@@ -97,7 +99,7 @@ public class CustomSqliteTests : IDisposable
         Assert.Equal(0, _driver.ExecuteNonQuery("create table cs_t1 (id integer primary key, name text, amount real)").GetDBCode());
         var insert = "insert into cs_t1 (id, name, amount) values (@id, @name, @amount)";
         Assert.Equal(1, _driver.ExecuteNonQuery(insert, DriverValues.Arguments(("id", 1), ("name", "one"), ("amount", 1.5))).GetAffectedRow());
-        Assert.Equal(1, _driver.ExecuteNonQuery(insert, DriverValues.Arguments(("id", 2), ("name", "two"), ("amount", 2.5))).GetAffectedRow());
+        Assert.Equal(1, _driver.ExecuteNonQuery(insert, DriverValues.Arguments(("id", 2), ("name", "two"), ("amount", null))).GetAffectedRow());
         var result = _driver.ExecuteQuery("select id, name, amount from cs_t1 where id >= @id order by id", 0, DriverValues.Arguments(("id", 1)), out var reader);
         Assert.Equal(DBDriverConstants.SUCCESS, result.GetDBCode());
         reader.GetName(1, out var column);
@@ -109,7 +111,7 @@ public class CustomSqliteTests : IDisposable
         Assert.Equal((1, "one", 1.5), (id, name, amount));
         var rest = DriverValues.ReadAll(reader);
         Assert.Single(rest);
-        Assert.Equal("two", rest[0][1]);
+        Assert.Equal(("two", DBNull.Value), (rest[0][1], rest[0][2]));
         var bad = _driver.ExecuteNonQuery("insert into cs_nowhere values (1)");
         Assert.NotEqual(DBDriverConstants.SUCCESS, bad.GetDBCode());
         Assert.Contains("no such table", bad.GetErrorText());

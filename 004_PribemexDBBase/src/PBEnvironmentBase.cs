@@ -78,7 +78,7 @@ namespace Pribemex.DB.Base
             ("pbc_ptm", _name254), ("pbc_bmap", _name254), ("pbc_init", _name254), ("pbc_cmnt", _name254),
             ("pbc_edit", _name254), ("pbc_tag", _name254));
 
-        private static readonly CatalogTable _edtTable = new CatalogTable("pb_cat_edt", new[] { "pbe_name" },
+        private static readonly CatalogTable _edtTable = new CatalogTable("pb_cat_edt", new[] { "pbe_name", "pbe_seqn" },
             ("pbe_name", _name254), ("pbe_edt", _name254), ("pbe_type", null), ("pbe_cntr", _int),
             ("pbe_seqn", null), ("pbe_flag", null), ("pbe_work", _name254));
 
@@ -180,10 +180,10 @@ namespace Pribemex.DB.Base
         #region Delete
 
         protected ISQLResult DoDeletePBCatEdtTableDataByName(string strName)
-            => Execute(DeleteFormat(_edtTable, _edtTable.Keys), new object[] { strName });
+            => Execute(DeleteFormat(_edtTable, new[] { "pbe_name" }), new object[] { strName });
 
         protected string DoGetDeletePBCatEdtTableDataByNameScript(string strName)
-            => BuildSql(DeleteFormat(_edtTable, _edtTable.Keys), new object[] { strName }, null);
+            => BuildSql(DeleteFormat(_edtTable, new[] { "pbe_name" }), new object[] { strName }, null);
 
         protected ISQLResult DoDeletePBCatFmtTableDataByName(string strName)
             => Execute(DeleteFormat(_fmtTable, _fmtTable.Keys), new object[] { strName });
