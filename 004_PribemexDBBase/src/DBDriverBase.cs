@@ -84,7 +84,7 @@ namespace Pribemex.DB.Base
 
         #region External methods used
         [DllImport("PBSHR.DLL")]
-        private extern static int DBI_GetSecurityConnectPropValue([MarshalAs(UnmanagedType.LPWStr)] string strSecurityConnect,
+        private extern static long DBI_GetSecurityConnectPropValue([MarshalAs(UnmanagedType.LPWStr)] string strSecurityConnect,
             [MarshalAs(UnmanagedType.LPWStr)] StringBuilder strDBMS,
             [MarshalAs(UnmanagedType.LPWStr)] StringBuilder strDatabase,
             [MarshalAs(UnmanagedType.LPWStr)] StringBuilder strDBParm,

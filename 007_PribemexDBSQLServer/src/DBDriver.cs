@@ -7,6 +7,7 @@ using System.Text;
 using Pribemex.DB.Base.Common;
 using Pribemex.DB.SQLServer;
 using Microsoft.Data.SqlClient;
+using IDataReader = Pribemex.DB.Base.IDataReader;
 
 namespace Pribemex.DB.SQLServer
 {
@@ -78,7 +79,7 @@ namespace Pribemex.DB.SQLServer
         /// Tries to run the text as a stored-procedure call; if parsing, procedure lookup or
         /// execution throws, the same text is run as a plain query instead.
         /// </summary>
-        public ISQLResult ExecuteCommand(string strSql, int commandBehavior, out IDBArgumentList dbOutArgumentList, out IDBValue objReturn, out Pribemex.DB.Base.IDataReader dataReader)
+        public ISQLResult ExecuteCommand(string strSql, int commandBehavior, out IDBArgumentList dbOutArgumentList, out IDBValue objReturn, out IDataReader dataReader)
         {
             dataReader = null;
             objReturn = null;
@@ -103,7 +104,7 @@ namespace Pribemex.DB.SQLServer
             return base.DoExecuteNonQuery(strSql, dbInArgumentList);
         }
 
-        public ISQLResult ExecuteQuery(string strSql, int commandBehavior, IDBArgumentList dbInArgumentList, out Pribemex.DB.Base.IDataReader dataReader)
+        public ISQLResult ExecuteQuery(string strSql, int commandBehavior, IDBArgumentList dbInArgumentList, out IDataReader dataReader)
         {
             // Only text that starts with "execute " (case-insensitive, after trimming) is
             // rewritten; "exec " and other statements pass through unchanged.
@@ -121,7 +122,7 @@ namespace Pribemex.DB.SQLServer
             return base.DoExecuteQuery(strSql, GetCommandBehavior(commandBehavior), dbInArgumentList, out dataReader);
         }
 
-        public ISQLResult ExecuteProcedure(string strProName, int commandBehavior, IDBArgumentList dbInArgumentList, out IDBArgumentList dbOutArgumentList, out IDBValue objReturn, out Pribemex.DB.Base.IDataReader dataReader)
+        public ISQLResult ExecuteProcedure(string strProName, int commandBehavior, IDBArgumentList dbInArgumentList, out IDBArgumentList dbOutArgumentList, out IDBValue objReturn, out IDataReader dataReader)
         {
             return base.DoExecuteProcedure(strProName, GetCommandBehavior(commandBehavior), dbInArgumentList, out dbOutArgumentList, out objReturn, out dataReader);
         }
@@ -361,7 +362,7 @@ namespace Pribemex.DB.SQLServer
             return base.DoPrepareCommand(strCommand);
         }
 
-        protected override Pribemex.DB.Base.IDataReader CreateDataReader(IDbCommand command, System.Data.IDataReader dataReader)
+        protected override IDataReader CreateDataReader(IDbCommand command, System.Data.IDataReader dataReader)
         {
             return new DataReader(command, dataReader, _sqlHelper);
         }
@@ -459,7 +460,7 @@ namespace Pribemex.DB.SQLServer
         protected override string GetVersion()
         {
             string version = string.Empty;
-            if (base.DoExecuteQuery(_versionSql, CommandBehavior.Default, null, out Pribemex.DB.Base.IDataReader dataReader).GetDBCode() == DBDriverConstants.SUCCESS)
+            if (base.DoExecuteQuery(_versionSql, CommandBehavior.Default, null, out IDataReader dataReader).GetDBCode() == DBDriverConstants.SUCCESS)
             {
                 try
                 {
@@ -483,7 +484,7 @@ namespace Pribemex.DB.SQLServer
         {
             string currentUser = string.Empty;
 
-            if (base.DoExecuteQuery(_currentUserSql, CommandBehavior.Default, null, out Pribemex.DB.Base.IDataReader dataReader).GetDBCode() == DBDriverConstants.SUCCESS)
+            if (base.DoExecuteQuery(_currentUserSql, CommandBehavior.Default, null, out IDataReader dataReader).GetDBCode() == DBDriverConstants.SUCCESS)
             {
                 try
                 {
@@ -525,7 +526,7 @@ namespace Pribemex.DB.SQLServer
         /// Finds the procedure overload that matches the parsed arguments and merges the caller's
         /// values into its full parameter list before execution.
         /// </summary>
-        private ISQLResult ExecuteCommand(ProcedureSyntaxInfo syntaxInfo, int commandBehavior, out IDBArgumentList dbOutArgumentList, out IDBValue objReturn, out Pribemex.DB.Base.IDataReader dataReader)
+        private ISQLResult ExecuteCommand(ProcedureSyntaxInfo syntaxInfo, int commandBehavior, out IDBArgumentList dbOutArgumentList, out IDBValue objReturn, out IDataReader dataReader)
         {
             var procedures = base.GetProcedureInfo(syntaxInfo.SqlText, syntaxInfo.NameSegment);
             var procedure = base.GetMatchProcedureWithArgument(procedures, syntaxInfo.DBArgumentList);

@@ -5,7 +5,8 @@
  * a plain string of entries "Name=value;" with the names DBMS, Database, DBParm, DBPass, Lock,
  * LogId, LogPass, ServerName and UserId (a value holding ';' is written in double quotes), and
  * fills the caller's UTF-16 buffers: 7680 characters for DBParm, 256 for the others, and LogPass
- * into the 256 bytes the caller allocated. Built with gcc into the output folder as PBSHR.DLL.
+ * into the 256 bytes the caller allocated, and returns the number of entries it read, as the 64-bit
+ * value its caller declares. Built with gcc into the output folder as PBSHR.DLL.
  */
 #include <stdint.h>
 #include <string.h>
@@ -43,13 +44,13 @@ static void put(wchar16 *dest, size_t capacity, const wchar16 *value, size_t len
     dest[len] = 0;
 }
 
-int DBI_GetSecurityConnectPropValue(const wchar16 *connect, wchar16 *dbms, wchar16 *database, wchar16 *dbparm,
+int64_t DBI_GetSecurityConnectPropValue(const wchar16 *connect, wchar16 *dbms, wchar16 *database, wchar16 *dbparm,
     wchar16 *dbpass, wchar16 *lock, wchar16 *logid, wchar16 *logpass, wchar16 *server, wchar16 *userid)
 {
     wchar16 *slots[] = { dbms, database, dbparm, dbpass, lock, logid, logpass, server, userid };
     size_t capacities[] = { 256, 256, 7680, 256, 256, 256, 128, 256, 256 };
     size_t i, pos = 0, len;
-    int found = 0;
+    int64_t found = 0;
     static const wchar16 empty[] = { 0 };
 
     for (i = 0; i < 9; i++) put(slots[i], capacities[i], empty, 0);

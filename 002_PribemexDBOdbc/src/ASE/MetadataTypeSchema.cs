@@ -139,7 +139,7 @@ namespace Pribemex.DB.Odbc.ASE
             map["text"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.LONGVARCHAR, PBDataType.STRINGLONG);
             // float is bound as NUMERIC on the ADO side but exposed as DOUBLE to the host.
             // Changing either half alters how values of this type are bound and read.
-            map["float"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.NUMERIC, PBDataType.FLOAT);
+            map["float"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.NUMERIC, PBDataType.DOUBLE);
             map["datetime"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.TIMESTAMP, PBDataType.DATETIME);
             // The unicode character types bind as their N-variants, but the host sees plain CHAR
             // and VARCHAR. Width handling therefore follows the host type, not the bind type.
@@ -153,7 +153,7 @@ namespace Pribemex.DB.Odbc.ASE
             map["usmallint"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.SMALLINT, PBDataType.UINT);
             map["bigdatetime"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.BIGDATETIME, PBDataType.DATETIME);
             map["bigtime"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.TIME, PBDataType.TIME);
-            map["double precision"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.DOUBLE, PBDataType.FLOAT);
+            map["double precision"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.DOUBLE, PBDataType.DOUBLE);
             // Java object columns surface to the host as TEXT.
             map["java.lang.Object"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.JAVALANGOBJECT, PBDataType.STRINGLONG);
             return map;

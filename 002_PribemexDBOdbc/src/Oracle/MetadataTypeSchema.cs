@@ -147,17 +147,17 @@ namespace Pribemex.DB.Odbc.Oracle
             map["BLOB"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.BLOB, PBDataType.BLOB);
             // ROWID and the two INTERVAL types have no runtime type of their own and map to ANY.
             map["ROWID"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.ORA_ROWID, PBDataType.ANY);
-            map["LONG"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.ORA_LONG, PBDataType.VCHAR);
-            map["CLOB"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.CLOB, PBDataType.VCHAR);
-            map["NCLOB"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.NCLOB, PBDataType.VCHAR);
+            map["LONG"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.ORA_LONG, PBDataType.STRING);
+            map["CLOB"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.CLOB, PBDataType.STRING);
+            map["NCLOB"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.NCLOB, PBDataType.STRING);
             map["BFILE"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.ORA_BFILE, PBDataType.BLOB);
             map["INTERVAL YEAR TO MONTH"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.INTERVAL_YM, PBDataType.ANY);
             map["INTERVAL DAY TO SECOND"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.INTERVAL_DS, PBDataType.ANY);
-            map["BINARY_DOUBLE"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.BINARYDOUBLE, PBDataType.FLOAT);
-            map["BINARY_FLOAT"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.BINARYFLOAT, PBDataType.FLOAT4);
+            map["BINARY_DOUBLE"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.BINARYDOUBLE, PBDataType.DOUBLE);
+            map["BINARY_FLOAT"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.BINARYFLOAT, PBDataType.REAL);
             // Unlike the other keys, this one is mixed case, so a lookup succeeds only if the base
             // map's key comparison matches the name as spelled here.
-            map["XMLType"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.XML, PBDataType.VCHAR);
+            map["XMLType"] = new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.XML, PBDataType.STRING);
 
             return map;
         }
