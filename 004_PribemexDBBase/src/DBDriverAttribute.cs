@@ -3,7 +3,7 @@ using System;
 namespace Pribemex.DB.Base
 {
     /// <summary>
-    /// Marks a driver class with its numeric type (or DatabaseType) and assembly name; AllowMultiple = false allows
+    /// Marks a driver class with its numeric type and assembly name; AllowMultiple = false allows
     /// only one pair per class.
     /// </summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
@@ -12,6 +12,9 @@ namespace Pribemex.DB.Base
         public int DBDrvierType { get; } = dbDriverType;
         public string DBDriverName { get; } = dbDriverName;
 
+        /// <summary>
+        /// The same mark with the type given as a DatabaseType, stored as its number.
+        /// </summary>
         public DBDriverAttribute(Common.DatabaseType dbDriverType, string dbDriverName) : this((int)dbDriverType, dbDriverName) { }
     }
 }

@@ -206,16 +206,34 @@ namespace Pribemex.DB.Base
 		, TIMESTAMPLTZ = 226// TIMESTAMP WITH LOCAL TIME ZONE
 		, UROWID = 227
 		// Oracle driver (009) names for existing members.
-		, __PB_TYPE_NVARCHAR2 = NVARCHAR, __PB_TYPE_BLOB = BLOB, __PB_TYPE_ROWID = ORA_ROWID, __PB_TYPE_UROWID = UROWID
-		, __PB_TYPE_CLOB = CLOB, __PB_TYPE_NCLOB = NCLOB, __PB_TYPE_DATE = DATE, __PB_TYPE_XMLTYPE = XML
-		, __PB_TYPE_INTERVAL_YM = INTERVAL_YM, __PB_TYPE_INTERVAL_DS = INTERVAL_DS
-		, __PB_TYPE_BINARY_DOUBLE = BINARYDOUBLE, __PB_TYPE_BINARY_FLOAT = BINARYFLOAT
-		, __PB_TYPE_BINARYDOUBLE = BINARYDOUBLE, __PB_TYPE_BINARYFLOAT = BINARYFLOAT, __PB_TYPE_SINGLE = REAL
-		, __PB_TYPE_INT16 = SMALLINT, __PB_TYPE_INT32 = INT, __PB_TYPE_INT64 = BIGINT
-		, __PB_TYPE_TIMESTAMP_TZ = TIMESTAMPTZ, __PB_TYPE_TIMESTAMP_LTZ = TIMESTAMPLTZ, __PB_TYPE_NUMBER = DECIMAL
-		, __PB_TYPE_NUMBER_IDENTITY = NUMBERIDENTITY, __PB_TYPE_FLOAT_IDENTITY = FLOATIDENTITY, __PB_TYPE_BOOL = BOOL
-		, REFERENCE_LONGVARBINARY = LONGVARBINARY, REFERENCE_VARBINARY = VARBINARY
-		, REFERENCE_LONGVARCHAR = LONGVARCHAR, REFERENCE_BFILE = ORA_BFILE
+		, __PB_TYPE_NVARCHAR2 = NVARCHAR
+		, __PB_TYPE_BLOB = BLOB
+		, __PB_TYPE_ROWID = ORA_ROWID
+		, __PB_TYPE_UROWID = UROWID
+		, __PB_TYPE_CLOB = CLOB
+		, __PB_TYPE_NCLOB = NCLOB
+		, __PB_TYPE_DATE = DATE
+		, __PB_TYPE_XMLTYPE = XML
+		, __PB_TYPE_INTERVAL_YM = INTERVAL_YM
+		, __PB_TYPE_INTERVAL_DS = INTERVAL_DS
+		, __PB_TYPE_BINARY_DOUBLE = BINARYDOUBLE
+		, __PB_TYPE_BINARY_FLOAT = BINARYFLOAT
+		, __PB_TYPE_BINARYDOUBLE = BINARYDOUBLE
+		, __PB_TYPE_BINARYFLOAT = BINARYFLOAT
+		, __PB_TYPE_SINGLE = REAL
+		, __PB_TYPE_INT16 = SMALLINT
+		, __PB_TYPE_INT32 = INT
+		, __PB_TYPE_INT64 = BIGINT
+		, __PB_TYPE_TIMESTAMP_TZ = TIMESTAMPTZ
+		, __PB_TYPE_TIMESTAMP_LTZ = TIMESTAMPLTZ
+		, __PB_TYPE_NUMBER = DECIMAL
+		, __PB_TYPE_NUMBER_IDENTITY = NUMBERIDENTITY
+		, __PB_TYPE_FLOAT_IDENTITY = FLOATIDENTITY
+		, __PB_TYPE_BOOL = BOOL
+		, REFERENCE_LONGVARBINARY = LONGVARBINARY
+		, REFERENCE_VARBINARY = VARBINARY
+		, REFERENCE_LONGVARCHAR = LONGVARCHAR
+		, REFERENCE_BFILE = ORA_BFILE
 
 		, GTSVECTORY = 229
 
@@ -228,21 +246,90 @@ namespace Pribemex.DB.Base
         , ARRAY = 9999
         // Names the PostgreSQL driver's type map uses: each stands for the member it names, and
         // ADArray is a flag bit above every other value, OR'd with the element type.
-        , ADSmallint = SMALLINT, ADSmallintIdentity = SMALLINTIDENTITY, ADInt2 = INT2, ADInteger = INT1, ADInt = INT
-        , ADIntegerIdentity = INTIDENTITY, ADInt4 = INT, ADBigint = BIGINT, ADBigintIdentity = BIGINTIDENTITY, ADInt8 = INT8
-        , ADSingle = REAL, ADFloat4 = REAL, ADDouble = DOUBLE, ADFloat8 = DOUBLE, ADNumeric = NUMERIC, ADDecimal = DECIMAL
-        , ADCurrency = MONEY, ADLongVarChar = LONGVARCHAR, ADJSONB = JSONB, ADJson = JSON, ADXml = XML, ADCitext = CITEXT
-        , ADCharacter = CHAR1, ADChar = CHARVARYING, ADCharacterVaryingN = CHARVARYING, ADVarChar = VARCHAR, ADBpChar = CHAR2
-        , ADInternalChar = CHAR3, ADName = SYSNAME, ADTimestamp = TIMESTAMP, ADTimestampTZ = TIMESTAMPTZ, ADInterval = INTERVAL
-        , ADDate = DATE, ADTime = TIME, ADTimeTZ = TIMETZ, ADMacAddr = MACADDR, ADMacAddr8 = MACADDR8, ADInet = INET, ADCidr = CIDR
-        , ADPoint = POINT, ADBox = BOX, ADLine = LINE, ADLseg = LSEG, ADPath = PATH, ADPolygon = POLYGON, ADCircle = CIRCLE
-        , ADXid = XID, ADXid8 = XID8, ADOid = OID, ADCid = CID, ADRegType = REGTYPE, ADTid = TID, ADOidVector = OIDVECTOR
-        , ADInt4Range = INT4RANGE, ADInt4MultiRange = INT4MULTIRANGE, ADInt8Range = INT8RANGE, ADInt8MultiRange = INT8MULTIRANGE
-        , ADNumRange = NUMRANGE, ADNumMultiRange = NUMMULTIRANGE, ADTsRange = TSRANGE, ADTsMultiRange = TSMULTIRANGE
-        , ADTsTzRange = TSTZRANGE, ADTsTzMultiRange = TSTZMULTIRANGE, ADDateRange = DATERANGE, ADDateMultiRange = DATEMULTIRANGE
-        , ADInt2Vector = INT2VECTOR, ADTsQuery = TSQUERY, ADTsVector = TSVECTOR, ADRegConfig = RECONFIG, ADLTree = LTREE
-        , ADLQuery = LQUERY, ADLTxtQuery = LTXTQUERY, ADUUID = GUID, ADBoolean = BOOL, ADBool = BOOL, ADBinary = BINARY
-        , ADBit = BIT2, ADBitVarying = BITVARYING, ADBitVaryingN = BITVARYING, ADVarBit = VARBIT, ADHstore = HSTORE
-        , ADGtsVector = GTSVECTORY, ADRegDictionary = REGDICTIONARY, ADRefCursor = REFCURSOR, ADArray = 0x10000
+        , ADSmallint = SMALLINT
+        , ADSmallintIdentity = SMALLINTIDENTITY
+        , ADInt2 = INT2
+        , ADInteger = INT1
+        , ADInt = INT
+        , ADIntegerIdentity = INTIDENTITY
+        , ADInt4 = INT
+        , ADBigint = BIGINT
+        , ADBigintIdentity = BIGINTIDENTITY
+        , ADInt8 = INT8
+        , ADSingle = REAL
+        , ADFloat4 = REAL
+        , ADDouble = DOUBLE
+        , ADFloat8 = DOUBLE
+        , ADNumeric = NUMERIC
+        , ADDecimal = DECIMAL
+        , ADCurrency = MONEY
+        , ADLongVarChar = LONGVARCHAR
+        , ADJSONB = JSONB
+        , ADJson = JSON
+        , ADXml = XML
+        , ADCitext = CITEXT
+        , ADCharacter = CHAR1
+        , ADChar = CHARVARYING
+        , ADCharacterVaryingN = CHARVARYING
+        , ADVarChar = VARCHAR
+        , ADBpChar = CHAR2
+        , ADInternalChar = CHAR3
+        , ADName = SYSNAME
+        , ADTimestamp = TIMESTAMP
+        , ADTimestampTZ = TIMESTAMPTZ
+        , ADInterval = INTERVAL
+        , ADDate = DATE
+        , ADTime = TIME
+        , ADTimeTZ = TIMETZ
+        , ADMacAddr = MACADDR
+        , ADMacAddr8 = MACADDR8
+        , ADInet = INET
+        , ADCidr = CIDR
+        , ADPoint = POINT
+        , ADBox = BOX
+        , ADLine = LINE
+        , ADLseg = LSEG
+        , ADPath = PATH
+        , ADPolygon = POLYGON
+        , ADCircle = CIRCLE
+        , ADXid = XID
+        , ADXid8 = XID8
+        , ADOid = OID
+        , ADCid = CID
+        , ADRegType = REGTYPE
+        , ADTid = TID
+        , ADOidVector = OIDVECTOR
+        , ADInt4Range = INT4RANGE
+        , ADInt4MultiRange = INT4MULTIRANGE
+        , ADInt8Range = INT8RANGE
+        , ADInt8MultiRange = INT8MULTIRANGE
+        , ADNumRange = NUMRANGE
+        , ADNumMultiRange = NUMMULTIRANGE
+        , ADTsRange = TSRANGE
+        , ADTsMultiRange = TSMULTIRANGE
+        , ADTsTzRange = TSTZRANGE
+        , ADTsTzMultiRange = TSTZMULTIRANGE
+        , ADDateRange = DATERANGE
+        , ADDateMultiRange = DATEMULTIRANGE
+        , ADInt2Vector = INT2VECTOR
+        , ADTsQuery = TSQUERY
+        , ADTsVector = TSVECTOR
+        , ADRegConfig = RECONFIG
+        , ADLTree = LTREE
+        , ADLQuery = LQUERY
+        , ADLTxtQuery = LTXTQUERY
+        , ADUUID = GUID
+        , ADBoolean = BOOL
+        , ADBool = BOOL
+        , ADBinary = BINARY
+        , ADBit = BIT2
+        , ADBitVarying = BITVARYING
+        , ADBitVaryingN = BITVARYING
+        , ADVarBit = VARBIT
+        , ADHstore = HSTORE
+        , ADGtsVector = GTSVECTORY
+        , ADRegDictionary = REGDICTIONARY
+        , ADRefCursor = REFCURSOR
+        , ADArray = 0x10000
 	}
 }

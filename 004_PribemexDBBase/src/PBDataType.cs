@@ -77,7 +77,10 @@ namespace Pribemex.DB.Base
         , INTERVAL_DS = 37
         , INTERVAL_YM = 38
         // Oracle driver (009) names for existing members.
-        , STRING = VCHAR, DOUBLE = FLOAT, REAL = FLOAT4, BOOLEAN = BOOL
+        , STRING = VCHAR
+        , DOUBLE = FLOAT
+        , REAL = FLOAT4
+        , BOOLEAN = BOOL
         , CLOB = 40
         , NCLOB = 41
         , UNICHAR = 42 //unichar(n)
@@ -86,8 +89,22 @@ namespace Pribemex.DB.Base
         , ANY = 45 //a column with no host type of its own
         ,ARRAY = 999
         // Names the PostgreSQL driver's type map uses; DArray is a flag bit OR'd with the element type.
-        , DSmallint = SINT, DInt = INT, DBigint = INT64, DLongLong = INT64, DReal = FLOAT4, DDouble = FLOAT, DDecimal = DECIMAL
-        , DDatetime = DATETIME, DString = VCHAR, DDate = DATE, DTime = TIME, DUInt = UINT, DULongLong = UINT64
-        , DTimestamp = TIMESTAMP, DBlob = BLOB, DBit = BIT, DArray = 0x10000
+        , DSmallint = SINT
+        , DInt = INT
+        , DBigint = INT64
+        , DLongLong = INT64
+        , DReal = FLOAT4
+        , DDouble = FLOAT
+        , DDecimal = DECIMAL
+        , DDatetime = DATETIME
+        , DString = VCHAR
+        , DDate = DATE
+        , DTime = TIME
+        , DUInt = UINT
+        , DULongLong = UINT64
+        , DTimestamp = TIMESTAMP
+        , DBlob = BLOB
+        , DBit = BIT
+        , DArray = 0x10000
     }
 }

@@ -16,7 +16,7 @@ namespace Pribemex.DB.Base
     /// </summary>
     public abstract class PBEnvironmentBase
     {
-        protected readonly IDBDriver _dbDriver;
+        private readonly IDBDriver _dbDriver;
         protected readonly ISQLHelper _sqlHelper;
         protected readonly ITableSchema _tableSchema;
         private readonly IMetadataTypeSchema _metadataTypeSchema;

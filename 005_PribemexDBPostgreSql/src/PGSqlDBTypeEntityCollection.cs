@@ -217,7 +217,7 @@ internal class PGSqlDBTypeEntityCollection : DBTypeEntityCollection
     /// </summary>
     public override DBTypeEntity Find(IDBValue dbValue)
     {
-        // DateType values map to the date column type here and never reach the base lookup.
+        // eDATE_TYPE values map to the date column type here and never reach the base lookup.
         if (dbValue.GetPBType() == EnumPBValueType.eDATE_TYPE)
             return _date; // 特殊处理 DateOnly 类型
         return base.Find(dbValue);

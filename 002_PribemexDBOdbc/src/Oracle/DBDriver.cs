@@ -444,8 +444,8 @@ class DBDriver : DBDriverBase, IDBDriver
         {
             var entity = GetDBTypeEntityCollection().Find(parameterSchema.GetTypeName());
             // The entity gets a null value here; the value, name and direction are then
-            // overwritten from the schema. The direction cast assumes DataDirection shares the
-            // numeric values of ParameterDirection.
+            // overwritten from the schema. The direction cast takes the ParameterDirection value
+            // that GetDirection returns as an int.
             var dbParameter = entity.CreateProcedureParameter(command, null!, parameterSchema);
             dbParameter.Value = parameterSchema.GetDefaultValue();
             dbParameter.ParameterName = parameterSchema.GetName();

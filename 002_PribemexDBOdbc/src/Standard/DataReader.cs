@@ -158,7 +158,6 @@ namespace Pribemex.DB.Odbc.Standard
 
         public int GetGuid(int iIndex, out Guid guidValue)
         {
-            guidValue = default;
             return DoGetGuid(iIndex, out guidValue);
         }
 
