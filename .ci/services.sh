@@ -5,9 +5,10 @@ set -euo pipefail
 PG_USER=${PG_USER:-pbtest}; PG_PASSWORD=${PG_PASSWORD:-pbtest}; PG_DATABASE=${PG_DATABASE:-pbtest}
 MY_USER=${MY_USER:-pbtest}; MY_PASSWORD=${MY_PASSWORD:-pbtest}; MY_DATABASE=${MY_DATABASE:-pbtest}
 export DEBIAN_FRONTEND=noninteractive
-if ! command -v pg_ctlcluster >/dev/null || [ ! -x /usr/sbin/mariadbd ] || [ ! -e /usr/lib/x86_64-linux-gnu/odbc/psqlodbcw.so ]; then
+PACKAGES="postgresql mariadb-server unixodbc odbc-postgresql odbc-mariadb gcc"
+if ! dpkg -s $PACKAGES >/dev/null 2>&1; then
   apt-get update -qq
-  apt-get install -y -qq postgresql mariadb-server unixodbc odbc-postgresql odbc-mariadb gcc >/dev/null
+  apt-get install -y -qq $PACKAGES >/dev/null
 fi
 
 # PostgreSQL, password login on 127.0.0.1.
