@@ -100,6 +100,19 @@ public class NetInteropTests
     }
 
     [Fact]
+    public void Update_WritesAValueIntoACellThatWasNull()
+    {
+        var t = Table();
+        var grid = Grid();
+        var h = new DataTableHandler(t, DW, grid);
+        h.Retrieve();
+        grid.SetItemString(DW, 2, 2, P, "bo");
+        grid.SetItemDecimal(DW, 3, 3, P, "4.5");
+        h.Update();
+        Assert.Equal(new object[] { "bo", 4.5m }, new[] { t.Rows.Find(2)["name"], t.Rows.Find(3)["price"] });
+    }
+
+    [Fact]
     public void ColumnMismatch_IsReportedByTheHandlers()
     {
         var grid = Grid(4);

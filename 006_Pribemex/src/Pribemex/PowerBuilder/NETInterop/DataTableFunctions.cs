@@ -385,6 +385,10 @@ namespace Pribemex.PowerBuilder.NETInterop
             // Indexed by table ordinal, so columnNumber must be the DataColumn ordinal, not a grid
             // column number.
             string strColType = this.m_DataTableColumnTypes[columnNumber];
+            // A cell that is null on both sides (DBNull in the table, null as the grid's original
+            // value) has nothing to compare, so it is written.
+            if (compareOriginalValue && row.IsNull(columnNumber) && originalValue == null)
+                compareOriginalValue = false;
             switch (strColType)
             {
                 // With compareOriginalValue set, each case writes only when the current table
