@@ -77,6 +77,33 @@ public class NetInteropTests
     }
 
     [Fact]
+    public void TableChanges_ReachTheGrid_AndUpdateSendsNoneBack()
+    {
+        var t = Table();
+        var grid = Grid();
+        var h = new DataTableHandler(t, DW, grid);
+        h.Retrieve();
+        DataRow four = t.NewRow();
+        four["id"] = 4;
+        four["active"] = false;
+        t.Rows.Add(four);
+        t.Rows.Find(1)["price"] = 13m;
+        t.Rows.Find(2).Delete();
+        Assert.Equal(3, grid.RowCount(DW));
+        Assert.Equal(new object[] { 1, "ann", 13m, Day, 1.0 }, GridRow(h, 1));
+        Assert.Equal(new object[] { 4, null, null, null, 0.0 }, GridRow(h, 3));
+        grid.SetItemString(DW, 2, 2, P, "cyd");
+        grid.DeleteRow(DW, 3, P);
+        int r = grid.InsertRow(DW, 0, P);
+        grid.SetItemDouble(DW, r, 1, P, 5);
+        grid.SetItemDouble(DW, r, 5, P, 1);
+        h.Update();
+        Assert.Equal(3, grid.RowCount(DW));
+        Assert.Equal(new[] { 1, 3, 5 }, t.Select().Select(x => (int)x["id"]));
+        Assert.Equal("cyd", t.Rows.Find(3)["name"]);
+    }
+
+    [Fact]
     public void BindAdoDataTable_EditReachesTheViewRowAndFocusChangeCommitsIt()
     {
         var t = Table();

@@ -12,8 +12,8 @@ namespace Pribemex.PowerBuilder.NETInterop
     {
         #region 实例变量
         /// <summary>
-        /// Handlers are keyed by the grid handle and held weakly, so this map never keeps a handler
-        /// alive; once a handler is collected, lookups for its grid return null.
+        /// Handlers are keyed by the grid handle and held weakly; what keeps a handler alive is its
+        /// table's (or view's) events, for as long as the table lives.
         /// </summary>
         Dictionary<int, WeakReference> m_Handlers;
         #endregion
@@ -38,7 +38,9 @@ namespace Pribemex.PowerBuilder.NETInterop
         private void SetHandler(Int32 givenDW, Object Handler) 
         { 
             // A later Retrieve or bind for the same grid replaces the earlier handler rather than
-            // adding a second one.
+            // adding a second one; the earlier one stops taking the table's changes.
+            object earlier = this.GetHandler(givenDW);
+            if (earlier is DataTableHandler) ((DataTableHandler)earlier).PushDataTableChanges(false);
             m_Handlers[givenDW] = new WeakReference(Handler, false); 
         }
         #endregion
@@ -262,6 +264,8 @@ namespace Pribemex.PowerBuilder.NETInterop
             short iDWColumn = this.SF.GetColumnNumber(this.m_pDW, given_Column.ColumnName);
             ///Update it here with given new value
             this.SetDataWindowItem(iDWRow, iDWColumn, iDataBuffer, newValue);
+            //The table holds the value already, so it is the item's original value, not an edit for Update.
+            this.SF.SetItemStatus(this.m_pDW, iDWRow, iDWColumn, (short)iDataBuffer, 0);
         }
         #endregion
 
@@ -316,6 +320,7 @@ namespace Pribemex.PowerBuilder.NETInterop
             // The end notice is sent only if every row was added; an exception in AddDWRow skips
             // it.
             this.SF.NotifyEndRetrieve(m_pDW);
+            this.PushDataTableChanges(true);
         }
 
         //Return the DataTable row matching the given DataWindow row.  Return null if the row is not found.
@@ -739,9 +744,17 @@ namespace Pribemex.PowerBuilder.NETInterop
             return true;
         }
 
+        //The changes Update makes in the DataTable come from the DataWindow, so they are not pushed back to it.
+        public void Update()
+        {
+            this.PushDataTableChanges(false);
+            try { this.UpdateDataTable(); }
+            finally { this.PushDataTableChanges(true); }
+        }
+
         //Update the underlying data table with all the changes made in the DataWindow
         //Reports the count of inserted, deleted and modified rows through NotifyEndUpdate.
-        public void Update()
+        private void UpdateDataTable()
         {
             int rowIndex;//For loop index
             int iDeleted = 0;
@@ -839,6 +852,36 @@ namespace Pribemex.PowerBuilder.NETInterop
         #endregion
         
         #region DataSet Push Notification
+        //Starts (or stops) pushing the rows added, changed and deleted in the DataTable to the DataWindow.
+        internal void PushDataTableChanges(bool push)
+        {
+            this.m_DataTable.ColumnChanged -= this.OnDataTableColumnChanged;
+            this.m_DataTable.RowDeleting -= this.OnDataTableRowDeleting;
+            this.m_DataTable.RowChanged -= this.OnDataTableRowChanged;
+            if (!push) return;
+            this.m_DataTable.ColumnChanged += this.OnDataTableColumnChanged;
+            this.m_DataTable.RowDeleting += this.OnDataTableRowDeleting;
+            this.m_DataTable.RowChanged += this.OnDataTableRowChanged;
+        }
+
+        private void OnDataTableColumnChanged(object sender, DataColumnChangeEventArgs e)
+        {
+            //A row not yet added to the DataTable has no DataWindow row.
+            if (e.Row.RowState != DataRowState.Detached)
+                this.ModifyDWColumn(e.Row, e.Column, e.ProposedValue.ToString());
+        }
+
+        private void OnDataTableRowDeleting(object sender, DataRowChangeEventArgs e)
+        {
+            this.DeleteDWRow(e.Row);
+        }
+
+        private void OnDataTableRowChanged(object sender, DataRowChangeEventArgs e)
+        {
+            if (e.Action == DataRowAction.Add)
+                this.AddDWRow(e.Row, false);
+        }
+
         //Deletes the row associated with the given DataSetRow in the DataWindow.  It doesn't notify the DataSet about the delete.
         private void DeleteDWRow(DataRow given_Row)
         {            
@@ -860,6 +903,8 @@ namespace Pribemex.PowerBuilder.NETInterop
                 throw new InvalidOperationException("DataWindow row not found for delete.");
             }
                 
+            //The table row is gone already: as a new row, the DataWindow row is not kept for Update.
+            this.SF.SetItemStatus(this.m_pDW, rn, 0, (short)buffer, (int)RowStatus.New);
             //Delete in DataWindow                
             this.SF.DeleteRow(this.m_pDW, rn, (short)buffer);
         }
