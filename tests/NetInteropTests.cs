@@ -37,6 +37,15 @@ public class NetInteropTests
     static object[] GridRow(DataTableHandler h, int row) =>
         Enumerable.Range(1, 5).Select(c => h.GetItemValue(DW, row, (short)c, DataBuffer.Primary, false)).ToArray();
 
+    static DataViewHandler Bound(DataTable t, StandInGrid grid, string sort)
+    {
+        t.DefaultView.Sort = sort;
+        var h = new DataViewHandler(t.DefaultView, DW, grid);
+        h.Bind();
+        h.Retrieve();
+        return h;
+    }
+
     [Fact]
     public void Retrieve_FillsTheGridWithValuesNullsAndTypes()
     {
@@ -107,11 +116,8 @@ public class NetInteropTests
     public void BindAdoDataTable_EditReachesTheViewRowAndFocusChangeCommitsIt()
     {
         var t = Table();
-        t.DefaultView.Sort = "id DESC";
         var grid = Grid();
-        var h = new DataViewHandler(t.DefaultView, DW, grid);
-        h.Bind();
-        h.Retrieve();
+        var h = Bound(t, grid, "id DESC");
         Assert.Equal("3", grid.GetItemString(DW, 1, 1, P, false));
         grid.SetItemString(DW, 1, 2, P, "cyd");
         h.OnItemValueChanged(1, 2);
@@ -124,6 +130,21 @@ public class NetInteropTests
         Assert.Equal(DataRowState.Modified, three.RowState);
         Assert.Equal(new object[] { "cyd", false }, new[] { three["name"], three["active"] });
         Assert.False(three.HasVersion(DataRowVersion.Proposed));
+    }
+
+    [Fact]
+    public void BindAdoDataTable_GridFollowsTheViewOnceAnEditReSortsIt()
+    {
+        var t = Table();
+        var grid = Grid();
+        var h = Bound(t, grid, "price DESC");
+        grid.SetItemDecimal(DW, 1, 3, P, "1");
+        h.OnItemValueChanged(1, 3);
+        h.OnDataWindowRowFocusChanging(1, 2);
+        Assert.Equal(new[] { "2", "1", "3" }, new[] { 1, 2, 3 }.Select(r => grid.GetItemString(DW, r, 1, P, false)));
+        grid.SetItemString(DW, 1, 2, P, "bo");
+        h.OnItemValueChanged(1, 2);
+        Assert.Equal("bo", t.Rows.Find(2)["name"]);
     }
 
     [Fact]

@@ -41,6 +41,7 @@ namespace Pribemex.PowerBuilder.NETInterop
             // adding a second one; the earlier one stops taking the table's changes.
             object earlier = this.GetHandler(givenDW);
             if (earlier is DataTableHandler) ((DataTableHandler)earlier).PushDataTableChanges(false);
+            if (earlier is DataViewHandler) ((DataViewHandler)earlier).Unbind();
             m_Handlers[givenDW] = new WeakReference(Handler, false); 
         }
         #endregion

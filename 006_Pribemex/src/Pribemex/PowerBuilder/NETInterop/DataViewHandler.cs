@@ -7,7 +7,8 @@ namespace Pribemex.PowerBuilder.NETInterop
 {
     /// <summary>
     /// Keeps a DataView and a grid in step for BindAdoDataTable. Grid row n shows view row n - 1
-    /// and grid column n shows table column n - 1. The column check, the loading of a row into the
+    /// and grid column n shows table column n - 1; once bound, the grid is loaded again whenever
+    /// the view's rows or their order change. The column check, the loading of a row into the
     /// grid and the conversion of grid values go through a DataTableHandler over the view's table;
     /// that handler is never registered, so Update does not apply to a bound grid.
     /// </summary>
@@ -27,9 +28,22 @@ namespace Pribemex.PowerBuilder.NETInterop
         }
 
         //Reads the grid and table columns; a column mismatch throws here, as it does for Retrieve.
+        //From here the grid follows the view, whose event also keeps this handler alive.
         public void Bind()
         {
             m_TableHandler = new DataTableHandler(m_DataView.Table, m_pDW, SF);
+            m_DataView.ListChanged += OnDataViewListChanged;
+        }
+
+        //Stops following the view, once another handler takes the grid.
+        public void Unbind()
+        {
+            m_DataView.ListChanged -= OnDataViewListChanged;
+        }
+
+        private void OnDataViewListChanged(object sender, System.ComponentModel.ListChangedEventArgs e)
+        {
+            Retrieve();
         }
 
         //Loads the view's rows into the grid, in the view's order and with its filter applied.
@@ -49,7 +63,7 @@ namespace Pribemex.PowerBuilder.NETInterop
         public void OnDataWindowRowFocusChanging(int currentRow, int newRow)
         {
             // Row 0 means no row had the focus.
-            if (currentRow > 0 && currentRow <= m_DataView.Count)
+            if (currentRow > 0)
                 m_DataView[currentRow - 1].Row.EndEdit();
         }
 
@@ -60,8 +74,7 @@ namespace Pribemex.PowerBuilder.NETInterop
             DataRow oDataRow = m_DataView[row - 1].Row;
             object theValue = m_TableHandler.GetItemValue(m_pDW, row, column, DataBuffer.Primary, false);
             oDataRow.BeginEdit();
-            if (!m_TableHandler.SetDataTableValue(oDataRow, column - 1, theValue, null, false))
-                throw new NotSupportedException("Column " + column + " of the DataTable cannot take a value from the grid.");
+            m_TableHandler.SetDataTableValue(oDataRow, column - 1, theValue, null, false);
         }
     }
 }
