@@ -37,6 +37,15 @@ public class NetInteropTests
     static object[] GridRow(DataTableHandler h, int row) =>
         Enumerable.Range(1, 5).Select(c => h.GetItemValue(DW, row, (short)c, DataBuffer.Primary, false)).ToArray();
 
+    static DataViewHandler Bound(DataTable t, StandInGrid grid, string sort)
+    {
+        t.DefaultView.Sort = sort;
+        var h = new DataViewHandler(t.DefaultView, DW, grid);
+        h.Bind();
+        h.Retrieve();
+        return h;
+    }
+
     [Fact]
     public void Retrieve_FillsTheGridWithValuesNullsAndTypes()
     {
@@ -77,14 +86,38 @@ public class NetInteropTests
     }
 
     [Fact]
+    public void TableChanges_ReachTheGrid_AndUpdateSendsNoneBack()
+    {
+        var t = Table();
+        var grid = Grid();
+        var h = new DataTableHandler(t, DW, grid);
+        h.Retrieve();
+        DataRow four = t.NewRow();
+        four["id"] = 4;
+        four["active"] = false;
+        t.Rows.Add(four);
+        t.Rows.Find(1)["price"] = 13m;
+        t.Rows.Find(2).Delete();
+        Assert.Equal(3, grid.RowCount(DW));
+        Assert.Equal(new object[] { 1, "ann", 13m, Day, 1.0 }, GridRow(h, 1));
+        Assert.Equal(new object[] { 4, null, null, null, 0.0 }, GridRow(h, 3));
+        grid.SetItemString(DW, 2, 2, P, "cyd");
+        grid.DeleteRow(DW, 3, P);
+        int r = grid.InsertRow(DW, 0, P);
+        grid.SetItemDouble(DW, r, 1, P, 5);
+        grid.SetItemDouble(DW, r, 5, P, 1);
+        h.Update();
+        Assert.Equal(3, grid.RowCount(DW));
+        Assert.Equal(new[] { 1, 3, 5 }, t.Select().Select(x => (int)x["id"]));
+        Assert.Equal("cyd", t.Rows.Find(3)["name"]);
+    }
+
+    [Fact]
     public void BindAdoDataTable_EditReachesTheViewRowAndFocusChangeCommitsIt()
     {
         var t = Table();
-        t.DefaultView.Sort = "id DESC";
         var grid = Grid();
-        var h = new DataViewHandler(t.DefaultView, DW, grid);
-        h.Bind();
-        h.Retrieve();
+        var h = Bound(t, grid, "id DESC");
         Assert.Equal("3", grid.GetItemString(DW, 1, 1, P, false));
         grid.SetItemString(DW, 1, 2, P, "cyd");
         h.OnItemValueChanged(1, 2);
@@ -97,6 +130,34 @@ public class NetInteropTests
         Assert.Equal(DataRowState.Modified, three.RowState);
         Assert.Equal(new object[] { "cyd", false }, new[] { three["name"], three["active"] });
         Assert.False(three.HasVersion(DataRowVersion.Proposed));
+    }
+
+    [Fact]
+    public void BindAdoDataTable_GridFollowsTheViewOnceAnEditReSortsIt()
+    {
+        var t = Table();
+        var grid = Grid();
+        var h = Bound(t, grid, "price DESC");
+        grid.SetItemDecimal(DW, 1, 3, P, "1");
+        h.OnItemValueChanged(1, 3);
+        h.OnDataWindowRowFocusChanging(1, 2);
+        Assert.Equal(new[] { "2", "1", "3" }, new[] { 1, 2, 3 }.Select(r => grid.GetItemString(DW, r, 1, P, false)));
+        grid.SetItemString(DW, 1, 2, P, "bo");
+        h.OnItemValueChanged(1, 2);
+        Assert.Equal("bo", t.Rows.Find(2)["name"]);
+    }
+
+    [Fact]
+    public void Update_WritesAValueIntoACellThatWasNull()
+    {
+        var t = Table();
+        var grid = Grid();
+        var h = new DataTableHandler(t, DW, grid);
+        h.Retrieve();
+        grid.SetItemString(DW, 2, 2, P, "bo");
+        grid.SetItemDecimal(DW, 3, 3, P, "4.5");
+        h.Update();
+        Assert.Equal(new object[] { "bo", 4.5m }, new[] { t.Rows.Find(2)["name"], t.Rows.Find(3)["price"] });
     }
 
     [Fact]
