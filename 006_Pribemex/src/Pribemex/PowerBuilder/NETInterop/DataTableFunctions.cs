@@ -244,7 +244,7 @@ namespace Pribemex.PowerBuilder.NETInterop
         }
 
         //Modifies the specified column in the DataWindow with the new value.
-        private void ModifyDWColumn(DataRow given_Row, DataColumn given_Column, string newValue)
+        private void ModifyDWColumn(DataRow given_Row, DataColumn given_Column)
         {
             //Primary Data Buffer is default one.
             DataBuffer iDataBuffer = DataBuffer.Primary;
@@ -263,10 +263,12 @@ namespace Pribemex.PowerBuilder.NETInterop
 
             ///Find the column we want update from Data Window Object
             short iDWColumn = this.SF.GetColumnNumber(this.m_pDW, given_Column.ColumnName);
+            //A row the grid itself has not changed stays unchanged; one with the grid's own edits keeps them for Update.
+            bool rowUnchanged = this.SF.GetItemStatus(this.m_pDW, iDWRow, 0, (short)iDataBuffer) == 0;
             ///Update it here with given new value
-            this.SetDataWindowItem(iDWRow, iDWColumn, iDataBuffer, newValue);
+            this.SetDataWindowItem(given_Row, iDWRow, iDWColumn, (short)given_Column.Ordinal, iDataBuffer);
             //The table holds the value already, so it is the item's original value, not an edit for Update.
-            this.SF.SetItemStatus(this.m_pDW, iDWRow, iDWColumn, (short)iDataBuffer, 0);
+            this.SF.SetItemStatus(this.m_pDW, iDWRow, rowUnchanged ? (short)0 : iDWColumn, (short)iDataBuffer, 0);
         }
         #endregion
 
@@ -869,7 +871,7 @@ namespace Pribemex.PowerBuilder.NETInterop
         {
             //A row not yet added to the DataTable has no DataWindow row.
             if (e.Row.RowState != DataRowState.Detached)
-                this.ModifyDWColumn(e.Row, e.Column, e.ProposedValue.ToString());
+                this.ModifyDWColumn(e.Row, e.Column);
         }
 
         private void OnDataTableRowDeleting(object sender, DataRowChangeEventArgs e)
