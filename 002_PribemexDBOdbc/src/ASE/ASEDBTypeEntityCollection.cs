@@ -25,38 +25,38 @@ namespace Pribemex.DB.Odbc.ASE
 		private readonly ASEDBTypeEntity _bigInt = new ASEDBTypeEntity("bigint", typeof(long), -1, -1, 0, 80, OdbcType.BigInt);
 		private readonly ASEDBTypeEntity _bigintIdentity = new ASEDBTypeEntity("bigint identity", typeof(long), -1, -1, 0, 80, OdbcType.BigInt);
 		/// <summary>
-		/// Decimal, numeric and the money types bind as OdbcType.Double even though their CLR type
-		/// is decimal.
+		/// Smallmoney binds as OdbcType.Double even though its CLR type is decimal; decimal,
+		/// numeric and money bind as OdbcType.Decimal.
 		/// </summary>
-		private readonly ASEDBTypeEntity _decimal = new ASEDBTypeEntity("decimal", typeof(decimal), 38, 38, 18, 80, OdbcType.Double);
+		private readonly ASEDBTypeEntity _decimal = new ASEDBTypeEntity("decimal", typeof(decimal), 38, 38, 18, 80, OdbcType.Decimal);
 		private readonly ASEDBTypeEntity _float = new ASEDBTypeEntity("float", typeof(float), -1, -1, 0, 80, OdbcType.Double);
 		private readonly ASEDBTypeEntity _doublePrecision = new ASEDBTypeEntity("double precision", typeof(double), -1, -1, 0, 80, OdbcType.Double);
 		private readonly ASEDBTypeEntity _integer = new ASEDBTypeEntity("integer", typeof(int), -1, -1, 0, 80, OdbcType.Int);
 		private readonly ASEDBTypeEntity _int = new ASEDBTypeEntity("int", typeof(int), -1, -1, 0, 80, OdbcType.Int);
 		private readonly ASEDBTypeEntity _intIdentity = new ASEDBTypeEntity("int identity", typeof(int), -1, -1, 0, 80, OdbcType.Int);
-		private readonly ASEDBTypeEntity _money = new ASEDBTypeEntity("money", typeof(decimal), -1, -1, 0, 80, OdbcType.Double);
+		private readonly ASEDBTypeEntity _money = new ASEDBTypeEntity("money", typeof(decimal), -1, -1, 0, 80, OdbcType.Decimal);
 		private readonly ASEDBTypeEntity _real = new ASEDBTypeEntity("real", typeof(float), -1, -1, 0, 80, OdbcType.Double);
 		private readonly ASEDBTypeEntity _smallInt = new ASEDBTypeEntity("smallint", typeof(short), -1, -1, 0, 80, OdbcType.SmallInt);
 		private readonly ASEDBTypeEntity _smallIntIdentity = new ASEDBTypeEntity("smallint identity", typeof(short), -1, -1, 0, 80, OdbcType.SmallInt);
 		private readonly ASEDBTypeEntity _smallmoney = new ASEDBTypeEntity("smallmoney", typeof(decimal), -1, -1, 0, 80, OdbcType.Double);
 		private readonly ASEDBTypeEntity _tinyInt = new ASEDBTypeEntity("tinyint", typeof(byte), -1, -1, 0, 80, OdbcType.TinyInt);
 		private readonly ASEDBTypeEntity _tinyIntIdentity = new ASEDBTypeEntity("tinyint identity", typeof(byte), -1, -1, 0, 80, OdbcType.TinyInt);
-		private readonly ASEDBTypeEntity _numeric = new ASEDBTypeEntity("numeric", typeof(decimal), 38, 38, 18, 80, OdbcType.Double);
+		private readonly ASEDBTypeEntity _numeric = new ASEDBTypeEntity("numeric", typeof(decimal), 38, 38, 18, 80, OdbcType.Decimal);
 		/// <summary>
 		/// Unlike numeric, this entry has max scale -1 while keeping length 38 and default 18.
 		/// </summary>
-		private readonly ASEDBTypeEntity _numericIdentity = new ASEDBTypeEntity("numeric() identity", typeof(decimal), -1, 38, 18, 80, OdbcType.Double);
+		private readonly ASEDBTypeEntity _numericIdentity = new ASEDBTypeEntity("numeric() identity", typeof(decimal), -1, 38, 18, 80, OdbcType.Decimal);
 		private readonly ASEDBTypeEntity _unsignedBigint = new ASEDBTypeEntity("unsigned bigint", typeof(ulong), -1, -1, 0, 80, OdbcType.BigInt);
 		private readonly ASEDBTypeEntity _unsignedInt = new ASEDBTypeEntity("unsigned int", typeof(uint), -1, -1, 0, 80, OdbcType.BigInt);
 		/// <summary>
-		/// Both unsigned smallint entries use CLR type byte but bind as OdbcType.Int.
+		/// Both unsigned smallint entries use CLR type ushort but bind as OdbcType.Int.
 		/// </summary>
-		private readonly ASEDBTypeEntity _unsignedSmallint = new ASEDBTypeEntity("unsigned smallint", typeof(byte), -1, -1, 0, 80, OdbcType.Int);
+		private readonly ASEDBTypeEntity _unsignedSmallint = new ASEDBTypeEntity("unsigned smallint", typeof(ushort), -1, -1, 0, 80, OdbcType.Int);
 
 		//no described but return value:Ubigint,Uint,Usmallint
 		private readonly ASEDBTypeEntity _ubigint = new ASEDBTypeEntity("ubigint", typeof(ulong), -1, -1, 0, 80, OdbcType.BigInt);
 		private readonly ASEDBTypeEntity _uint = new ASEDBTypeEntity("uint", typeof(uint), -1, -1, 0, 80, OdbcType.BigInt);
-		private readonly ASEDBTypeEntity _usmallint = new ASEDBTypeEntity("usmallint", typeof(byte), -1, -1, 0, 80, OdbcType.Int);
+		private readonly ASEDBTypeEntity _usmallint = new ASEDBTypeEntity("usmallint", typeof(ushort), -1, -1, 0, 80, OdbcType.Int);
 
 		/// <summary>
 		/// Character and binary types with a length limit use a maximum of 16294 and a default
@@ -69,7 +69,7 @@ namespace Pribemex.DB.Odbc.ASE
 		private readonly ASEDBTypeEntity _nvarchar = new ASEDBTypeEntity("nvarchar", typeof(string), -1, 16294, 10, 0, OdbcType.NVarChar);
 		private readonly ASEDBTypeEntity _varchar = new ASEDBTypeEntity("varchar", typeof(string), -1, 16294, 10, 0, OdbcType.VarChar);
 		private readonly ASEDBTypeEntity _longnvarchar = new ASEDBTypeEntity("long nvarchar", typeof(string), -1, 16294, 10, 0, OdbcType.NVarChar);
-		private readonly ASEDBTypeEntity _univarchar = new ASEDBTypeEntity("univarchar", typeof(string), -1, 16294, 10, 0, OdbcType.VarChar);
+		private readonly ASEDBTypeEntity _univarchar = new ASEDBTypeEntity("univarchar", typeof(string), -1, 16294, 10, 0, OdbcType.NVarChar);
 		private readonly ASEDBTypeEntity _text = new ASEDBTypeEntity("text", typeof(string), -1, -1, 0, 0, OdbcType.Text);
 		private readonly ASEDBTypeEntity _unitext = new ASEDBTypeEntity("unitext", typeof(string), -1, -1, 0, 0, OdbcType.NText);
 		private readonly ASEDBTypeEntity _varbinary = new ASEDBTypeEntity("varbinary", typeof(byte[]), -1, 16294, 10, 0, OdbcType.Binary);
