@@ -69,10 +69,10 @@ namespace Pribemex.DB.Odbc.ASE
 				parameter.Direction = ParameterDirection.Output;
 			}
 			// Output directions need a buffer size, taken from the procedure parameter's
-			// precision.
+			// length.
 			if (parameter.Direction == ParameterDirection.InputOutput || parameter.Direction == ParameterDirection.Output)
 			{
-				parameter.Size = procedureParameter.GetPrecision();
+				parameter.Size = procedureParameter.GetLength();
 			}
 			return parameter;
 		}

@@ -42,11 +42,10 @@ namespace Pribemex.DB.Odbc.ASE
             public const int DIRECTION_INDEX = 2;
             public const int DATATYPE_INDEX = 3;
             /// <summary>
-            /// Precision is the sixth select column and length the fifth, so these two indexes are
-            /// swapped against the select list.
+            /// Precision is the sixth select column and length the fifth.
             /// </summary>
-            public const int PRECISION_INDEX = 4;
-            public const int LENGTH_INDEX = 5;
+            public const int PRECISION_INDEX = 5;
+            public const int LENGTH_INDEX = 4;
             public const int SCALE_INDEX = 6;
             public const int DEFAULTVALUE_INDEX = 7;
         }
@@ -60,10 +59,10 @@ namespace Pribemex.DB.Odbc.ASE
         /// Rows of type 'P' get a return flag of 0 and 'SF' rows get 1.
         /// </summary>
         private readonly string _procSqlText = @"select id, user_name(uid) username, name, case type when 'P' then 0 else 1 end as hasreurn from sysobjects where type= 'P' or type ='SF'";
-        private readonly string _procDefinitionSqlText = @"select text from syscomments where id=object_id('{0}')";
+        private readonly string _procDefinitionSqlText = @"select text from syscomments where id=object_id('{0}') order by number, colid2, colid";
         /// <summary>
         /// Column status2 equal to 1 maps to IN and every other value to OUT, so this query never
-        /// yields INOUT. The left joins give a procedure with no parameters one row of nulls.
+        /// yields INOUT. A procedure with no parameters yields no rows.
         /// </summary>
         private readonly string _procedureParameterSqlText = @"
 SELECT col.colid,
@@ -77,7 +76,7 @@ SELECT col.colid,
   FROM sysobjects obj 
  INNER JOIN sysusers u 
     ON obj.uid= u.uid 
-  LEFT JOIN syscolumns col 
+ INNER JOIN syscolumns col 
     ON obj.id = col.id 
   LEFT JOIN systypes types 
     ON col.type= types.type AND col.usertype=types.usertype
@@ -262,11 +261,11 @@ SELECT col.colid,
 
                 try
                 {
-                    // The text comes back in several rows, and each one gets its own line break.
+                    // The text comes back in several rows, which are joined in order as they are.
                     while (reader.Read(out bool readRes) == DBDriverConstants.SUCCESS && readRes)
                     {
                         reader.GetString(ProcedureInfoIndex.DEFINITION_INDEX, out string definition);
-                        sb.AppendLine(definition);   
+                        sb.Append(definition);   
                     }
                 }
                 finally
@@ -306,9 +305,8 @@ SELECT col.colid,
             var safeName = EscapeSqlLiteral(name);
             var safeOwner = EscapeSqlLiteral(owner);
             // Without an owner, the match is by name alone and may hit procedures of several
-            // owners. Name matching ignores case, but the owner filter lowers only the given
-            // value.
-            var sql = !string.IsNullOrWhiteSpace(owner) ? string.Format(_procedureParameterSqlText, $"lower(obj.name) = lower('{safeName}') and u.name=lower('{safeOwner}')") : string.Format(_procedureParameterSqlText, "lower(obj.name) = lower('" + safeName + "')");
+            // owners. Name and owner matching ignore case.
+            var sql = !string.IsNullOrWhiteSpace(owner) ? string.Format(_procedureParameterSqlText, $"lower(obj.name) = lower('{safeName}') and lower(u.name)=lower('{safeOwner}')") : string.Format(_procedureParameterSqlText, "lower(obj.name) = lower('" + safeName + "')");
             ExecuteSql(sql, callback);
             return parameters;
         }
