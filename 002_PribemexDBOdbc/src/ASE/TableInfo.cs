@@ -89,13 +89,14 @@ namespace Pribemex.DB.Odbc.ASE
             foreach (var column in _columns)
             {
                 string strColumnString;
-                // A column with a default gets only name, type and DEFAULT, with no IDENTITY and
-                // no NULL or NOT NULL.
+                // A column with a default gets name, type, DEFAULT and NULL or NOT NULL, with no
+                // IDENTITY.
                 if (!string.IsNullOrWhiteSpace(column.DefaultValue))
                 {
-                    // For example, a column qty of type int with default 0 becomes "qty int
-                    // DEFAULT 0".
-                    strColumnString = $"{column.Name} {column.DataType} DEFAULT {column.DefaultValue}";
+                    // For example, a column qty of type int with default 0 that disallows nulls
+                    // becomes "qty int DEFAULT 0 NOT NULL".
+                    strColumnString = $"{column.Name} {column.DataType} DEFAULT {column.DefaultValue}" +
+                                      (column.IsNullable ? " NULL" : " NOT NULL");
                 }
                 else
                 {
