@@ -37,10 +37,10 @@ select '{1}' as tablename,
        cols.prec, 
        cols.length, 
        cols.scale, 
-       case when cols.status= 0 then 'No' else 'yes' end as nullable, 
+       case when cols.status & 8 = 0 then 'No' else 'yes' end as nullable, 
        null as colcomment, 
        cms.text as coldefvalue,
-       case when cols.status=128 then 'Yes' else 'No' end as isidentity
+       case when cols.status & 128 = 128 then 'Yes' else 'No' end as isidentity
 from syscolumns cols
 left join syscomments cms on cols.cdefault = cms.id
 left join systypes ts on ts.usertype=cols.usertype
@@ -432,7 +432,7 @@ select user_name(sysobjects.uid) own, sysobjects.name, 1 as seq
 
                 bool bNullable = "YES".Equals(nullable, StringComparison.OrdinalIgnoreCase);
                 bool bIdentity = "YES".Equals(isIdentity, StringComparison.OrdinalIgnoreCase);
-                string fullDataType = this._sqlHelper.GetFullDataTypeName(dataType, length, length, scale);
+                string fullDataType = this._sqlHelper.GetFullDataTypeName(dataType, length, procesion, scale);
                 // colid starts at 1, but ColumnSchema positions start at 0, hence the number - 1.
                 columns.Add(new ColumnSchema(number - 1, columnName, tableName, dataType, length, bNullable, comment, defaultValue, procesion, scale, bIdentity, fullDataType));
             };
@@ -478,7 +478,7 @@ select user_name(sysobjects.uid) own, sysobjects.name, 1 as seq
                 }
                 foreignKeys.Add(keyShema);
             };
-            this.ExecuteSql(string.Format(this._foreignKeySqlText, EscapeSqlLiteral(strName), EscapeSqlLiteral(strOwner)), action);
+            this.ExecuteSql(string.Format(this._foreignKeySqlText, EscapeSqlLiteral(strOwner + "." + strName)), action);
             return foreignKeys.ToList<IForeignKeySchema>();
         }
 
@@ -503,7 +503,7 @@ select user_name(sysobjects.uid) own, sysobjects.name, 1 as seq
                 string indexDesc;
                 reader.GetString(IndexInfoIndex.DESC_INDEX, out indexDesc);
                 bool bIsUnique = indexDesc.Contains("unique", StringComparison.OrdinalIgnoreCase);
-                bool bIsClustered = indexDesc.Contains("clustered", StringComparison.OrdinalIgnoreCase);
+                bool bIsClustered = indexDesc.Contains("clustered", StringComparison.OrdinalIgnoreCase) && !indexDesc.Contains("nonclustered", StringComparison.OrdinalIgnoreCase);
                 IndexSchemaBase indexSchema = new IndexSchemaBase(indexName, strName, strOwner, bIsUnique, bIsClustered, false);
                 foreach (KeyValuePair<int, string> pair in ParseColumns(columnName))
                 {
@@ -544,7 +544,7 @@ select user_name(sysobjects.uid) own, sysobjects.name, 1 as seq
                         reader.GetString(IndexInfoIndex.COLUMNNAME_INDEX, out columnName);
                         string indexDesc;
                         reader.GetString(IndexInfoIndex.DESC_INDEX, out indexDesc);
-                        bool bIsClustered = indexDesc.Contains("clustered", StringComparison.OrdinalIgnoreCase);
+                        bool bIsClustered = indexDesc.Contains("clustered", StringComparison.OrdinalIgnoreCase) && !indexDesc.Contains("nonclustered", StringComparison.OrdinalIgnoreCase);
                         PrimaryKeySchemaBase keySchema = new PrimaryKeySchemaBase(primarkeyName, strName, strOwner, bIsClustered);
                         foreach (KeyValuePair<int, string> pair in ParseColumns(columnName))
                         {
