@@ -21,11 +21,11 @@ namespace Pribemex.DB.Odbc.ASE
         /// sp_columns takes the view name first and the owner second. GetViewColumns formats it in
         /// that order.
         /// </summary>
-        private readonly string _viewColumnSqlText = "sp_columns @table_name = '{0}', @table_schema = '{1}'";
+        private readonly string _viewColumnSqlText = "sp_columns @table_name = '{0}', @table_owner = '{1}'";
         /// <summary>
-        /// A view's text can span several syscomments rows. Each row is appended as its own line.
+        /// A view's text can span several syscomments rows. The rows are appended without separators.
         /// </summary>
-        private readonly string _viewDefinitionSqlText = "select text from syscomments where id=object_id('{0}')";
+        private readonly string _viewDefinitionSqlText = "select text from syscomments where id=object_id('{0}') order by number, colid2, colid";
         private readonly string _viewIdSqlText = "select object_id('{0}')";
         #endregion
 
@@ -48,7 +48,7 @@ namespace Pribemex.DB.Odbc.ASE
             public const int NUMBER_INDEX = 13;
             public const int DATATYPE_INDEX = 5;
             public const int LENGTH_INDEX = 7;
-            public const int SCALE_INDEX = 7;
+            public const int SCALE_INDEX = 8;
             public const int NULLABLE_INDEX = 19;
             public const int COMMENT_INDEX = 11;
             public const int DEFAULTVALUE_INDEX = 14;
@@ -207,8 +207,8 @@ namespace Pribemex.DB.Odbc.ASE
         #endregion
         #region helper method
         /// <summary>
-        /// The definition rows are joined with line breaks, so a line break also follows the last
-        /// row. A view that does not exist returns an empty string.
+        /// The definition rows are joined without separators. A view that does not exist returns
+        /// an empty string.
         /// </summary>
         private string InternalGetDefinition(string name, string owner)
         {
@@ -217,7 +217,7 @@ namespace Pribemex.DB.Odbc.ASE
             {
                 string comment;
                 reader.GetString(0, out comment);
-                definition.AppendLine(comment);
+                definition.Append(comment);
             };
             ExecuteSql(string.Format(_viewDefinitionSqlText, EscapeSqlLiteral(owner + "." + name)), action);
             return definition.ToString();
