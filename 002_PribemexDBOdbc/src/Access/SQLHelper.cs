@@ -95,7 +95,7 @@ class SQLHelper : SQLHelperBase, ISQLHelper
 	{
 		// Each ::AddColElement expands through GetAddColumnElementSegment; the bracketed part with
 		// "..." repeats it for each further column.
-		return "ALTER TABLE &TableOwner.&TableName ::AddColElement [ ::AddColElement ]...";
+		return "ALTER TABLE &TableOwner.&TableName ::AddColElement [, ::AddColElement ]...";
 	}
 	
 	public string GetAggregateFunctions()
