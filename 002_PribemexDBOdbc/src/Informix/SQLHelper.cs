@@ -74,8 +74,8 @@ internal class SQLHelper : SQLHelperBase, ISQLHelper
     /// The key columns repeat through "[, &amp;ColumnName]...", and the constraint name comes after
     /// the column list, as in the foreign key template.
     /// </summary>
-    public string GetAlterPrimaryKeySegment() => "ALTER TABLE &TableOwner.& TableName ADD CONSTRAINT(PRIMARY KEY (&ColumnName[, &ColumnName]...)" +
-            " CONSTRAINT & KeyName)";
+    public string GetAlterPrimaryKeySegment() => "ALTER TABLE &TableOwner.&TableName ADD CONSTRAINT(PRIMARY KEY (&ColumnName[, &ColumnName]...)" +
+            " CONSTRAINT &KeyName)";
 
     public string GetCatalogIdentitySegment() => String.Empty;
 
