@@ -359,6 +359,7 @@ class DBDriver : DBDriverBase, IDBDriver
         for (int number = 0; number < parameters.Count; number++)
         {
             var entity = GetDBTypeEntityCollection().Find(parameters[number].GetTypeName());
+            var parameter = parameters[number];
 
             IDbDataParameter dbParameter = null;
 
@@ -389,7 +390,7 @@ class DBDriver : DBDriverBase, IDBDriver
 
             // Used when no value was bound, including a return parameter whose entity gave null. A
             // null result leaves the parameter out of the call entirely.
-            dbParameter ??= CreateMissedParameter(command, matched.IsProcedure, parameters[number], entity, orginDBValues);
+            dbParameter ??= CreateMissedParameter(command, matched.IsProcedure, parameter, entity, orginDBValues);
             if (dbParameter != null)
                 command.Parameters.Add(dbParameter);
         }
