@@ -51,7 +51,7 @@ namespace Pribemex.DB.Odbc.SQLAnywhere
                     if (Convert.ToString(time.TimeOfDay.TotalMilliseconds, CultureInfo.InvariantCulture).IndexOf(".") > 0)
                     {
                         // FFFFFF drops trailing zeros, so .500000 is written as .5.
-                        parameter.Value = time.ToString("yyyy-MM-dd HH:mm:ss.FFFFFF");
+                        parameter.Value = time.ToString("yyyy-MM-dd HH:mm:ss.FFFFFF", CultureInfo.InvariantCulture);
                     }
                 }
             }
@@ -85,7 +85,7 @@ namespace Pribemex.DB.Odbc.SQLAnywhere
                     if (value is DateTime)
                     {
                         var time = (DateTime)value;
-                        var timeText = time.ToString("yyyy-MM-dd HH:mm:ss.FFFFFF");
+                        var timeText = time.ToString("yyyy-MM-dd HH:mm:ss.FFFFFF", CultureInfo.InvariantCulture);
 
                         // A DateTime output value is sent as text whose size equals the text
                         // length. This keeps the microsecond part without needing a DateTime size.
