@@ -209,6 +209,6 @@ internal class ViewSchema : ViewSchemaBase, IViewSchema
 
     private static string? EscapeLiteral(string? value)
     {
-        return value?.Replace("'", "''");
+        return value?.Replace("\\", "\\\\").Replace("'", "''");
     }
 }
