@@ -48,15 +48,15 @@ namespace Pribemex.DB.Proxy
                 default:
                     throw new NotSupportedException();
             }
-            // This is stored before loading because AssemblyResolve reads _driverInfo to recognise
-            // the data provider while the driver assembly loads.
+            // This records the most recently requested driver; AssemblyResolve recognises data
+            // providers by name against every known driver type.
             CDBDriverProvider._driverInfo = driverInfo;
             assembly = null;
             // Assemblies are cached per type number. A failed load leaves no entry, so a later
             // call retries it.
             if (!CDBDriverProvider._driverAssemblies.TryGetValue(iDriverType, out assembly))
             {
-                assembly = CDBDriverProvider.LoadDriverAssembly(CDBDriverProvider._driverInfo.DriverName);
+                assembly = CDBDriverProvider.LoadDriverAssembly(driverInfo.DriverName);
                 if (assembly != null)
                 {
                     CDBDriverProvider._driverAssemblies.TryAdd(iDriverType, assembly);
@@ -67,7 +67,7 @@ namespace Pribemex.DB.Proxy
                 // The driver type is expected to be named "DBDriver" inside a namespace equal to
                 // the driver assembly name, for example "Pribemex.DB.Npgsql.DBDriver" would be
                 // wrong, and "Pribemex.DB.PostgreSql.DBDriver" is what is built for type 4.
-                string strNamespace = CDBDriverProvider._driverInfo.DriverName + ".DBDriver";
+                string strNamespace = driverInfo.DriverName + ".DBDriver";
                 return CDBDriverProvider.CreateDriverInstance(assembly, strNamespace);
             }
             // Null means the driver assembly could not be loaded; unknown type numbers throw
@@ -108,9 +108,19 @@ namespace Pribemex.DB.Proxy
                 {
                     ','
                 })[0];
-                if (text.Equals(CDBDriverProvider._driverInfo.DataProviderName, StringComparison.OrdinalIgnoreCase))
+                DriverInfo dataProviderInfo = null;
+                for (int iType = CDBDriverProvider.SQLSERVER_TYPE; iType <= CDBDriverProvider.STANDARD_TYPE; iType++)
                 {
-                    assembly = CDBDriverProvider.LoadDataProviderAssembly(CDBDriverProvider._driverInfo);
+                    DriverInfo info = CDBDriverProvider.GetDriverInfo(iType);
+                    if (text.Equals(info.DataProviderName, StringComparison.OrdinalIgnoreCase))
+                    {
+                        dataProviderInfo = info;
+                        break;
+                    }
+                }
+                if (dataProviderInfo != null)
+                {
+                    assembly = CDBDriverProvider.LoadDataProviderAssembly(dataProviderInfo);
                 }
                 else
                 {
@@ -153,10 +163,9 @@ namespace Pribemex.DB.Proxy
                     while (enumerator2.MoveNext())
                     {
                         Assembly assembly = enumerator2.Current;
-                        // This is a prefix match on the full name, so a request for "Npgsql" also
-                        // matches an already loaded assembly whose name starts with "Npgsql.", and
-                        // the first hit across all load contexts wins.
-                        if (assembly.FullName.StartsWith(assemblyName, StringComparison.OrdinalIgnoreCase))
+                        // This is an exact match on the simple name, and the first hit across all
+                        // load contexts wins.
+                        if (string.Equals(assembly.GetName().Name, assemblyName, StringComparison.OrdinalIgnoreCase))
                         {
                             return assembly;
                         }
