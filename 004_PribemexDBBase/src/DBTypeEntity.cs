@@ -55,7 +55,7 @@ namespace Pribemex.DB.Base
             {
                 if (dbValue.IsNull())
                 {
-                    result.Value = null;
+                    result.Value = DBNull.Value;
                 }
                 else
                 {
