@@ -33,7 +33,7 @@ namespace Pribemex.DB.Base {
 			// count.
 			if (_masks == null) {
 				// Four ids share one int slot, so a count of 16 gives 16 / 4 = 4 slots.
-				int c = iMaskCount / 4;
+				int c = (iMaskCount + 3) / 4;
 				_masks = new int[c];
 				Array.Clear(_masks, 0, c);
 				_dbTypeList = new List<DBTypeEntity>(iMaskCount > 0 ? iMaskCount : 0);
@@ -85,11 +85,11 @@ namespace Pribemex.DB.Base {
 			// check never catches them.
 			if (0 <= iTypeIndex
 				&& iTypeIndex < _iMaskCount) {
-				// Example: id 5 gives slot 5 >> 2 = 1 and bit 1 & 1 = 1, so bit 1 of _masks[1] is
+				// Example: id 5 gives slot 5 >> 2 = 1 and bit 5 & 3 = 1, so bit 1 of _masks[1] is
 				// set.
 				int iIndex = iTypeIndex >> 2;
 				int value = iValue & INT_IntMaskTable;
-				int iIntindex = iIndex & INT_IntMaskTable;
+				int iIntindex = iTypeIndex & (INT_BitLen - 1);
 
 				int val = _masks[iIndex];
 				val &= ~(0x0001 << iIntindex);
@@ -122,8 +122,8 @@ namespace Pribemex.DB.Base {
 		private DBTypeEntity? Get(int iTypeIndex) {
 			int iMask = GetMask(iTypeIndex);
 			if (iMask > 0 && iTypeIndex < _iMaskCount) {
-				int value = (iMask >> (iTypeIndex & INT_IntMaskTable)) & INT_IntMaskTable;
-				return (value & INT_IntMaskTable) == 0 ? null : _dbTypeList[iTypeIndex];
+				int value = (iMask >> (iTypeIndex & (INT_BitLen - 1))) & INT_IntMaskTable;
+				return (value & INT_IntMaskTable) == 0 ? null : _dbTypeList.FirstOrDefault(m => m.Id == iTypeIndex);
 			}
 			return null;
 		}
