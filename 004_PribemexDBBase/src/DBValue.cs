@@ -924,15 +924,15 @@ namespace Pribemex.DB.Base
         }
 
         /// <summary>
-        /// The value is unboxed to double before it is handed back, so the caller receives a double
-        /// boxed again.
+        /// The stored value is handed back as it is, so the caller receives a boxed double, null or
+        /// an array.
         /// </summary>
         public bool GetDouble(ref object dValue)
         {
             bool ret = false;
             if (EnumPBValueType.eDOUBLE_TYPE == m_nPBType)
             {
-                dValue = (double)m_objValue;
+                dValue = m_objValue;
                 ret = true;
             }
             return ret;
