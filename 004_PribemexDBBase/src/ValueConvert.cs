@@ -23,10 +23,15 @@ namespace Pribemex.DB.Base
             // for example 0 for int or null for a reference type.
             result = default;
             var flag = TryConvert(value, typeof(TValue), out var r);
+            if (flag && r is null && default(TValue) != null)
+            {
+                return false;
+            }
+
             if (flag)
             {
                 // The cast cannot fail for a non-nullable value type here, because Convert returns
-                // either the boxed target type or null only when the input was null.
+                // the boxed target type and a null result for such a type was rejected above.
                 result = (TValue)r;
             }
 
