@@ -105,7 +105,7 @@ namespace Pribemex.DB.PostgreSql
             { "float8", new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.ADFloat8, PBDataType.DDouble)},
             { "float8[]", new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.ADArray | PBAdoType.ADFloat8, PBDataType.DArray)},
             { "numeric", new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.ADNumeric, PBDataType.DDecimal)},
-            { "numeric[]", new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.ADArray | PBAdoType.ADNumeric, PBDataType.DArray | PBDataType.DDatetime)},
+            { "numeric[]", new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.ADArray | PBAdoType.ADNumeric, PBDataType.DArray | PBDataType.DDecimal)},
             { "decimal", new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.ADDecimal, PBDataType.DDecimal)},
             { "decimal[]", new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.ADArray | PBAdoType.ADDecimal, PBDataType.DArray)},
             { "money", new KeyValuePair<PBAdoType, PBDataType>(PBAdoType.ADCurrency, PBDataType.DDecimal)},
