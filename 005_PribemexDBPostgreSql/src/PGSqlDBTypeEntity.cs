@@ -262,6 +262,10 @@ internal class PGSqlArrayDBTypeEntity : DBTypeEntity
             }
             else
             {
+                if (PGSqlDBTypeEntity.BitVaryingN.Equals(ElementTypeEnity.Name) || PGSqlDBTypeEntity.CharVaryingN.Equals(ElementTypeEnity.Name))
+                {
+                    return ElementTypeEnity.GenerateFullDataTypeName(length, precision, scale) + "[]";
+                }
                 return $"{ElementTypeEnity.Name}({length})[]";
             }
         }
