@@ -73,9 +73,9 @@ internal class PGSqlDBTypeEntityCollection : DBTypeEntityCollection
     private readonly DBTypeEntity _timestamp = new PGSqlDBTypeEntity("timestamp without time zone", typeof(DateTime), 6, -1, 0, 80, NpgsqlDbType.Timestamp);
     private readonly DBTypeEntity _timestamptz = new PGSqlDBTypeEntity(_timestampWithTzName, typeof(DateTime), 6, -1, 0, 80, NpgsqlDbType.TimestampTz);
     /// <summary>
-    /// interval is sent with NpgsqlDbType.Unknown, unlike the other date and time types.
+    /// interval is sent with NpgsqlDbType.Interval, like the other date and time types use their own types.
     /// </summary>
-    private readonly DBTypeEntity _interval = new PGSqlDBTypeEntity("interval", typeof(TimeSpan), -1, -1, 0, 80, NpgsqlDbType.Unknown);
+    private readonly DBTypeEntity _interval = new PGSqlDBTypeEntity("interval", typeof(TimeSpan), -1, -1, 0, 80, NpgsqlDbType.Interval);
     private readonly DBTypeEntity _date = new PGSqlDBTypeEntity("date", typeof(DateOnly), -1, -1, 0, 80, NpgsqlDbType.Date);
     private readonly DBTypeEntity _time = new PGSqlDBTypeEntity("time without time zone", typeof(TimeSpan), 6, -1, 0, 80, NpgsqlDbType.Time);
     private readonly DBTypeEntity _timetz = new PGSqlDBTypeEntity(_timeWithTzName, typeof(DateTimeOffset), 6, -1, 0, 80, NpgsqlDbType.TimeTz);
