@@ -191,9 +191,9 @@ namespace Pribemex.DB.PostgreSql
 
         public string GetDropIndexSegment()
         {
-            // Keeps the table-qualified form &TableName.&IndexName. The shared template engine
+            // Uses the schema-qualified form &TableOwner.&IndexName. The shared template engine
             // fills in both names.
-            return "DROP INDEX &TableName.&IndexName";
+            return "DROP INDEX &TableOwner.&IndexName";
         }
 
         public string GetDropPrimaryKeySegment()
