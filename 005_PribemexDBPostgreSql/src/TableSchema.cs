@@ -104,7 +104,8 @@ select (select relname from pg_class where oid = t_idx.indexrelid) as indexname,
  where t_c.oid= t_attr.attrelid
    and array_position(t_idx.indkey, t_attr.attnum) >= 0
    and t_ns.nspname='{0}'
-   and t_c.relname='{1}'";
+   and t_c.relname='{1}'
+ order by t_idx.indexrelid, array_position(t_idx.indkey, t_attr.attnum)";
         /// <summary>
         /// The constant 1 fills the sequence column read by GetShort, so every dependent table
         /// reports sequence 1.
@@ -917,8 +918,7 @@ select distinct t_c.table_schema, t_c.table_name, 1 as seq
             List<IndexSchemaBase> indexes = new List<IndexSchemaBase>();
 
             // This counter is shared across rows and reset to 1 only when a new index name
-            // appears. If rows for one index are not contiguous, the numbering continues from
-            // whatever index came last.
+            // appears; the query returns each index's rows together, in key order.
             int columnSeq = 1;
 
             Action<IDataReader> handle = reader =>
