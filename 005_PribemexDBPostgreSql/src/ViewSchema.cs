@@ -233,7 +233,7 @@ select ordinal_position,
                     defaultValue, comments, precision, scale, !"NO".Equals(identity, StringComparison.OrdinalIgnoreCase), fullType));
             };
 
-            ExecuteSql(string.Format(_viewColumnSqlText, EscapeLiteral(strName), EscapeLiteral(strOwner)), readAction);
+            ExecuteSql(string.Format(_viewColumnSqlText, EscapeLiteral(strOwner), EscapeLiteral(strName)), readAction);
 
             return list;
         }
