@@ -76,12 +76,14 @@ public class NetInteropTests
         grid.SetItemDecimal(DW, r, 3, P, "7.25");
         grid.SetItemNull(DW, r, 4, P);
         grid.SetItemDouble(DW, r, 5, P, 0);
+        grid.SetItemDouble(DW, grid.InsertRow(DW, 0, P), 1, P, 5); // the other items, a boolean too, stay null
         h.Update();
-        Assert.Equal("EndUpdate 1 1 1", grid.Notices.Last());
+        Assert.Equal("EndUpdate 2 1 1", grid.Notices.Last());
         Assert.Equal("anna", t.Rows.Find(1)["name"]);
         Assert.Equal(DataRowState.Modified, t.Rows.Find(1).RowState);
         Assert.Equal(DataRowState.Deleted, two.RowState);
         Assert.Equal(new object[] { 4, "dee", 7.25m, DBNull.Value, false }, t.Rows.Find(4).ItemArray);
+        Assert.Equal(new object[] { 5, DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value }, t.Rows.Find(5).ItemArray);
         Assert.Equal(0, grid.GetItemStatus(DW, r, 0, P));
     }
 

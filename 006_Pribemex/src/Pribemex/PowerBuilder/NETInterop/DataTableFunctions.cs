@@ -407,7 +407,8 @@ namespace Pribemex.PowerBuilder.NETInterop
                     {
                         // The grid hands booleans over as doubles: 1 becomes true, 0 becomes
                         // false, and any other number leaves the cell unchanged.
-                        if ((double)theValue == 1) { row[columnNumber] = true; }
+                        if (theValue == DBNull.Value) { row[columnNumber] = DBNull.Value; }
+                        else if ((double)theValue == 1) { row[columnNumber] = true; }
                         else if ((double)theValue == 0) { row[columnNumber] = false; }
                     }
                     else
@@ -427,7 +428,7 @@ namespace Pribemex.PowerBuilder.NETInterop
                     {
                         // A byte read from the grid is expected as an int here, since the grid has
                         // no byte type.
-                        if ((byte)row[columnNumber] == (int)originalValue)
+                        if ((byte)row[columnNumber] == Convert.ToInt32(originalValue))
                             row[columnNumber] = theValue;
                         else
                             success = false;
@@ -473,7 +474,7 @@ namespace Pribemex.PowerBuilder.NETInterop
                         row[columnNumber] = theValue;
                     else
                     {
-                        if ((double)row[columnNumber] == (double)originalValue)
+                        if ((double)row[columnNumber] == Convert.ToDouble(originalValue))
                             row[columnNumber] = theValue;
                         else
                             success = false;
@@ -484,7 +485,7 @@ namespace Pribemex.PowerBuilder.NETInterop
                         row[columnNumber] = theValue;
                     else
                     {
-                        if ((Int16)row[columnNumber] == (Int16)originalValue)
+                        if ((Int16)row[columnNumber] == Convert.ToInt16(originalValue))
                             row[columnNumber] = theValue;
                         else
                             success = false;
@@ -495,7 +496,7 @@ namespace Pribemex.PowerBuilder.NETInterop
                         row[columnNumber] = theValue;
                     else
                     {
-                        if ((Int32)row[columnNumber] == (Int32)originalValue)
+                        if ((Int32)row[columnNumber] == Convert.ToInt32(originalValue))
                             row[columnNumber] = theValue;
                         else
                             success = false;
@@ -521,7 +522,7 @@ namespace Pribemex.PowerBuilder.NETInterop
                         row[columnNumber] = theValue;
                     else
                     {
-                        if ((sbyte)row[columnNumber] == (int)originalValue)
+                        if ((sbyte)row[columnNumber] == Convert.ToInt32(originalValue))
                             row[columnNumber] = theValue;
                         else
                             success = false;
@@ -532,10 +533,10 @@ namespace Pribemex.PowerBuilder.NETInterop
                         row[columnNumber] = theValue;
                     else
                     {
-                        // The stored float is compared with the grid's double narrowed to float.
+                        // The stored float is compared with the grid's value narrowed to float.
                         // For example, 0.1 stored as a float becomes 0.100000001 once widened to
                         // double, but narrowing that double back gives the same float.
-                        float newOriginalValue = Convert.ToSingle((double)originalValue);
+                        float newOriginalValue = Convert.ToSingle(originalValue);
                         if ((float)row[columnNumber] == newOriginalValue)
                             row[columnNumber] = theValue;
                         else
@@ -558,7 +559,7 @@ namespace Pribemex.PowerBuilder.NETInterop
                         row[columnNumber] = theValue;
                     else
                     {
-                        if ((UInt16)row[columnNumber] == (UInt16)originalValue)
+                        if ((UInt16)row[columnNumber] == Convert.ToUInt16(originalValue))
                             row[columnNumber] = theValue;
                         else
                             success = false;
@@ -569,7 +570,7 @@ namespace Pribemex.PowerBuilder.NETInterop
                         row[columnNumber] = theValue;
                     else
                     {
-                        if ((UInt32)row[columnNumber] == (UInt32)originalValue)
+                        if ((UInt32)row[columnNumber] == Convert.ToUInt32(originalValue))
                             row[columnNumber] = theValue;
                         else
                             success = false;
