@@ -76,8 +76,8 @@ namespace Pribemex.DB.SQLServer
         }
 
         /// <summary>
-        /// Tries to run the text as a stored-procedure call; if parsing, procedure lookup or
-        /// execution throws, the same text is run as a plain query instead.
+        /// Tries to run the text as a stored-procedure call; if parsing or procedure lookup
+        /// throws, the same text is run as a plain query instead. Server errors are not retried.
         /// </summary>
         public ISQLResult ExecuteCommand(string strSql, int commandBehavior, out IDBArgumentList dbOutArgumentList, out IDBValue objReturn, out IDataReader dataReader)
         {
@@ -91,7 +91,7 @@ namespace Pribemex.DB.SQLServer
                 var syntaxInfo = new MSProcedureSyntaxParser(_sqlHelper, base.GetDBTypeEntityCollection()).Parse(strSql, null);
                 return ExecuteCommand(syntaxInfo, commandBehavior, out dbOutArgumentList, out objReturn, out dataReader);
             }
-            catch
+            catch (Exception ex) when (!(ex is SqlException))
             {
                 // The output argument list and return value stay null on this path because only a
                 // reader comes back from a plain query.
