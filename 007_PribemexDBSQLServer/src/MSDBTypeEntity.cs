@@ -138,7 +138,10 @@ namespace Pribemex.DB.SQLServer
                     {
                         // Formats the value with up to seven fractional digits and drops trailing
                         // zeros, so 2024-01-02 03:04:05.5 becomes "2024-01-02 03:04:05.5".
-                        sqlParameter.Value = string.Format("{0:yyyy-MM-dd HH:mm:ss.FFFFFFF}", sqlParameter.Value);
+                        if (sqlParameter.Value != null && sqlParameter.Value != DBNull.Value)
+                        {
+                            sqlParameter.Value = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:yyyy-MM-dd HH:mm:ss.FFFFFFF}", sqlParameter.Value);
+                        }
                     }
                     else if (SqlDbType.Value != System.Data.SqlDbType.NText && SqlDbType.Value != System.Data.SqlDbType.Text)
                     {
