@@ -76,7 +76,7 @@ namespace Pribemex.DB.SQLServer
 		private readonly DBTypeEntity _varbinaryMax = new MSDBTypeEntity("varbinary(max)", typeof(byte[]), -1, -1, 0, 0, SqlDbType.VarBinary);
 
 		private readonly DBTypeEntity _bit = new MSDBTypeEntity("bit", typeof(bool), -1, -1, 0, 80, SqlDbType.Bit);
-		private readonly DBTypeEntity _sqlVariant = new MSDBTypeEntity("sql_variant", typeof(object), -1, -1, 0, 0, SqlDbType.Binary);
+		private readonly DBTypeEntity _sqlVariant = new MSDBTypeEntity("sql_variant", typeof(object), -1, -1, 0, 0, SqlDbType.Variant);
 		private readonly DBTypeEntity _uniqueidentifier = new MSDBTypeEntity("uniqueidentifier", typeof(Guid), -1, -1, 0, 78, SqlDbType.UniqueIdentifier);
 		
 		/// <summary>
@@ -135,7 +135,7 @@ namespace Pribemex.DB.SQLServer
 				{ _varcharMax.Name, _varcharMax} ,
 				{ _xml.Name, _xml} ,
 			};
-			// DateTimeOffset maps to datetime rather than to the datetimeoffset entry. string is
+			// DateTimeOffset maps to the datetimeoffset entry. string is
 			// listed here, but Find(Type) handles string earlier, so this mapping is never reached
 			// for it.
 			_clrTypeMappings = new Dictionary<Type, DBTypeEntity>()
@@ -147,7 +147,7 @@ namespace Pribemex.DB.SQLServer
 				{typeof(bool),_bit},
 				{typeof(byte),_tinyInt},
 				{typeof(double),_float},
-				{typeof(DateTimeOffset),_datetime},
+				{typeof(DateTimeOffset),_timeoffset},
 				{typeof(short), _smallInt},
 				{typeof(float),_real},
 				{typeof(decimal), _decimal},
