@@ -25,11 +25,11 @@ namespace Pribemex.DB.SQLServer
         /// The column order must match ProcedureInfoIndex.
         /// </summary>
         private readonly string _procSqlText = "select object_id, SCHEMA_NAME(schema_id), name from sys.all_objects where type = 'P' or type = 'FN' or type = 'TF'";
-        private readonly string _procDefinitionSqlText = "select ROUTINE_DEFINITION from INFORMATION_SCHEMA.ROUTINES where ROUTINE_SCHEMA='{0}' and ROUTINE_NAME='{1}'";
+        private readonly string _procDefinitionSqlText = "select m.definition from sys.all_sql_modules m inner join sys.all_objects o on m.object_id = o.object_id where SCHEMA_NAME(o.schema_id)='{0}' and o.name='{1}'";
         /// <summary>
         /// {0} is a WHERE condition that the caller fills in. The LEFT JOIN keeps a routine that
-        /// has no parameters as a single row whose parameter columns are NULL. TF is not included
-        /// here, so table-valued functions return no rows.
+        /// has no parameters as a single row whose parameter columns are NULL. Procedures (P),
+        /// scalar functions (FN) and table-valued functions (TF) are included.
         /// </summary>
         private readonly string _procedureParameterSqlText = @"
 SELECT obj.object_id,
@@ -49,7 +49,7 @@ SELECT obj.object_id,
     ON obj.object_id = parm.object_id
   LEFT JOIN sys.types t
     ON t.user_type_id = parm.user_type_id and t.system_type_id = parm.system_type_id
- WHERE (obj.type = 'P' or obj.type = 'FN')
+ WHERE (obj.type = 'P' or obj.type = 'FN' or obj.type = 'TF')
    AND ({0})
  ORDER BY parm.parameter_id";
         private readonly string _proIdSqlText = "select OBJECT_ID('{0}')";
@@ -241,6 +241,11 @@ SELECT obj.object_id,
             bool hasReturnParameter = false;
             Action<IDataReader> action = (reader) =>
             {
+                reader.GetValue(ProcedureParameterIndex.POSITION_INDEX, out object positionValue);
+                if (positionValue == DBNull.Value)
+                {
+                    return;
+                }
                 reader.GetByte(ProcedureParameterIndex.SCALE_INDEX, out byte scale);
                 reader.GetShort(ProcedureParameterIndex.LENGTH_INDEX, out short length);
                 reader.GetByte(ProcedureParameterIndex.PRECISION_INDEX, out byte precision);
