@@ -444,11 +444,11 @@ select cols.column_id,
 
                 // sp_fkeys returns one row per key column. Rows whose constraint name has been
                 // seen already only add a column. The first column is numbered 1, and each later
-                // one is Count + 2, so the second column gets 3.
+                // one is Count + 1, so the second column gets 2.
                 ForeignKeySchemaBase fk = foreignKeys.FirstOrDefault(m => m.GetName().Equals(name));
                 if (fk != null)
                 {
-                    fk.Columns.Add(new(fk.Columns.Count + 2, columnName));
+                    fk.Columns.Add(new(fk.Columns.Count + 1, columnName));
                     return;
                 }
 
