@@ -52,7 +52,7 @@ namespace Pribemex.DB.SQLServer
                 "execute sp_columns '{0}', '{1}'";
 
         private readonly String _viewDefinitionSqlText =
-            "select text from sys.syscomments where id = OBJECT_ID('{0}.{1}')";
+            "select text from sys.syscomments where id = OBJECT_ID('{0}.{1}') order by colid";
 
         private readonly String _viewIdSqlText = "select OBJECT_ID('{0}')";
 
@@ -302,15 +302,17 @@ namespace Pribemex.DB.SQLServer
         }
 
         /// <summary>
-        /// Returns an empty string when no row matches. If several rows come back, each one
-        /// overwrites the text read before it.
+        /// Returns an empty string when no row matches. If several rows come back, their text
+        /// is joined in row order.
         /// </summary>
         private String InternalGetDefinition(String name, String owner)
         {
             String definition = String.Empty;
             Action<IDataReader> callback = delegate(IDataReader reader)
             {
-                reader.GetString(0, out definition);
+                String chunk;
+                reader.GetString(0, out chunk);
+                definition += chunk;
             };
 
             ExecuteSql(String.Format(_viewDefinitionSqlText, EscapeLiteral(owner), EscapeLiteral(name)), callback);
