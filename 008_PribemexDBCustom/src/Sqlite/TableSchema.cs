@@ -32,8 +32,8 @@ internal class TableSchema : TableSchemaBase, ITableSchema
     /// </summary>
     private readonly string _tableSqlText = "select 0, null, name from sqlite_master where type = 'table'";
     /// <summary>
-    /// The table name is put into the SQL text unquoted and unescaped. A name with spaces or other
-    /// characters that need quoting makes the query fail, and GetColumns then returns no columns.
+    /// GetColumns fills {0} with the table name as a double-quoted identifier, with embedded double
+    /// quotes doubled.
     /// </summary>
     private readonly string _tableColumnSqlText = "select * from {0}";
 
@@ -290,7 +290,7 @@ internal class TableSchema : TableSchemaBase, ITableSchema
     /// </summary>
     protected override IList<IColumnSchema> GetColumns(string strOwner, string strName)
     {
-        var sql = string.Format(_tableColumnSqlText, strName);
+        var sql = string.Format(_tableColumnSqlText, "\"" + strName?.Replace("\"", "\"\"") + "\"");
         var columns = new List<IColumnSchema>();
 
         var result = _dbDriver.ExecuteQuery(sql, DBDriverCommandBehavior.SCHEMAOOLY, null, out IDataReader reader);
