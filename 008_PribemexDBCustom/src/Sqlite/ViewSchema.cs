@@ -46,10 +46,10 @@ internal class ViewSchema : ViewSchemaBase, IViewSchema
     /// </summary>
     private readonly string _viewSqlText = "select 0, null, name from sqlite_master where type = 'view'";
     /// <summary>
-    /// The view name is inserted unquoted, so names that need quoting fail, and an empty column
-    /// list results.
+    /// The view name is inserted as a quoted identifier. GetViewColumns doubles double quotes first,
+    /// so names with spaces, reserved words or quotes still resolve.
     /// </summary>
-    private readonly string _viewColumnSqlText = "select * from {0}";
+    private readonly string _viewColumnSqlText = "select * from \"{0}\"";
     /// <summary>
     /// The name goes inside a quoted literal. InternalGetDefinition doubles single quotes first, so
     /// for example O'Brien becomes O''Brien.
@@ -170,7 +170,7 @@ internal class ViewSchema : ViewSchemaBase, IViewSchema
 
     protected override IList<IColumnSchema> GetViewColumns(string strOwner, string strName)
     {
-        var sql = string.Format(_viewColumnSqlText, strName);
+        var sql = string.Format(_viewColumnSqlText, strName?.Replace("\"", "\"\""));
         var columns = new List<IColumnSchema>();
 
         var result = _dbDriver.ExecuteQuery(sql, DBDriverCommandBehavior.SCHEMAOOLY, null, out IDataReader reader);
