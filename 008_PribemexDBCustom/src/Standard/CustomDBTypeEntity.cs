@@ -102,5 +102,9 @@ internal class CustomDBTypeEntity(string name, Type clrType, int maxScale, int m
             parameter.ParameterName = "@" + parameter.ParameterName;
         }
 
+        if (DbType.HasValue)
+        {
+            parameter.DbType = DbType.Value;
+        }
     }
 }
