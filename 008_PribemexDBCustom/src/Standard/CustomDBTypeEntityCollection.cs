@@ -19,7 +19,7 @@ internal class CustomDBTypeEntityCollection : DBTypeEntityCollection
 
     #region DataTypes
 
-    private readonly CustomDBTypeEntity _bigInt = new("bigint", typeof(long), -1, -1, 0, 80, DbType.Binary);
+    private readonly CustomDBTypeEntity _bigInt = new("bigint", typeof(long), -1, -1, 0, 80, DbType.Int64);
     private readonly CustomDBTypeEntity _decimal = new("decimal", typeof(decimal), 18, 127, 5, 80, DbType.Decimal);
     private readonly CustomDBTypeEntity _double = new("double", typeof(double), -1, -1, 0, 80, DbType.Double);
     private readonly CustomDBTypeEntity _float = new("float", typeof(float), -1, -1, 0, 80, DbType.Double);
@@ -32,7 +32,7 @@ internal class CustomDBTypeEntityCollection : DBTypeEntityCollection
     private readonly CustomDBTypeEntity _numeric = new("numeric", typeof(decimal), 18, 127, 5, 80, DbType.Decimal);
     private readonly CustomDBTypeEntity _unsignedBigint = new("unsigned bigint", typeof(ulong), -1, -1, 0, 80, DbType.UInt64);
     private readonly CustomDBTypeEntity _unsignedInt = new("unsigned int", typeof(uint), -1, -1, 0, 80, DbType.UInt32);
-    private readonly CustomDBTypeEntity _unsignedSmallint = new("unsigned smallint", typeof(byte), -1, -1, 0, 80, DbType.UInt16);
+    private readonly CustomDBTypeEntity _unsignedSmallint = new("unsigned smallint", typeof(ushort), -1, -1, 0, 80, DbType.UInt16);
     private readonly CustomDBTypeEntity _char = new("char", typeof(string), -1, 32767, 10, 0, DbType.String);
     private readonly CustomDBTypeEntity _nchar = new("nchar", typeof(string), -1, 32767, 10, 0, DbType.String);
     private readonly CustomDBTypeEntity _longVarchar = new("long varchar", typeof(string), -1, -1, 0, 0, DbType.String);
@@ -43,7 +43,7 @@ internal class CustomDBTypeEntityCollection : DBTypeEntityCollection
     private readonly CustomDBTypeEntity _binary = new("binary", typeof(byte[]), -1, 32767, 50, 0, DbType.Binary);
     private readonly CustomDBTypeEntity _longBinary = new("long binary", typeof(byte[]), -1, -1, 0, 0, DbType.Binary);
     private readonly CustomDBTypeEntity _date = new("date", typeof(DateTime), -1, -1, 0, 80, DbType.Date);
-    private readonly CustomDBTypeEntity _dateTime = new("datetime", typeof(DateTime), -1, -1, 0, 80, DbType.Date);
+    private readonly CustomDBTypeEntity _dateTime = new("datetime", typeof(DateTime), -1, -1, 0, 80, DbType.DateTime);
     private readonly CustomDBTypeEntity _time = new("time", typeof(TimeSpan), 18, -1, 0, 80, DbType.Time);
     private readonly CustomDBTypeEntity _timestamp = new("timestamp", typeof(DateTime), -1, -1, 0, 64, DbType.DateTime);
     private readonly CustomDBTypeEntity _bit = new("bit", typeof(bool), -1, -1, 0, 80, DbType.Boolean);
