@@ -141,17 +141,19 @@ public class OdbcTests
         var driver = Open(dsn);
         Run(driver, drop);
         Run(driver, create);
-        var result = driver.ExecuteProcedure(name, 0, name == command ? null : DriverValues.Arguments((null, 21)), out _, out _, out var reader);
+        var result = driver.ExecuteProcedure(name, 0, name == command ? null : DriverValues.Arguments((null, 21)), out var outs, out _, out var reader);
         Assert.True(result.GetDBCode() == DBDriverConstants.SUCCESS, result.GetErrorText());
         Assert.StartsWith("{CALL odbc_f1", result.GetSqlText());
         Assert.Equal(42, Convert.ToInt32(Assert.Single(DriverValues.ReadAll(reader))[0]));
+        Assert.Equal(name == command ? "" : "42", string.Join(",", outs.ToArray()));
 
         result = driver.ExecuteCommand(command, 0, out _, out _, out reader);
         Assert.True(result.GetDBCode() == DBDriverConstants.SUCCESS, result.GetErrorText());
         Assert.Equal(42, Convert.ToInt32(Assert.Single(DriverValues.ReadAll(reader))[0]));
 
-        result = driver.ExecuteRPC(name, name == command ? null : DriverValues.Arguments((null, 21)), out var outs, out _);
-        Assert.True(result.GetDBCode() == DBDriverConstants.SUCCESS && outs.GetCount() == 0, result.GetErrorText());
+        result = driver.ExecuteRPC(name, name == command ? null : DriverValues.Arguments((null, 21)), out outs, out _);
+        Assert.True(result.GetDBCode() == DBDriverConstants.SUCCESS, result.GetErrorText());
+        Assert.Equal(name == command ? "" : "42", string.Join(",", outs.ToArray()));
 
         result = driver.ExecuteProcedure("odbc_missing", 0, null, out _, out _, out _);
         Assert.Contains("odbc_missing", result.GetErrorText());

@@ -339,8 +339,8 @@ namespace Pribemex.DB.Custom.Standard
 			// A missing mode is treated as Input, as is any unrecognised text.
 			if (string.IsNullOrWhiteSpace(direction))
 				return ParameterDirection.Input;
-			// Accepts both text modes ("in", "out", "inout") and numeric codes ("1", "2") from
-			// providers that report direction as a number; matching ignores case.
+			// Accepts both text modes ("in", "out", "inout") and numeric codes ("1", "2", higher
+			// codes as output) from providers that report direction as a number; matching ignores case.
 			switch (direction.ToLower())
 			{
 				case "inout":
@@ -350,11 +350,14 @@ namespace Pribemex.DB.Custom.Standard
 				case "in":
 					return ParameterDirection.Input;
 				case "2":
-					return ParameterDirection.Output;
+					return ParameterDirection.InputOutput;
 				case "out":
 					return ParameterDirection.Output;
 				default:
-					return ParameterDirection.Input;
+					int code;
+					return int.TryParse(direction, out code) && code > 2
+						? ParameterDirection.Output
+						: ParameterDirection.Input;
 			}
 		}
 		#region Procedure Schema
