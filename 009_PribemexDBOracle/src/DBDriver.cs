@@ -879,10 +879,9 @@ namespace Pribemex.DB.Oracle
             if (sqlText.Trim().StartsWith("execute ", StringComparison.OrdinalIgnoreCase) ||
                 sqlText.Trim().StartsWith("call ", StringComparison.OrdinalIgnoreCase))
             {
-                // The regex runs on the lower-cased but untrimmed text, so leading whitespace
-                // before "execute" keeps this from matching and the statement goes to the
-                // procedure path instead.
-                if (Regex.IsMatch(sqlText.ToLower(), @"^execute\s+select\s+"))
+                // The regex runs on the trimmed, lower-cased text, so leading whitespace
+                // before "execute" does not keep this from matching.
+                if (Regex.IsMatch(sqlText.Trim().ToLower(), @"^execute\s+select\s+"))
                 {
                     // The prefix is cut from the trimmed text, so the slice offset lines up with
                     // the first character of "execute".
