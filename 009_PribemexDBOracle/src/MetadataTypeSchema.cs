@@ -178,7 +178,7 @@ internal class MetadataTypeSchema : MetadataTypeSchemaBase, IMetadataTypeSchema
         map["INT32"] = new(PBAdoType.__PB_TYPE_INT32, PBDataType.LONG);
         // Every entry overwrites any base mapping with the same key, so these assignments take
         // precedence over the base map.
-        map["INT64"] = new(PBAdoType.__PB_TYPE_INT64, PBDataType.UINT);
+        map["INT64"] = new(PBAdoType.__PB_TYPE_INT64, PBDataType.INT64);
         map["TIMESTAMP WITH TIME ZONE"] = new(PBAdoType.__PB_TYPE_TIMESTAMP_TZ, PBDataType.DATETIME);
         map["TIMESTAMPTZ"] = new(PBAdoType.__PB_TYPE_TIMESTAMP_TZ, PBDataType.DATETIME);
         map["TIMESTAMP WITH LOCAL TIME ZONE"] = new(PBAdoType.__PB_TYPE_TIMESTAMP_LTZ, PBDataType.DATETIME);
