@@ -79,13 +79,13 @@ internal class OraDBTypeEntity : DBTypeEntity
                     // It can work properly when -300, 300, 2000, SQLErrText is NULL. But must leave 200 size for default setting to avoid chinese error.
                     if (parameter.Value is string valueString)
                     {
-                        // An empty string reserves 200. A string of up to 200 characters reserves
-                        // its own length, for example 12 for "ABCDEFGHIJKL". Longer strings
+                        // An empty string reserves 200. A string of up to 200 characters also
+                        // reserves 200, for example "ABCDEFGHIJKL". Longer strings
                         // reserve MaxLength, and non-string values keep the provider default.
                         if (valueString.Length <= 0)
                             parameter.Size = 200;
                         else if (valueString.Length <= 200)
-                            parameter.Size = valueString.Length;
+                            parameter.Size = 200;
                         else
                             parameter.Size = MaxLength;
                     }
@@ -145,13 +145,13 @@ internal class OraDBTypeEntity : DBTypeEntity
     {
         parameter.CollectionType = OracleCollectionType.PLSQLAssociativeArray;
         OracleDbType? oracleDbType = null;
-        var type = dBValue.GetCSType();
+        var type = dBValue?.GetCSType();
         // Array types are reduced to their element type, so the entity lookup uses the element,
         // for example string rather than string[]. Non-array types are kept as they are.
         type = type?.GetElementType() ?? type;
 
         // Null array value
-        if (this._entities is not null && dBValue.GetValue() is null && type is not null)
+        if (this._entities is not null && dBValue?.GetValue() is null && type is not null)
         {
             if (this._entities.Find(type) is OraDBTypeEntity entity && entity.OracleDbType is not null)
             {
