@@ -148,9 +148,9 @@ namespace Pribemex.DB.Oracle
         /// </summary>
         public string GetPBCatTblInsertScript(string strPbtOwnr, string strPbtTnam)
         {
-            // Owner and table are placed inside the quotes as given, without escaping or
-            // upper-casing. Example: owner "HR", table "EMP" gives object_id('HR.EMP').
-            string strPbtTid = $"object_id('{strPbtOwnr}.{strPbtTnam}')";
+            // Owner and table are upper-cased and placed inside the quotes without escaping.
+            // Example: owner "HR", table "EMP" gives a dictionary lookup of owner 'HR', name 'EMP'.
+            string strPbtTid = $"(select object_id from all_objects where owner = '{strPbtOwnr.ToUpper()}' and object_name = '{strPbtTnam.ToUpper()}' and object_type in ('TABLE', 'VIEW'))";
             return DoGetPBCatTblInsertScript(strPbtOwnr, strPbtTnam, strPbtTid);
         }
 
@@ -160,7 +160,7 @@ namespace Pribemex.DB.Oracle
         /// </summary>
         public string GetPBCatColInsertScript(string strPbtOwnr, string strPbtTnam)
         {
-            string strPbtTid = $"object_id('{strPbtOwnr}.{strPbtTnam}')";
+            string strPbtTid = $"(select object_id from all_objects where owner = '{strPbtOwnr.ToUpper()}' and object_name = '{strPbtTnam.ToUpper()}' and object_type in ('TABLE', 'VIEW'))";
             return DoGetPBCatColInsertScript(strPbtOwnr, strPbtTnam, strPbtTid);
         }
 
