@@ -275,7 +275,7 @@ SELECT OBJECT_ID,
             if (string.IsNullOrWhiteSpace(package))
             {
                 // Both sides are upper-cased, so mixed-case input still matches.
-                string filter = $"upper(OWNER) = upper('{EscapeSqlLiteral(owner)}') AND upper(OBJECT_NAME) = upper('{EscapeSqlLiteral(name)}')";
+                string filter = $"upper(OWNER) = upper('{EscapeSqlLiteral(owner)}') AND upper(OBJECT_NAME) = upper('{EscapeSqlLiteral(name)}') AND PACKAGE_NAME IS NULL";
                 var parameters = GetProcedureParameters(string.Format(_procedureParameterSqlText, filter));
                 if (parameters.Count == 0)
                 {
