@@ -35,8 +35,11 @@ internal class ViewManager : ViewManagerBase, IViewManager
 
     public string GetDropViewScript(string strOwner, string strName)
     {
-        // The owner is ignored, so the DROP targets the current schema's view of that name.
-        string script = string.Format(_dropTableSql, DelimitIdentifier(strName));
+        // When an owner is given, the view name is qualified with it; otherwise the current schema's view is dropped.
+        string viewName = string.IsNullOrEmpty(strOwner)
+            ? DelimitIdentifier(strName)
+            : DelimitIdentifier(strOwner) + "." + DelimitIdentifier(strName);
+        string script = string.Format(_dropTableSql, viewName);
         return script;
     }
 }
