@@ -148,7 +148,7 @@ select OWNER, object_name, OBJECT_ID, ORACLE_MAINTAINED
             reader.GetInt(8, out var num);
             // Column 4 is DATA_LENGTH, which is passed on as the type code.
             reader.GetInt(4, out var intype);
-            reader.GetShort(6, out var isNullable);
+            reader.GetString(6, out var isNullable);
             reader.GetString(2, out var typeName);
 
             string comments = default;
@@ -169,7 +169,7 @@ select OWNER, object_name, OBJECT_ID, ORACLE_MAINTAINED
             var fullTypeName = _sqlHelper.GetFullDataTypeName(typeName, intype, precision, scale);
             // COLUMN_ID is 1-based and ColumnSchema takes a 0-based position, so COLUMN_ID 1
             // becomes index 0.
-            columns.Add(new ColumnSchema(num - 1, colName, owner, typeName, intype, isNullable != 0, comments, defaultObj, precision,
+            columns.Add(new ColumnSchema(num - 1, colName, owner, typeName, intype, ("Y").Equals(isNullable?.Trim(), StringComparison.OrdinalIgnoreCase), comments, defaultObj, precision,
                 scale, false, fullTypeName));
         };
         ExecuteSql(string.Format(_viewColumnSqlText, EscapeLiteral(strName), EscapeLiteral(strOwner)), rowAction);
