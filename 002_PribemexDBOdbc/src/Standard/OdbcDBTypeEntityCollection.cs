@@ -57,7 +57,7 @@ namespace Pribemex.DB.Odbc.Standard
         private readonly OdbcDBTypeEntity _numeric = new OdbcDBTypeEntity("numeric", typeof(decimal), 18, 127, 5, 80, DbType.Decimal);
         private readonly OdbcDBTypeEntity _unsignedBigint = new OdbcDBTypeEntity("unsigned bigint", typeof(ulong), -1, -1, 0, 80, DbType.UInt64);
         private readonly OdbcDBTypeEntity _unsignedInt = new OdbcDBTypeEntity("unsigned int", typeof(uint), -1, -1, 0, 80, DbType.UInt32);
-        private readonly OdbcDBTypeEntity _unsignedSmallint = new OdbcDBTypeEntity("unsigned smallint", typeof(byte), -1, -1, 0, 80, DbType.UInt16);
+        private readonly OdbcDBTypeEntity _unsignedSmallint = new OdbcDBTypeEntity("unsigned smallint", typeof(ushort), -1, -1, 0, 80, DbType.UInt16);
         private readonly OdbcDBTypeEntity _char = new OdbcDBTypeEntity("char", typeof(string), -1, 32767, 10, 0, DbType.String);
         private readonly OdbcDBTypeEntity _nchar = new OdbcDBTypeEntity("nchar", typeof(string), -1, 32767, 10, 0, DbType.String);
         private readonly OdbcDBTypeEntity _longVarchar = new OdbcDBTypeEntity("long varchar", typeof(string), -1, -1, 0, 0, DbType.String);
