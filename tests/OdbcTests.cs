@@ -123,7 +123,8 @@ public class OdbcTests
         Assert.True(canRead && isNull);
         Assert.Empty(DriverValues.ReadAll(reader));
 
-        Assert.NotEqual(DBDriverConstants.SUCCESS, driver.ExecuteNonQuery("INSERT INTO odbc_missing VALUES (1)", null).GetDBCode());
+        // The server's own error number: MariaDB's 1146 for a missing table, psqlODBC's 1.
+        Assert.Equal(dsn == "pbtest_my" ? 1146 : 1, driver.ExecuteNonQuery("INSERT INTO odbc_missing VALUES (1)", null).GetDBCode());
         driver.DisConnect();
     }
 

@@ -465,6 +465,10 @@ namespace Pribemex.DB.Odbc.ASE
         /// </summary>
         protected override int GetSqlDbCode(Exception ex)
         {
+            if (ex is OdbcException odbcEx && odbcEx.Errors.Count > 0 && odbcEx.Errors[0].NativeError != 0)
+            {
+                return odbcEx.Errors[0].NativeError;
+            }
             if (ex is DbException dbEx)
             {
                 return dbEx.ErrorCode;

@@ -370,8 +370,10 @@ namespace Pribemex.DB.Odbc.Access
 
         protected override int GetSqlDbCode(Exception ex)
         {
-            // Returns the provider's ErrorCode for database exceptions; every other exception maps
-            // to the generic FAILURE code.
+            // Returns the provider's native error, else its ErrorCode, for database exceptions;
+            // every other exception maps to the generic FAILURE code.
+            if (ex is OdbcException odbcEx && odbcEx.Errors.Count > 0 && odbcEx.Errors[0].NativeError != 0)
+                return odbcEx.Errors[0].NativeError;
             if (ex is DbException dbEx)
                 return dbEx.ErrorCode;
 

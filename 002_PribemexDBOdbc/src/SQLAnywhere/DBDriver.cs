@@ -342,8 +342,10 @@ namespace Pribemex.DB.Odbc.SQLAnywhere
 
 		protected override int GetSqlDbCode(Exception ex)
 		{
-			// For any DbException the driver's ErrorCode is passed through. Every other exception
-			// is mapped to the generic FAILURE code.
+			// For any DbException the driver's native error, else its ErrorCode, is passed
+			// through. Every other exception is mapped to the generic FAILURE code.
+			if (ex is OdbcException odbcException && odbcException.Errors.Count > 0 && odbcException.Errors[0].NativeError != 0)
+				return odbcException.Errors[0].NativeError;
 			return ex is DbException odbcError ? odbcError.ErrorCode : DBDriverConstants.FAILURE;
 		}
 

@@ -510,8 +510,12 @@ internal class DBDriver : DBDriverBase, IDBDriver
 
     protected override int GetSqlDbCode(Exception ex)
     {
-        // Only DbException carries a provider error code; any other exception maps to the generic
-        // failure value.
+        // Only DbException carries a provider error code, the native one first; any other
+        // exception maps to the generic failure value.
+        if (ex is System.Data.Odbc.OdbcException odbcException && odbcException.Errors.Count > 0 && odbcException.Errors[0].NativeError != 0)
+        {
+            return odbcException.Errors[0].NativeError;
+        }
         if(ex is DbException dbException)
         {
             return dbException.ErrorCode;
