@@ -63,7 +63,7 @@ namespace Pribemex.DB.Odbc.SQLAnywhere
                 reader.GetString(MemberInfoIndex.NAME_INDEX, out string member);
                 members.Add(member);
             }
-            ExecuteSql(string.Format(_membersSqlText, strGroup?.Replace("'", "''")), Action);
+            ExecuteSql(string.Format(_membersSqlText, strGroup?.Replace("\\", "\\\\").Replace("'", "''")), Action);
             return members;
         }
 

@@ -487,9 +487,9 @@ SELECT parm.parm_id as parm_id,
 
         private static string EscapeSqlLiteral(string value)
         {
-            // Doubles single quotes for use inside a SQL string literal, for example O'Brien
-            // becomes O''Brien. Null stays null.
-            return value?.Replace("'", "''");
+            // Doubles backslashes and single quotes for use inside a SQL string literal, for
+            // example O'Brien becomes O''Brien. Null stays null.
+            return value?.Replace("\\", "\\\\").Replace("'", "''");
         }
 
         private class ProcedureInfoIndex

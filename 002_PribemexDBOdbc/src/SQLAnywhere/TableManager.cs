@@ -355,7 +355,7 @@ internal class TableManager : TableManagerBase, ITableManager
         // Single quotes are doubled because the name sits inside a quoted string literal; owner
         // "a" and table "b'c" give object_id('a.b''c'). The owner and table are not delimited
         // here, unlike in the other scripts.
-        return string.Format(_checkTablSql, strObject?.Replace("'", "''"));
+        return string.Format(_checkTablSql, strObject?.Replace("\\", "\\\\").Replace("'", "''"));
     }
 
     private string PaseColumns(string columns, bool? ascending)

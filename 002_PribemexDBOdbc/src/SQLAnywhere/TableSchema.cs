@@ -560,6 +560,6 @@ select iname, colnames, case upper(indextype) when 'UNIQUE CONSTRAINT' then 1 wh
     /// </summary>
     private static string? EscapeLiteral(string? value)
     {
-        return value?.Replace("'", "''");
+        return value?.Replace("\\", "\\\\").Replace("'", "''");
     }
 }
