@@ -426,8 +426,8 @@ select iname, colnames, case upper(indextype) when 'UNIQUE CONSTRAINT' then 1 wh
             if (foreignKey != null)
             {
                 // Positions continue after the first column, which was added as 1: a key that
-                // already holds one column gets position 1 + 2 = 3 next, not 2.
-                foreignKey.Columns.Add(new KeyValuePair<int, string>(foreignKey.Columns.Count + 2, columns));
+                // already holds one column gets position 2 next.
+                foreignKey.Columns.Add(new KeyValuePair<int, string>(foreignKey.Columns.Count + 1, columns));
                 return;
             }
 
