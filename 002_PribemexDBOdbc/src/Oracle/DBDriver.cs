@@ -277,6 +277,8 @@ class DBDriver : DBDriverBase, IDBDriver
 
     protected override int GetSqlDbCode(Exception ex)
     {
+        if (ex is System.Data.Odbc.OdbcException odbcException && odbcException.Errors.Count > 0 && odbcException.Errors[0].NativeError != 0)
+            return odbcException.Errors[0].NativeError;
         if (ex is DbException sqlException)
             return sqlException.ErrorCode;
 
@@ -359,6 +361,7 @@ class DBDriver : DBDriverBase, IDBDriver
         for (int number = 0; number < parameters.Count; number++)
         {
             var entity = GetDBTypeEntityCollection().Find(parameters[number].GetTypeName());
+            var parameter = parameters[number];
 
             IDbDataParameter dbParameter = null;
 
@@ -389,7 +392,7 @@ class DBDriver : DBDriverBase, IDBDriver
 
             // Used when no value was bound, including a return parameter whose entity gave null. A
             // null result leaves the parameter out of the call entirely.
-            dbParameter ??= CreateMissedParameter(command, matched.IsProcedure, parameters[number], entity, orginDBValues);
+            dbParameter ??= CreateMissedParameter(command, matched.IsProcedure, parameter, entity, orginDBValues);
             if (dbParameter != null)
                 command.Parameters.Add(dbParameter);
         }
