@@ -8,7 +8,7 @@ using Pribemex.DB.Sharing;
 namespace Pribemex.DB.Tests;
 
 /// <summary>
-/// The ODBC driver (002) as the host starts it, CDBDriverProvider.CreateDriver(2), through the unixODBC
+/// The ODBC driver (Pribemex.DB.Odbc) as the host starts it, CDBDriverProvider.CreateDriver(2), through the unixODBC
 /// data sources pbtest_pg and pbtest_my (.ci/services.sh writes them). Both report a DBMS that takes the
 /// Standard flavour. The other flavours have no server here; their own parts run without one.
 /// </summary>

@@ -6,7 +6,7 @@ using Pribemex.DB.Proxy;
 namespace Pribemex.DB.Tests;
 
 /// <summary>
-/// The Oracle driver (009), created as the host creates it. No Oracle server can be had here, so
+/// The Oracle driver (Pribemex.DB.Oracle), created as the host creates it. No Oracle server can be had here, so
 /// these run what needs none: the failed connect, config, helper, type maps, call parsing and
 /// table scripts.
 /// </summary>

@@ -12,7 +12,7 @@ namespace Pribemex.DB.Base
         /// new member must take a free number, and code must not assume the values run in sequence.
         /// </summary>
         UNSUPPORTED = 0
-        // Aliases under the names the provider-neutral driver (008) uses.
+        // Aliases under the names the provider-neutral driver (Pribemex.DB.Custom) uses.
         , PBTYPE_UNKNOWN_TYPE = UNSUPPORTED
         , PBTYPE_CHAR_TYPE = CHAR
         , PBTYPE_VARCHAR_TYPE = VCHAR
@@ -76,7 +76,7 @@ namespace Pribemex.DB.Base
         , DBTIMESTAMP = 36
         , INTERVAL_DS = 37
         , INTERVAL_YM = 38
-        // Oracle driver (009) names for existing members.
+        // Oracle driver (Pribemex.DB.Oracle) names for existing members.
         , STRING = VCHAR
         , DOUBLE = FLOAT
         , REAL = FLOAT4

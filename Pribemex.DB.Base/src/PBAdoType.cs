@@ -12,7 +12,7 @@ namespace Pribemex.DB.Base
         /// aliases.
         /// </summary>
         UNSUPPORTED = 0,
-        // Aliases under the names the provider-neutral driver (008) uses; PBADO_UNKNOWN is 0.
+        // Aliases under the names the provider-neutral driver (Pribemex.DB.Custom) uses; PBADO_UNKNOWN is 0.
         PBADO_UNKNOWN = UNSUPPORTED,
         PBADO_COLTYPE_CHAR = CHAR,
         PBADO_COLTYPE_VARCHAR = VARCHAR,
@@ -205,7 +205,7 @@ namespace Pribemex.DB.Base
 		, TIMESTAMPTZ1 = 225//ORACLE2
 		, TIMESTAMPLTZ = 226// TIMESTAMP WITH LOCAL TIME ZONE
 		, UROWID = 227
-		// Oracle driver (009) names for existing members.
+		// Oracle driver (Pribemex.DB.Oracle) names for existing members.
 		, __PB_TYPE_NVARCHAR2 = NVARCHAR
 		, __PB_TYPE_BLOB = BLOB
 		, __PB_TYPE_ROWID = ORA_ROWID
