@@ -17,7 +17,7 @@ namespace Pribemex.DB.Proxy
         static CDBDriverProvider()
         {
             AppDomain.CurrentDomain.AssemblyResolve += CDBDriverProvider.AssemblyResolve;
-            CDBDriverProvider.InitWorkDirection();
+            CDBDriverProvider.InitWorkDirectory();
         }
 
         /// <summary>
@@ -26,7 +26,7 @@ namespace Pribemex.DB.Proxy
         /// </summary>
         public static IDBDriver CreateDriver(int iDriverType)
         {
-            Assembly assembly = null;
+            Assembly assembly;
             DriverInfo driverInfo;
             switch (iDriverType)
             {
@@ -48,10 +48,6 @@ namespace Pribemex.DB.Proxy
                 default:
                     throw new NotSupportedException();
             }
-            // This records the most recently requested driver; AssemblyResolve recognises data
-            // providers by name against every known driver type.
-            CDBDriverProvider._driverInfo = driverInfo;
-            assembly = null;
             // Assemblies are cached per type number. A failed load leaves no entry, so a later
             // call retries it.
             if (!CDBDriverProvider._driverAssemblies.TryGetValue(iDriverType, out assembly))
@@ -75,7 +71,7 @@ namespace Pribemex.DB.Proxy
             return null;
         }
 
-        private static void InitWorkDirection()
+        private static void InitWorkDirectory()
         {
             // Driver and data provider files are looked up in the directory of this assembly, not
             // the current working directory.
@@ -85,7 +81,7 @@ namespace Pribemex.DB.Proxy
 
         private static IDBDriver CreateDriverInstance(Assembly assembly, string strNamespace)
         {
-            if (!(assembly != null))
+            if (assembly == null)
             {
                 return null;
             }
@@ -124,7 +120,7 @@ namespace Pribemex.DB.Proxy
                 }
                 else
                 {
-                    assembly = CDBDriverProvider.LoadOtherDenpendencyAssembly(text);
+                    assembly = CDBDriverProvider.LoadOtherDependencyAssembly(text);
                 }
                 result = assembly;
             }
@@ -154,15 +150,15 @@ namespace Pribemex.DB.Proxy
             return null;
         }
 
-        private static Assembly LoadOtherDenpendencyAssembly(string assemblyName)
+        private static Assembly LoadOtherDependencyAssembly(string assemblyName)
         {
             foreach (AssemblyLoadContext assemblyLoadContext in AssemblyLoadContext.All)
             {
-                using (IEnumerator<Assembly> enumerator2 = assemblyLoadContext.Assemblies.GetEnumerator())
+                using (IEnumerator<Assembly> enumerator = assemblyLoadContext.Assemblies.GetEnumerator())
                 {
-                    while (enumerator2.MoveNext())
+                    while (enumerator.MoveNext())
                     {
-                        Assembly assembly = enumerator2.Current;
+                        Assembly assembly = enumerator.Current;
                         // This is an exact match on the simple name, and the first hit across all
                         // load contexts wins.
                         if (string.Equals(assembly.GetName().Name, assemblyName, StringComparison.OrdinalIgnoreCase))
@@ -204,39 +200,30 @@ namespace Pribemex.DB.Proxy
 
         private static DriverInfo GetSqlServerDriverInfo()
         {
-            string driverName = CDBDriverProvider.SQLSERVER_DRIVERNAME;
-            string SQLSERVER_DATAPROVIDER_NAME = CDBDriverProvider.SQLSERVER_DATAPROVIDER_NAME;
-            string SQLSERVER_DATAPROVIDER_VERSION = CDBDriverProvider.SQLSERVER_DATAPROVIDER_VERSION;
-            string driverName2 = string.Format(CDBDriverProvider.ASSEMBLYNAME_FORMAT, SQLSERVER_DATAPROVIDER_NAME);
+            string providerFileName = CDBDriverProvider.GetAssemblyName(CDBDriverProvider.SQLSERVER_DATAPROVIDER_NAME);
             // The package path is <user
             // profile>\.netdbdrives\sqlserver\5.2.1\Microsoft.Data.SqlClient.dll.
-            string nugetPath = Path.Combine(CDBDriverProvider._nugetPackageDir, CDBDriverProvider.SQLSERVER_DATAPROVIDER_FOLDERNAME, CDBDriverProvider.SQLSERVER_DATAPROVIDER_VERSION, driverName2);
-            string driverPath = Path.Combine(CDBDriverProvider._workDir, driverName2);
-            return new DriverInfo(CDBDriverProvider.SQLSERVER_TYPE, driverName, SQLSERVER_DATAPROVIDER_NAME, SQLSERVER_DATAPROVIDER_VERSION, nugetPath, driverPath);
+            string nugetPath = Path.Combine(CDBDriverProvider._nugetPackageDir, CDBDriverProvider.SQLSERVER_DATAPROVIDER_FOLDERNAME, CDBDriverProvider.SQLSERVER_DATAPROVIDER_VERSION, providerFileName);
+            string driverPath = Path.Combine(CDBDriverProvider._workDir, providerFileName);
+            return new DriverInfo(CDBDriverProvider.SQLSERVER_TYPE, CDBDriverProvider.SQLSERVER_DRIVERNAME, CDBDriverProvider.SQLSERVER_DATAPROVIDER_NAME, CDBDriverProvider.SQLSERVER_DATAPROVIDER_VERSION, nugetPath, driverPath);
         }
 
         private static DriverInfo GetOdbcDriverInfo()
         {
-            string driverName = CDBDriverProvider.ODBC_DRIVERNAME;
-            string odbC_DATAPROVIDER_NAME = CDBDriverProvider.ODBC_DATAPROVIDER_NAME;
-            string oDBC_DATAPROVIDER_VERSION = CDBDriverProvider.ODBC_DATAPROVIDER_VERSION;
-            string driverName2 = string.Format(CDBDriverProvider.ASSEMBLYNAME_FORMAT, odbC_DATAPROVIDER_NAME);
-            string nugetPath = Path.Combine(CDBDriverProvider._nugetPackageDir, CDBDriverProvider.ODBC_DATAPROVIDER_FOLDERNAME, CDBDriverProvider.ODBC_DATAPROVIDER_VERSION, driverName2);
-            string driverPath = Path.Combine(CDBDriverProvider._workDir, driverName2);
-            return new DriverInfo(CDBDriverProvider.ODBC_TYPE, driverName, odbC_DATAPROVIDER_NAME, oDBC_DATAPROVIDER_VERSION, nugetPath, driverPath);
+            string providerFileName = CDBDriverProvider.GetAssemblyName(CDBDriverProvider.ODBC_DATAPROVIDER_NAME);
+            string nugetPath = Path.Combine(CDBDriverProvider._nugetPackageDir, CDBDriverProvider.ODBC_DATAPROVIDER_FOLDERNAME, CDBDriverProvider.ODBC_DATAPROVIDER_VERSION, providerFileName);
+            string driverPath = Path.Combine(CDBDriverProvider._workDir, providerFileName);
+            return new DriverInfo(CDBDriverProvider.ODBC_TYPE, CDBDriverProvider.ODBC_DRIVERNAME, CDBDriverProvider.ODBC_DATAPROVIDER_NAME, CDBDriverProvider.ODBC_DATAPROVIDER_VERSION, nugetPath, driverPath);
         }
 
         private static DriverInfo GetOracleDriverInfo()
         {
-            string driverName = CDBDriverProvider.ORACLE_DRIVERNAME;
-            string oRACLE_DATAPROVIDER_NAME = CDBDriverProvider.ORACLE_DATAPROVIDER_NAME;
             // The Oracle version is a literal here and is not one of the class's version fields.
-            string oDataProviderVersion = "23.26.100";
-            string driverName2 = string.Format(CDBDriverProvider.ASSEMBLYNAME_FORMAT, oRACLE_DATAPROVIDER_NAME);
-            string oRACLE_DATAPROVIDER_VERSION = "23.26.100";
-            string nugetPath = Path.Combine(CDBDriverProvider._nugetPackageDir, CDBDriverProvider.ORACLE_DATAPROVIDER_FOLDERNAME, oRACLE_DATAPROVIDER_VERSION, driverName2);
-            string driverPath = Path.Combine(CDBDriverProvider._workDir, driverName2);
-            return new DriverInfo(CDBDriverProvider.ORACLE_TYPE, driverName, oRACLE_DATAPROVIDER_NAME, oDataProviderVersion, nugetPath, driverPath);
+            string providerVersion = "23.26.100";
+            string providerFileName = CDBDriverProvider.GetAssemblyName(CDBDriverProvider.ORACLE_DATAPROVIDER_NAME);
+            string nugetPath = Path.Combine(CDBDriverProvider._nugetPackageDir, CDBDriverProvider.ORACLE_DATAPROVIDER_FOLDERNAME, providerVersion, providerFileName);
+            string driverPath = Path.Combine(CDBDriverProvider._workDir, providerFileName);
+            return new DriverInfo(CDBDriverProvider.ORACLE_TYPE, CDBDriverProvider.ORACLE_DRIVERNAME, CDBDriverProvider.ORACLE_DATAPROVIDER_NAME, providerVersion, nugetPath, driverPath);
         }
 
         private static string GetAssemblyName(string assemblyName)
@@ -256,24 +243,18 @@ namespace Pribemex.DB.Proxy
 
         private static DriverInfo GetPostgreSqlDriverInfo()
         {
-            string driverName = CDBDriverProvider.POSTGRESQL_DRIVERNAME;
-            string pOSTGRESQL_DATAPROVIDER_NAME = CDBDriverProvider.POSTGRESQL_DATAPROVIDER_NAME;
-            string pOSTGRESQL_DATAPROVIDER_VERSION = CDBDriverProvider.POSTGRESQL_DATAPROVIDER_VERSION;
-            string driverName2 = string.Format(CDBDriverProvider.ASSEMBLYNAME_FORMAT, pOSTGRESQL_DATAPROVIDER_NAME);
-            string nugetPath = Path.Combine(CDBDriverProvider._nugetPackageDir, CDBDriverProvider.POSTGRESQL_DATAPROVIDER_FOLDERNAME, CDBDriverProvider.POSTGRESQL_DATAPROVIDER_VERSION, driverName2);
-            string driverPath = Path.Combine(CDBDriverProvider._workDir, driverName2);
-            return new DriverInfo(CDBDriverProvider.POSTGRESQL_TYPE, driverName, pOSTGRESQL_DATAPROVIDER_NAME, pOSTGRESQL_DATAPROVIDER_VERSION, nugetPath, driverPath);
+            string providerFileName = CDBDriverProvider.GetAssemblyName(CDBDriverProvider.POSTGRESQL_DATAPROVIDER_NAME);
+            string nugetPath = Path.Combine(CDBDriverProvider._nugetPackageDir, CDBDriverProvider.POSTGRESQL_DATAPROVIDER_FOLDERNAME, CDBDriverProvider.POSTGRESQL_DATAPROVIDER_VERSION, providerFileName);
+            string driverPath = Path.Combine(CDBDriverProvider._workDir, providerFileName);
+            return new DriverInfo(CDBDriverProvider.POSTGRESQL_TYPE, CDBDriverProvider.POSTGRESQL_DRIVERNAME, CDBDriverProvider.POSTGRESQL_DATAPROVIDER_NAME, CDBDriverProvider.POSTGRESQL_DATAPROVIDER_VERSION, nugetPath, driverPath);
         }
 
         private static DriverInfo GetStandardDriverInfo()
         {
-            string driverName = CDBDriverProvider.STANDARD_DRIVERNAME;
-            string sTANDARD_DATAPROVIDER_NAME = CDBDriverProvider.STANDARD_DATAPROVIDER_NAME;
-            string sTANDARD_DATAPROVIDER_VERSION = CDBDriverProvider.STANDARD_DATAPROVIDER_VERSION;
-            string driverName2 = string.Format(CDBDriverProvider.ASSEMBLYNAME_FORMAT, sTANDARD_DATAPROVIDER_NAME);
-            string nugetPath = Path.Combine(CDBDriverProvider._nugetPackageDir, CDBDriverProvider.STANDARD_DATAPROVIDER_FOLDERNAME, CDBDriverProvider.STANDARD_DATAPROVIDER_VERSION, driverName2);
-            string driverPath = Path.Combine(CDBDriverProvider._workDir, driverName2);
-            return new DriverInfo(CDBDriverProvider.STANDARD_TYPE, driverName, sTANDARD_DATAPROVIDER_NAME, sTANDARD_DATAPROVIDER_VERSION, nugetPath, driverPath);
+            string providerFileName = CDBDriverProvider.GetAssemblyName(CDBDriverProvider.STANDARD_DATAPROVIDER_NAME);
+            string nugetPath = Path.Combine(CDBDriverProvider._nugetPackageDir, CDBDriverProvider.STANDARD_DATAPROVIDER_FOLDERNAME, CDBDriverProvider.STANDARD_DATAPROVIDER_VERSION, providerFileName);
+            string driverPath = Path.Combine(CDBDriverProvider._workDir, providerFileName);
+            return new DriverInfo(CDBDriverProvider.STANDARD_TYPE, CDBDriverProvider.STANDARD_DRIVERNAME, CDBDriverProvider.STANDARD_DATAPROVIDER_NAME, CDBDriverProvider.STANDARD_DATAPROVIDER_VERSION, nugetPath, driverPath);
         }
 
         private static int STANDARD_TYPE = 5;
@@ -331,8 +312,6 @@ namespace Pribemex.DB.Proxy
         private static string _workDir = string.Empty;
 
         private static string _nugetPackageDir = string.Empty;
-
-        private static DriverInfo _driverInfo = null;
 
         private static ConcurrentDictionary<int, Assembly> _driverAssemblies = new ConcurrentDictionary<int, Assembly>();
     }
