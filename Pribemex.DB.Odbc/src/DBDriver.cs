@@ -47,18 +47,17 @@ namespace Pribemex.DB.Odbc
 
         /// <summary>
         /// Secure connect. The password arrives as unmanaged memory and is read out with
-        /// Marshal.PtrToStringUni. The userid passed to BuildConnectionString is the options code,
-        /// not strUserid.
+        /// Marshal.PtrToStringUni. The userid passed to BuildConnectionString is the LogId.
         /// </summary>
         public int Connect(string strSecurityConnect, IDBParam dBParam, out string strMessage, out int iErrorCode)
         {
-            DBDriverBase.GetSecurityConnectPropValue(strSecurityConnect, out StringBuilder strDriver, out StringBuilder strServer, out StringBuilder strDatabase, out StringBuilder strUserid, out StringBuilder strPasswordCode, out StringBuilder strOptionsCode, out IntPtr hPassword, out _, out _);
+            DBDriverBase.GetSecurityConnectPropValue(strSecurityConnect, out StringBuilder strDBMS, out StringBuilder strDatabase, out StringBuilder strDBParm, out StringBuilder strDBPass, out StringBuilder strLock, out StringBuilder strLogId, out IntPtr hPassword, out _, out _);
             string strPassword = Marshal.PtrToStringUni(hPassword);
 
             // This must be set before BuildConnectionString, whose EnableSecurity check clears its
             // local password copy after the string is built.
             dBParam.SetValue("EnableSecurity", "true");
-            string strConnectionString = BuildConnectionString(strOptionsCode.ToString(), strPassword, dBParam);
+            string strConnectionString = BuildConnectionString(strLogId.ToString(), strPassword, dBParam);
 
             // The OdbcConnection is reused across calls, and only its connection string is
             // replaced.
