@@ -62,15 +62,14 @@ namespace Pribemex.DB.Custom
             iErrorCode = DBDriverConstants.SUCCESS;
             try
             {
-                // The password arrives as an unmanaged pointer rather than a string; strSecret is
-                // cleared right after use.
-                DBDriverBase.GetSecurityConnectPropValue(strSecurityConnect, out _, out var strUID, out var strSecret, out _, out _, out var strAppName, out ptrStr, out var strLoginApp, out _);
+                // The password arrives as an unmanaged pointer rather than a string; the DBParm
+                // text is cleared right after use.
+                DBDriverBase.GetSecurityConnectPropValue(strSecurityConnect, out _, out var strDatabase, out var strDBParm, out _, out _, out var strLogId, out ptrStr, out var strServer, out _);
                 // Marker the 'Connect string in memory is secure code'
                 dBParam.SetValue("EnableSecurity", "true");
-                strSecret.Clear();
+                strDBParm.Clear();
                 var strPassword = Marshal.PtrToStringUni(ptrStr);
-                // The login-app value is passed as the server argument to the private Connect.
-                Connect(strLoginApp.ToString(), strUID.ToString(), strAppName.ToString(), strPassword, dBParam);
+                Connect(strServer.ToString(), strDatabase.ToString(), strLogId.ToString(), strPassword, dBParam);
                 return DBDriverConstants.SUCCESS;
             }
             catch (Exception ex)
