@@ -254,17 +254,17 @@ namespace Pribemex.DB.Odbc.Standard
                 }
 
                 var dbTablesSchema = _dbConnection.GetSchema("Tables");
-                foreach (var item1 in dbTablesSchema.Rows)
+                foreach (var item in dbTablesSchema.Rows)
                 {
-                    var dataRow = item1 as DataRow;
+                    var dataRow = item as DataRow;
                     if (dataRow != null)
                     {
-                        var str = dbTablesSchema.GetCellValue<string>(dataRow, "TABLE_SCHEM");
-                        var str1 = dbTablesSchema.GetCellValue<string>(dataRow, "TABLE_NAME");
-                        var str2 = dbTablesSchema.GetCellValue<string>(dataRow, "REMARKS");
+                        var owner = dbTablesSchema.GetCellValue<string>(dataRow, "TABLE_SCHEM");
+                        var tableName = dbTablesSchema.GetCellValue<string>(dataRow, "TABLE_NAME");
+                        var remarks = dbTablesSchema.GetCellValue<string>(dataRow, "REMARKS");
                         // The table name fills both name slots, and the id is always 0 with the
                         // system flag false, so IsSystem by index is false for every table.
-                        var dBObject = new DBObject(0, str1, str1, str, str2, false);
+                        var dBObject = new DBObject(0, tableName, tableName, owner, remarks, false);
                         dbObjects.Add(dBObject);
                     }
                 }
@@ -292,31 +292,31 @@ namespace Pribemex.DB.Odbc.Standard
                 }
 
                 var dbColumnSchema = _dbConnection.GetSchema("Columns", new[] { null, strOwner, strName, null });
-                foreach (var item1 in dbColumnSchema.Rows)
+                foreach (var item in dbColumnSchema.Rows)
                 {
-                    var dataRow = item1 as DataRow;
+                    var dataRow = item as DataRow;
                     if (dataRow != null)
                     {
                         // ODBC ordinal positions start at 1; the column number stored below is
                         // zero-based, so ordinal 3 becomes number 2.
-                        var cellValue = dbColumnSchema.GetCellValue<int>(dataRow, "ORDINAL_POSITION");
-                        var str = dbColumnSchema.GetCellValue<string>(dataRow, "COLUMN_NAME");
-                        var str1 = dbColumnSchema.GetCellValue<string>(dataRow, "TABLE_NAME");
-                        var cellValue1 = dbColumnSchema.GetCellValue<string>(dataRow, "TYPE_NAME");
-                        var cellValue2 = dbColumnSchema.GetCellValue<int>(dataRow, "NULLABLE");
-                        var cellValue3 = dbColumnSchema.GetCellValue<int>(dataRow, "SCALE");
-                        var cellValue4 = dbColumnSchema.GetCellValue<int>(dataRow, "PRECISION");
-                        var cellValue5 = dbColumnSchema.GetCellValue<int>(dataRow, "LENGTH");
-                        var cellValue6 = dbColumnSchema.GetCellValue<object>(dataRow, "COLUMN_DEF");
+                        var ordinal = dbColumnSchema.GetCellValue<int>(dataRow, "ORDINAL_POSITION");
+                        var columnName = dbColumnSchema.GetCellValue<string>(dataRow, "COLUMN_NAME");
+                        var tableName = dbColumnSchema.GetCellValue<string>(dataRow, "TABLE_NAME");
+                        var typeName = dbColumnSchema.GetCellValue<string>(dataRow, "TYPE_NAME");
+                        var nullable = dbColumnSchema.GetCellValue<int>(dataRow, "NULLABLE");
+                        var scale = dbColumnSchema.GetCellValue<int>(dataRow, "SCALE");
+                        var precision = dbColumnSchema.GetCellValue<int>(dataRow, "PRECISION");
+                        var length = dbColumnSchema.GetCellValue<int>(dataRow, "LENGTH");
+                        var defaultValue = dbColumnSchema.GetCellValue<object>(dataRow, "COLUMN_DEF");
                         // Builds the display type from the name, length, precision and scale read
                         // above.
                         var fullDataTypeName =
-                            _sqlHelper.GetFullDataTypeName(cellValue1, cellValue5, cellValue4, cellValue3);
+                            _sqlHelper.GetFullDataTypeName(typeName, length, precision, scale);
                         // Only NULLABLE equal to 1 counts as nullable; 0 and any other value give
                         // false. The comment slot is null and identity is always false, as
                         // ISAUTOINCREMENT is not read.
-                        dbColumns.Add(new ColumnSchema(cellValue - 1, str, str1, cellValue1, cellValue5,
-                            cellValue2 == 1, null, cellValue6, cellValue4, cellValue3, false, fullDataTypeName));
+                        dbColumns.Add(new ColumnSchema(ordinal - 1, columnName, tableName, typeName, length,
+                            nullable == 1, null, defaultValue, precision, scale, false, fullDataTypeName));
                     }
                 }
             }
@@ -350,30 +350,30 @@ namespace Pribemex.DB.Odbc.Standard
                 }
 
                 var dbIndexSchema = _dbConnection.GetSchema("Indexes", new[] { null, strOwner, strName, null });
-                foreach (var item1 in dbIndexSchema.Rows)
+                foreach (var item in dbIndexSchema.Rows)
                 {
-                    var dataRow = item1 as DataRow;
+                    var dataRow = item as DataRow;
                     if (dataRow != null)
                     {
-                        var str = dbIndexSchema.GetCellValue<string>(dataRow, "INDEX_NAME");
-                        var cellValue = dbIndexSchema.GetCellValue<int>(dataRow, "NON_UNIQUE");
-                        var str1 = dbIndexSchema.GetCellValue<string>(dataRow, "COLUMN_NAME");
+                        var indexName = dbIndexSchema.GetCellValue<string>(dataRow, "INDEX_NAME");
+                        var nonUnique = dbIndexSchema.GetCellValue<int>(dataRow, "NON_UNIQUE");
+                        var columnName = dbIndexSchema.GetCellValue<string>(dataRow, "COLUMN_NAME");
                         // Linear search by exact, case-sensitive name; a null INDEX_NAME would
                         // make Equals throw, which the catch below swallows, ending the scan.
-                        var indexSchemaBase = dbIndex.FirstOrDefault(m => m.GetName().Equals(str));
+                        var indexSchemaBase = dbIndex.FirstOrDefault(m => m.GetName().Equals(indexName));
                         if (indexSchemaBase != null)
                         {
                             // Column positions are 1-based and follow arrival order: the third row
                             // of an index gets position 3.
                             indexSchemaBase.Columns.Add(new KeyValuePair<int, string>(indexSchemaBase.Columns.Count + 1,
-                                str1));
+                                columnName));
                         }
                         else
                         {
                             // NON_UNIQUE equal to 0 marks the index unique; the flag is taken from
                             // the first row of each index only.
-                            indexSchemaBase = new IndexSchemaBase(str, strName, strOwner, cellValue == 0, false, false);
-                            indexSchemaBase.Columns.Add(new KeyValuePair<int, string>(1, str1));
+                            indexSchemaBase = new IndexSchemaBase(indexName, strName, strOwner, nonUnique == 0, false, false);
+                            indexSchemaBase.Columns.Add(new KeyValuePair<int, string>(1, columnName));
                             dbIndex.Add(indexSchemaBase);
                         }
                     }

@@ -118,17 +118,17 @@ namespace Pribemex.DB.Odbc.Standard
                     return dbObjects;
                 }
                 var dbViewsSchema = _dbConnection.GetSchema("Views");
-                foreach (var item1 in dbViewsSchema.Rows)
+                foreach (var item in dbViewsSchema.Rows)
                 {
-                    var dataRow = item1 as DataRow;
+                    var dataRow = item as DataRow;
                     if (dataRow != null)
                     {
-                        var str = dbViewsSchema.GetCellValue<string>(dataRow, "TABLE_SCHEM");
-                        var str1 = dbViewsSchema.GetCellValue<string>(dataRow, "TABLE_NAME");
-                        var str2 = dbViewsSchema.GetCellValue<string>(dataRow, "REMARKS");
+                        var owner = dbViewsSchema.GetCellValue<string>(dataRow, "TABLE_SCHEM");
+                        var viewName = dbViewsSchema.GetCellValue<string>(dataRow, "TABLE_NAME");
+                        var remarks = dbViewsSchema.GetCellValue<string>(dataRow, "REMARKS");
                         // The view name fills both name slots, and the id is always 0 with the
                         // system flag false.
-                        var dBObject = new DBObject(0, str1, str1, str, str2, false);
+                        var dBObject = new DBObject(0, viewName, viewName, owner, remarks, false);
                         dbObjects.Add(dBObject);
                     }
                 }
@@ -154,28 +154,28 @@ namespace Pribemex.DB.Odbc.Standard
                     return dbColumns;
                 }
                 var dbColumnSchema = _dbConnection.GetSchema("Columns", new []{ null, strOwner, strName, null });
-                foreach (var item1 in dbColumnSchema.Rows)
+                foreach (var item in dbColumnSchema.Rows)
                 {
-                    var dataRow = item1 as DataRow;
+                    var dataRow = item as DataRow;
                     if (dataRow != null)
                     {
                         // ODBC ordinals are 1-based; the stored number is zero-based, so ordinal 1
                         // becomes 0.
-                        var cellValue = dbColumnSchema.GetCellValue<int>(dataRow, "ORDINAL_POSITION");
-                        var str = dbColumnSchema.GetCellValue<string>(dataRow, "COLUMN_NAME");
-                        var str1 = dbColumnSchema.GetCellValue<string>(dataRow, "TABLE_NAME");
-                        var cellValue1 = dbColumnSchema.GetCellValue<string>(dataRow, "TYPE_NAME");
-                        var cellValue2 = dbColumnSchema.GetCellValue<int>(dataRow, "NULLABLE");
-                        var cellValue3 = dbColumnSchema.GetCellValue<int>(dataRow, "SCALE");
-                        var cellValue4 = dbColumnSchema.GetCellValue<int>(dataRow, "PRECISION");
-                        var cellValue6 = dbColumnSchema.GetCellValue<object>(dataRow, "COLUMN_DEF");
-                        var cellValue5 = dbColumnSchema.GetCellValue<int>(dataRow, "LENGTH");
+                        var ordinal = dbColumnSchema.GetCellValue<int>(dataRow, "ORDINAL_POSITION");
+                        var columnName = dbColumnSchema.GetCellValue<string>(dataRow, "COLUMN_NAME");
+                        var viewName = dbColumnSchema.GetCellValue<string>(dataRow, "TABLE_NAME");
+                        var typeName = dbColumnSchema.GetCellValue<string>(dataRow, "TYPE_NAME");
+                        var nullable = dbColumnSchema.GetCellValue<int>(dataRow, "NULLABLE");
+                        var scale = dbColumnSchema.GetCellValue<int>(dataRow, "SCALE");
+                        var precision = dbColumnSchema.GetCellValue<int>(dataRow, "PRECISION");
+                        var defaultValue = dbColumnSchema.GetCellValue<object>(dataRow, "COLUMN_DEF");
+                        var length = dbColumnSchema.GetCellValue<int>(dataRow, "LENGTH");
                         var fullDataTypeName =
-                            _sqlHelper.GetFullDataTypeName(cellValue1, cellValue5, cellValue4, cellValue3);
+                            _sqlHelper.GetFullDataTypeName(typeName, length, precision, scale);
                         // NULLABLE must equal 1 to count as nullable; the comment slot is null and
                         // identity always false.
-                        dbColumns.Add(new ColumnSchema(cellValue - 1, str, str1, cellValue1, cellValue5,
-                            cellValue2 == 1, null, cellValue6, cellValue4, cellValue3, false, fullDataTypeName));
+                        dbColumns.Add(new ColumnSchema(ordinal - 1, columnName, viewName, typeName, length,
+                            nullable == 1, null, defaultValue, precision, scale, false, fullDataTypeName));
                     }
                 }
             }

@@ -583,8 +583,8 @@ namespace Pribemex.PowerBuilder.NETInterop
                     {
                         // As with Int64, unsigned 64-bit values travel as decimal, so they keep
                         // all their digits.
-                        ulong newTheValue2 = Convert.ToUInt64((decimal)originalValue);
-                        if ((UInt64)row[columnNumber] == newTheValue2)
+                        ulong newTheValue = Convert.ToUInt64((decimal)originalValue);
+                        if ((UInt64)row[columnNumber] == newTheValue)
                             row[columnNumber] = theValue;
                         else
                             success = false;
