@@ -802,7 +802,7 @@ namespace Pribemex.PowerBuilder.NETInterop
                     {
                         this.AddDataTableRow(rowIndex, DataBuffer.Filter);
                         //Update the DataWindow status of the row
-                        this.SF.SetItemStatus(this.m_pDW, rowIndex, 0, (short)DataBuffer.Filter, 1);
+                        this.SF.SetItemStatus(this.m_pDW, rowIndex, 0, (short)DataBuffer.Filter, (int)RowStatus.Modified);
                         this.SF.SetItemStatus(this.m_pDW, rowIndex, 0, (short)DataBuffer.Filter, 0);
                         iInserted++;
                     }
@@ -830,7 +830,7 @@ namespace Pribemex.PowerBuilder.NETInterop
                     {
                         this.AddDataTableRow(rowIndex, DataBuffer.Primary);
                         //Update the DataWindow status of the row
-                        this.SF.SetItemStatus(this.m_pDW, rowIndex, 0, (short)DataBuffer.Primary, 1);
+                        this.SF.SetItemStatus(this.m_pDW, rowIndex, 0, (short)DataBuffer.Primary, (int)RowStatus.Modified);
                         // The same two-step status reset as for filtered rows, so a later Update
                         // skips this row.
                         this.SF.SetItemStatus(this.m_pDW, rowIndex, 0, (short)DataBuffer.Primary, 0);
@@ -943,7 +943,7 @@ namespace Pribemex.PowerBuilder.NETInterop
             {
                 // The two-step 1-then-0 reset turns an inserted row into an unmodified one, so
                 // Update does not insert it back into the table.
-                this.SF.SetItemStatus(this.m_pDW, dwRow, 0, (short)DataBuffer.Primary, 1);
+                this.SF.SetItemStatus(this.m_pDW, dwRow, 0, (short)DataBuffer.Primary, (int)RowStatus.Modified);
                 this.SF.SetItemStatus(this.m_pDW, dwRow, 0, (short)DataBuffer.Primary, 0);
             }
         }
