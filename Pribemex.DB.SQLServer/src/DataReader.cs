@@ -424,7 +424,7 @@ namespace Pribemex.DB.SQLServer
             // loop before any row is read.
             for (int i = 0; (columnSchemaTable != null) && (i < columnSchemaTable.Rows.Count); i++)
             {
-                // Ignore columns which hide. Ex: ResultSet Table: Hide. CT_2102: Will result write control issue
+                // Ignore columns which hide. Ex: ResultSet Table: Hide. They would cause a write control issue.
                 DataColumn column = columnSchemaTable.Columns[SchemaTableColumn.ISHIDDEN];
                 // A DBNull in the hidden flag converts to false, so that column is kept rather
                 // than skipped.
