@@ -351,6 +351,16 @@ namespace Pribemex.DB.Odbc
         /// DataSourceInformation schema. Any exception during detection, or no match, yields the
         /// standard generic driver.
         /// </summary>
+        /// <summary>
+        /// The server's own error number from the first ODBC error record, which every flavour's
+        /// GetSqlDbCode reports. A 0 (a driver manager error) or any other exception gives false.
+        /// </summary>
+        internal static bool TryGetNativeError(Exception ex, out int nativeError)
+        {
+            nativeError = ex is OdbcException odbcEx && odbcEx.Errors.Count > 0 ? odbcEx.Errors[0].NativeError : 0;
+            return nativeError != 0;
+        }
+
         private IDBDriver CreateDbDriver(OdbcConnection connection)
         {
             try

@@ -372,8 +372,8 @@ namespace Pribemex.DB.Odbc.Access
         {
             // Returns the provider's native error, else its ErrorCode, for database exceptions;
             // every other exception maps to the generic FAILURE code.
-            if (ex is OdbcException odbcEx && odbcEx.Errors.Count > 0 && odbcEx.Errors[0].NativeError != 0)
-                return odbcEx.Errors[0].NativeError;
+            if (Pribemex.DB.Odbc.DBDriver.TryGetNativeError(ex, out int nativeError))
+                return nativeError;
             if (ex is DbException dbEx)
                 return dbEx.ErrorCode;
 

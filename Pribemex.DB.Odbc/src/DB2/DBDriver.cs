@@ -641,9 +641,9 @@ namespace Pribemex.DB.Odbc.DB2
         /// </summary>
         protected override int GetSqlDbCode(Exception ex)
         {
-            if (ex is OdbcException odbcEx && odbcEx.Errors.Count > 0 && odbcEx.Errors[0].NativeError != 0)
+            if (Pribemex.DB.Odbc.DBDriver.TryGetNativeError(ex, out int nativeError))
             {
-                return odbcEx.Errors[0].NativeError;
+                return nativeError;
             }
             if (ex is DbException dbEx)
             {

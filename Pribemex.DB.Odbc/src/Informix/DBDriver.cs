@@ -353,8 +353,8 @@ namespace Pribemex.DB.Odbc.Informix
 		/// </summary>
 		protected override int GetSqlDbCode(Exception ex)
 		{
-			if (ex is OdbcException odbcException && odbcException.Errors.Count > 0 && odbcException.Errors[0].NativeError != 0)
-				return odbcException.Errors[0].NativeError;
+			if (Pribemex.DB.Odbc.DBDriver.TryGetNativeError(ex, out int nativeError))
+				return nativeError;
 			if (ex is DbException dbException)
 				return dbException.ErrorCode;
 

@@ -277,8 +277,8 @@ class DBDriver : DBDriverBase, IDBDriver
 
     protected override int GetSqlDbCode(Exception ex)
     {
-        if (ex is System.Data.Odbc.OdbcException odbcException && odbcException.Errors.Count > 0 && odbcException.Errors[0].NativeError != 0)
-            return odbcException.Errors[0].NativeError;
+        if (Pribemex.DB.Odbc.DBDriver.TryGetNativeError(ex, out int nativeError))
+            return nativeError;
         if (ex is DbException sqlException)
             return sqlException.ErrorCode;
 

@@ -344,8 +344,8 @@ namespace Pribemex.DB.Odbc.SQLAnywhere
 		{
 			// For any DbException the driver's native error, else its ErrorCode, is passed
 			// through. Every other exception is mapped to the generic FAILURE code.
-			if (ex is OdbcException odbcException && odbcException.Errors.Count > 0 && odbcException.Errors[0].NativeError != 0)
-				return odbcException.Errors[0].NativeError;
+			if (Pribemex.DB.Odbc.DBDriver.TryGetNativeError(ex, out int nativeError))
+				return nativeError;
 			return ex is DbException odbcError ? odbcError.ErrorCode : DBDriverConstants.FAILURE;
 		}
 

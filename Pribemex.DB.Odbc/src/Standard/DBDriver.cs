@@ -512,9 +512,9 @@ internal class DBDriver : DBDriverBase, IDBDriver
     {
         // Only DbException carries a provider error code, the native one first; any other
         // exception maps to the generic failure value.
-        if (ex is System.Data.Odbc.OdbcException odbcException && odbcException.Errors.Count > 0 && odbcException.Errors[0].NativeError != 0)
+        if (Pribemex.DB.Odbc.DBDriver.TryGetNativeError(ex, out int nativeError))
         {
-            return odbcException.Errors[0].NativeError;
+            return nativeError;
         }
         if(ex is DbException dbException)
         {
