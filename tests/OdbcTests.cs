@@ -101,8 +101,8 @@ public class OdbcTests
     {
         var driver = Open(dsn);
         Run(driver, "DROP TABLE IF EXISTS odbc_t1");
-        Run(driver, "CREATE TABLE odbc_t1 (id int, name varchar(20), amount decimal(10,2), born date)");
-        Assert.Equal(1, Run(driver, "INSERT INTO odbc_t1 VALUES (?, ?, ?, ?)", 1, "one", 1.5m, new DateTime(2020, 2, 29)));
+        Run(driver, $"CREATE TABLE odbc_t1 (id int, name varchar(20), amount decimal(10,2), born {(dsn == "pbtest_my" ? "datetime" : "timestamp")})");
+        Assert.Equal(1, Run(driver, "INSERT INTO odbc_t1 VALUES (?, ?, ?, ?)", 1, "one", 1.5m, new DateTime(2020, 2, 29, 13, 45, 10))); // the time is kept
         Assert.Equal(1, Run(driver, "INSERT INTO odbc_t1 (id, amount) VALUES (?, ?)", 2, 20m));
         Assert.Equal(2, Run(driver, "UPDATE odbc_t1 SET amount = amount * ? WHERE id > ?", 2, 0L)); // a long binds as Int64
 
@@ -117,7 +117,7 @@ public class OdbcTests
         reader.GetString(1, out string text);
         reader.GetDecimal(2, out decimal amount);
         reader.GetDateTime(3, out DateTime born);
-        Assert.Equal((true, 1, "one", 3m, new DateTime(2020, 2, 29)), (canRead, id, text, amount, born));
+        Assert.Equal((true, 1, "one", 3m, new DateTime(2020, 2, 29, 13, 45, 10)), (canRead, id, text, amount, born));
         reader.Read(out canRead);
         reader.IsDBNull(1, out bool isNull);
         Assert.True(canRead && isNull);

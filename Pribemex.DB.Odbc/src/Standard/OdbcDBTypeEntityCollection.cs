@@ -17,10 +17,10 @@ namespace Pribemex.DB.Odbc.Standard
         {
 
             // Order matters: when several entries share a CLR type, the first one in this list
-            // wins the reverse lookup built by CreateClrTypeMappings, so string maps to char and
-            // byte[] lookups fall through.
+            // wins the reverse lookup built by CreateClrTypeMappings, so string maps to char,
+            // DateTime to datetime, and byte[] lookups fall through.
             List<OdbcDBTypeEntity> dbTypeEntries = [_bigInt, _binary, _bit, _char,
-            _date, _dateTime, _decimal, _double, _float, _int, _longBinary, _longVarchar,
+            _dateTime, _date, _decimal, _double, _float, _int, _longBinary, _longVarchar,
             _money, _nchar, _numeric, _nvarchar, _real, _smallInt, _smallMoney, _time,
             _timestamp, _tinyInt, _uniqueidentifier, _unsignedBigint, _unsignedInt,
             _unsignedSmallint, _varbinary, _varchar, _xml];
@@ -68,7 +68,7 @@ namespace Pribemex.DB.Odbc.Standard
         private readonly OdbcDBTypeEntity _binary = new OdbcDBTypeEntity("binary", typeof(byte[]), -1, 32767, 50, 0, DbType.Binary);
         private readonly OdbcDBTypeEntity _longBinary = new OdbcDBTypeEntity("long binary", typeof(byte[]), -1, -1, 0, 0, DbType.Binary);
         private readonly OdbcDBTypeEntity _date = new OdbcDBTypeEntity("date", typeof(DateTime), -1, -1, 0, 80, DbType.Date);
-        private readonly OdbcDBTypeEntity _dateTime = new OdbcDBTypeEntity("datetime", typeof(DateTime), -1, -1, 0, 80, DbType.Date);
+        private readonly OdbcDBTypeEntity _dateTime = new OdbcDBTypeEntity("datetime", typeof(DateTime), -1, -1, 0, 80, DbType.DateTime);
         private readonly OdbcDBTypeEntity _time = new OdbcDBTypeEntity("time", typeof(TimeSpan), 18, -1, 0, 80, DbType.Time);
         private readonly OdbcDBTypeEntity _timestamp = new OdbcDBTypeEntity("timestamp", typeof(DateTime), -1, -1, 0, 64, DbType.DateTime);
         private readonly OdbcDBTypeEntity _bit = new OdbcDBTypeEntity("bit", typeof(bool), -1, -1, 0, 80, DbType.Boolean);
