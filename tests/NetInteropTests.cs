@@ -1,4 +1,5 @@
 using System.Data;
+using System.Globalization;
 using GridStandIn;
 using Pribemex.PowerBuilder.NETInterop;
 using Pribemex.PowerBuilder.Win32.Interop;
@@ -53,7 +54,16 @@ public class NetInteropTests
         var h = new DataTableHandler(Table(), DW, grid);
         h.Retrieve();
         Assert.Equal(3, grid.RowCount(DW));
-        Assert.Equal(new object[] { 1, "ann", 12.5m, Day, 1.0 }, GridRow(h, 1));
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // decimal text stays invariant under a comma culture
+        try
+        {
+            Assert.Equal(new object[] { 1, "ann", 12.5m, Day, 1.0 }, GridRow(h, 1));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
         Assert.Equal(new object[] { 2, null, 3m, null, 0.0 }, GridRow(h, 2));
         Assert.Equal(new object[] { 3, "cy", null, Day.AddDays(1), 1.0 }, GridRow(h, 3));
         Assert.Equal(0, grid.GetItemStatus(DW, 1, 0, P));

@@ -613,9 +613,9 @@ namespace Pribemex.PowerBuilder.NETInterop
 
         internal System.Data.SqlTypes.SqlDecimal GetItemDecimal(Int32 pDW, int RowNumber, short ColumnNumber, DataBuffer Buffer, bool OriginalValue)
         {
-			// The grid returns decimals as text, and decimal.Parse reads them in the current
-			// culture.
-			return new System.Data.SqlTypes.SqlDecimal(decimal.Parse(SF.GetItemDecimal(pDW, RowNumber, ColumnNumber, (short) Buffer, OriginalValue)));
+			// The grid returns decimals as text in the invariant culture, the form they are
+			// written in.
+			return new System.Data.SqlTypes.SqlDecimal(decimal.Parse(SF.GetItemDecimal(pDW, RowNumber, ColumnNumber, (short) Buffer, OriginalValue), System.Globalization.CultureInfo.InvariantCulture));
         }
 
         internal System.Data.SqlTypes.SqlString GetItemString(Int32 pDW, int RowNumber, short ColumnNumber, DataBuffer Buffer, bool OriginalValue)
