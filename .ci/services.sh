@@ -21,6 +21,9 @@ su postgres -c "psql -qtAc \"select 1 from pg_roles where rolname='$PG_USER'\"" 
   || su postgres -c "psql -qc \"create role $PG_USER login superuser password '$PG_PASSWORD'\""
 su postgres -c "psql -qtAc \"select 1 from pg_database where datname='$PG_DATABASE'\"" | grep -q 1 \
   || su postgres -c "psql -qc \"create database $PG_DATABASE owner $PG_USER\""
+# A login whose password holds ';' and '=', on both servers.
+su postgres -c "psql -qtAc \"select 1 from pg_roles where rolname='pb_semi'\"" | grep -q 1 \
+  || su postgres -c "psql -qc \"create role pb_semi login password 'pb;semi=1'\""
 
 # MariaDB on 127.0.0.1.
 mkdir -p /run/mysqld && chown mysql:mysql /run/mysqld
@@ -32,7 +35,11 @@ mariadb -e "CREATE DATABASE IF NOT EXISTS $MY_DATABASE;
   CREATE USER IF NOT EXISTS '$MY_USER'@'localhost' IDENTIFIED BY '$MY_PASSWORD';
   CREATE USER IF NOT EXISTS '$MY_USER'@'127.0.0.1' IDENTIFIED BY '$MY_PASSWORD';
   GRANT ALL ON *.* TO '$MY_USER'@'localhost' WITH GRANT OPTION;
-  GRANT ALL ON *.* TO '$MY_USER'@'127.0.0.1' WITH GRANT OPTION; FLUSH PRIVILEGES;"
+  GRANT ALL ON *.* TO '$MY_USER'@'127.0.0.1' WITH GRANT OPTION;
+  CREATE USER IF NOT EXISTS 'pb_semi'@'localhost' IDENTIFIED BY 'pb;semi=1';
+  CREATE USER IF NOT EXISTS 'pb_semi'@'127.0.0.1' IDENTIFIED BY 'pb;semi=1';
+  GRANT SELECT ON $MY_DATABASE.* TO 'pb_semi'@'localhost';
+  GRANT SELECT ON $MY_DATABASE.* TO 'pb_semi'@'127.0.0.1'; FLUSH PRIVILEGES;"
 
 # ODBC data sources for both servers.
 cat > /etc/odbc.ini <<INI

@@ -30,6 +30,9 @@ public class CustomMariaDbTests : IDisposable
         Connect("wrong", out var code, out var message);
         Assert.Equal(DBDriverConstants.FAILURE, code);
         Assert.Contains("Access denied", message);
+        // A password holding ';' and '=' stays one value (.ci/services.sh makes this login).
+        CustomDrivers.Connect(CustomDrivers.ProviderFile("MySql.Data"), ProviderString, "pb_semi", "pb;semi=1", out code, out message).DisConnect();
+        Assert.True(code == DBDriverConstants.SUCCESS, message);
         // The host's secured connect string gives the login (the PBSHR stand-in reads it plain).
         var secured = CDBDriverProvider.CreateDriver(DBDriverConstants.STANDARD_TYPE);
         secured.GetDBParam(out var dbParam);

@@ -63,6 +63,10 @@ public class OdbcTests
         dbParam.SetValue("pwd", "odbc_wrong");
         Assert.Equal(DBDriverConstants.FAILURE, other.Connect("", "", "", "", dbParam, out string message, out _));
         Assert.Contains("pbtest", message);
+        dbParam.SetValue("uid", "pb_semi");
+        dbParam.SetValue("pwd", "pb;semi=1"); // ';' and '=' stay in the password (.ci/services.sh makes this login)
+        Assert.True(other.Connect("", "", "", "", dbParam, out message, out _) == DBDriverConstants.SUCCESS, message);
+        other.DisConnect();
     }
 
     /// <summary>

@@ -513,15 +513,15 @@ namespace Pribemex.DB.Custom
                 {
                     if (dbBuilder.ContainsKey("username"))
                     {
-                        connections.Add($"username={strUserid}");
+                        connections.Add(KeyValue("username", strUserid));
                     }
                     else if (dbBuilder.ContainsKey("uid"))
                     {
-                        connections.Add($"uid={strUserid}");
+                        connections.Add(KeyValue("uid", strUserid));
                     }
                     else
                     {
-                        connections.Add($"user id={strUserid}");
+                        connections.Add(KeyValue("user id", strUserid));
                     }
                 }
 
@@ -529,11 +529,11 @@ namespace Pribemex.DB.Custom
                 {
                     if (dbBuilder.ContainsKey("pwd"))
                     {
-                        connections.Add($"pwd={strPassword}");
+                        connections.Add(KeyValue("pwd", strPassword));
                     }
                     else
                     {
-                        connections.Add($"password={strPassword}");
+                        connections.Add(KeyValue("password", strPassword));
                     }
                 }
             }
@@ -561,6 +561,16 @@ namespace Pribemex.DB.Custom
             }
 
             return connectionString;
+        }
+
+        /// <summary>
+        /// Quotes a value that holds ';', '=', quotes or outer spaces, so it stays one value.
+        /// </summary>
+        private static string KeyValue(string key, string value)
+        {
+            var keyValue = new System.Text.StringBuilder();
+            DbConnectionStringBuilder.AppendKeyValuePair(keyValue, key, value);
+            return keyValue.ToString();
         }
 
         private bool EnableSecurityConnection(IDBParam dbParm)

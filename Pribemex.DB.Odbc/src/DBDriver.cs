@@ -417,15 +417,15 @@ namespace Pribemex.DB.Odbc
                 }
             }
             // Example: dsn "Sales", uid "dba", pwd "x" gives "DSN=Sales;UID=dba;PWD=x". A blank
-            // uid or pwd is left out entirely.
-            string strConnectionString = "DSN=" + dsn;
+            // uid or pwd is left out entirely; one holding ';' or '=' is put in braces.
+            var strConnectionString = new StringBuilder("DSN=" + dsn);
             if (!string.IsNullOrWhiteSpace(uid))
             {
-                strConnectionString += ";UID=" + uid;
+                DbConnectionStringBuilder.AppendKeyValuePair(strConnectionString, "UID", uid, true);
             }
             if (!string.IsNullOrWhiteSpace(pwd))
             {
-                strConnectionString += ";PWD=" + pwd;
+                DbConnectionStringBuilder.AppendKeyValuePair(strConnectionString, "PWD", pwd, true);
             }
 
             // Only the local password copy is cleared here. The returned string still contains it,
@@ -435,7 +435,7 @@ namespace Pribemex.DB.Odbc
                 PointerTypeHelper.ClearData(pwd);
                 pwd = null!;
             }
-            return strConnectionString;
+            return strConnectionString.ToString();
         }
 
         /// <summary>
